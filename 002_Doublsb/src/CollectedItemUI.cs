@@ -1,0 +1,10 @@
+using System;
+using TalnoDex.Scripts.Collectable;
+using UnityEngine;
+
+[Serializable]
+public class CollectedItemUI
+{
+    public CollectionType collectionType;
+    public Sprite Sprite; 
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+using ScriptableObjectArchitecture;
+
+public class DinoPointEventListener : BaseGameEventListener<DinoPoint, DinoPointEvent, DinoPointUnityEvent> { }

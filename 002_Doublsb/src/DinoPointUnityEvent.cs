@@ -1,0 +1,4 @@
+using UnityEngine.Events;
+
+[System.Serializable]
+public sealed class DinoPointUnityEvent : UnityEvent<DinoPoint> { }

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class FlyingZoneCollider : MonoBehaviour
+{
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+    }
+}

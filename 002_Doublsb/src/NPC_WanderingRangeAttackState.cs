@@ -1,0 +1,42 @@
+using TalnoDex.Scripts.NonPlayer;
+using UnityEngine;
+
+/// <summary>
+/// Ground wander that also engages when the player is inside the wandering attack range, or after a
+/// range trigger.
+/// </summary>
+public class NPC_WanderingRangeAttackState : NPC_WanderingState
+{
+    bool isAttackTriggered;
+
+    public NPC_WanderingRangeAttackState(GameObject gObject, NPC_AI parent, bool isInit = false) : base(gObject, parent, isInit)
+    {
+
+    }
+
+    public override void Notify(int ID, object Params)
+    {
+        base.Notify(ID, Params);
+
+        // Once set the flag never clears, so every later position counts as attackable.
+        if (ID == (int)NPC_AI.StateNotifications.TRIGGERED_ATTACK_RANGE)
+            isAttackTriggered = true;
+    }
+
+    public override AIState GetState()
+    {
+        return AIState.WanderingAttackRange;
+    }
+
+    protected override bool IsAttackPossible(Vector3 pos)
+    {
+        if (isAttackTriggered)
+            return true;
+
+        Vector3 p = pos;
+        Vector3 o = gObject.transform.position;
+        float distance = Vector3.Distance(p, o);
+
+        return distance < _controller._WanderingAttackRange;
+    }
+}

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+public class NumberConversionHelper
+{
+  public static string ToRomanNumber(int number)
+  {
+    StringBuilder stringBuilder = new StringBuilder();
+    int[] numArray = new int[13]
+    {
+      1,
+      4,
+      5,
+      9,
+      10,
+      40,
+      50,
+      90,
+      100,
+      400,
+      500,
+      900,
+      1000
+    };
+    string[] strArray = new string[13]
+    {
+      "I",
+      "IV",
+      "V",
+      "IX",
+      "X",
+      "XL",
+      "L",
+      "XC",
+      "C",
+      "CD",
+      "D",
+      "CM",
+      "M"
+    };
+    while (number > 0)
+    {
+      for (int index = ((IEnumerable<int>) numArray).Count<int>() - 1; index >= 0; --index)
+      {
+        if (number / numArray[index] >= 1)
+        {
+          number -= numArray[index];
+          stringBuilder.Append(strArray[index]);
+          break;
+        }
+      }
+    }
+    return stringBuilder.ToString();
+  }
+}

@@ -1,0 +1,244 @@
+using System;
+using TalnoDex.Scripts;
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+
+/// <summary>
+/// One rotatable pipe cell. Clicks cycle its shape, and the parent's flow walk fills it.
+/// </summary>
+public class PowerSingleCircuit : MonoBehaviour, IArcadeCard
+{
+    public enum CircuitMode
+    {
+        /// <summary>
+        /// Empty must stay first. Cycling skips index 0, and the walk treats it as a dead end.
+        /// </summary>
+        Empty,
+        Horizontal,
+        Vertical,
+        L1,
+        L2,
+        L3,
+        L4
+    }
+
+    [System.Serializable]
+    public class CircuisModeMaterial
+    {
+        public Material material;
+        public Material material_selected;
+        public CircuitMode mode;
+    }
+
+    [SerializeField] public MeshRenderer renderer;
+    [SerializeField] public MeshRenderer mark;
+    [SerializeField] public MeshRenderer blocked;
+    [SerializeField] public BoxCollider collider;
+    private PowerCircuit parent;
+    public float Fullfill { get; set; }
+    public bool IsLocked { get; set; }
+    public bool IsDone { get; set; }
+    public Vector2 previousDirection;
+    public Vector2 currentPosition;
+    public bool isObstacle;
+
+    public int mode;
+    [SerializeField] public UnityEvent onSelect;
+
+    private Coroutine deselectCoroutine;
+    private Action onSelectAction;
+
+    public void Init()
+    {
+    }
+
+    public void Init(PowerCircuit parent, bool isObstacle, Action onSelectAction)
+    {
+        this.onSelectAction = onSelectAction;
+        this.parent = parent;
+
+        mode = (int)CircuitMode.Empty;
+        mark.gameObject.SetActive(false);
+        renderer.material = parent.GetCircuisModeMaterial(CircuitMode.Empty);
+
+        if (isObstacle)
+        {
+            // IsLocked is set here but never cleared here. Cells that are not obstacles rely on
+            // Reset having already cleared it.
+            IsLocked = true;
+            blocked.gameObject.SetActive(true);
+        }
+        else
+        {
+            blocked.gameObject.SetActive(false);
+        }
+    }
+
+
+    public void ChangeSelection(Vector3 direction)
+    {
+        ChangeMaterial();
+    }
+
+    /// <summary>
+    /// Adds fill on a 0..100 scale and locks the cell against further rotation as soon as flow
+    /// touches it. IsDone is set only once the total goes above 100, and fill is then capped at
+    /// 100.
+    /// </summary>
+    public void SetFullfil(float val)
+    {
+        Fullfill += val;
+        IsLocked = true;
+        if (Fullfill > 100)
+        {
+            Fullfill = 100;
+            IsDone = true;
+        }
+
+        if (!mark.gameObject.activeSelf)
+        {
+            mark.gameObject.SetActive(true);
+        }
+
+        if (parent != null)
+        {
+            mark.material = parent.GetCircuisSelectedModeMaterial((CircuitMode)mode);
+        }
+
+        // Mark opacity follows fill, for example a fill of 50 gives alpha 0.5.
+        mark.material.color = new Color(mark.material.color.r, mark.material.color.g, mark.material.color.b,
+            Fullfill / 100f);
+    }
+
+    public void Select()
+    {
+        transform.GetChild(0)?.gameObject.SetActive(true);
+    }
+
+    public IEnumerator DeselectCoroutine(UnityAction onDelay, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        onDelay?.Invoke();
+    }
+
+    public void LockState(bool lockState)
+    {
+        IsLocked = lockState;
+    }
+
+    private void ChangeMaterial()
+    {
+        if (!IsLocked)
+        {
+            // Cycles through Horizontal..L4 and wraps back to 1, so a player can never rotate a
+            // cell back to Empty.
+            var modeCount = Enum.GetNames(typeof(CircuitMode)).Length;
+            this.mode += 1;
+            if (this.mode >= modeCount)
+            {
+                this.mode = 1;
+            }
+
+            renderer.material = parent.GetCircuisModeMaterial((CircuitMode)this.mode);
+            onSelectAction?.Invoke();
+        }
+    }
+
+    /// <summary>
+    /// A cell connects when one of its openings faces back toward the incoming flow. For example,
+    /// flow moving right (previousDirection right) needs an opening on the left.
+    /// </summary>
+    public bool HasConnection()
+    {
+        var entrances = GetEntrances();
+        if (entrances == null)
+        {
+            return false;
+        }
+
+        if (entrances.Contains(-1 * previousDirection))
+        {
+            return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Openings use screen directions (up = toward row 0) and match the turns in
+    /// PowerCircuit.GetNextNodeDirection. Empty has no openings and returns null.
+    /// </summary>
+    List<Vector2> GetEntrances()
+    {
+        switch ((CircuitMode)mode)
+        {
+            case CircuitMode.Horizontal:
+                var directions = new List<Vector2>();
+                directions.Add(Vector2.left);
+                directions.Add(Vector2.right);
+                return directions;
+
+            case CircuitMode.Vertical:
+                var directions2 = new List<Vector2>();
+                directions2.Add(Vector2.up);
+                directions2.Add(Vector2.down);
+                return directions2;
+            case CircuitMode.L1:
+                var directions3 = new List<Vector2>();
+                directions3.Add(Vector2.left);
+                directions3.Add(Vector2.up);
+                return directions3;
+            case CircuitMode.L2:
+                var directions5 = new List<Vector2>();
+                directions5.Add(Vector2.up);
+                directions5.Add(Vector2.right);
+                return directions5;
+            case CircuitMode.L3:
+                var directions4 = new List<Vector2>();
+                directions4.Add(Vector2.right);
+                directions4.Add(Vector2.down);
+                return directions4;
+            case CircuitMode.L4:
+                var directions6 = new List<Vector2>();
+                directions6.Add(Vector2.left);
+                directions6.Add(Vector2.down);
+                return directions6;
+        }
+
+        return null;
+    }
+
+    public void Reset()
+    {
+        mark.gameObject.SetActive(false);
+        previousDirection = Vector2.zero;
+        Fullfill = 0;
+        IsLocked = false;
+        IsDone = false;
+        mode = (int)CircuitMode.Empty;
+        if (parent != null)
+        {
+            renderer.material = parent.GetCircuisModeMaterial(CircuitMode.Empty);
+        }
+
+        mark.material.color = new Color(mark.material.color.r, mark.material.color.g, mark.material.color.b, 0f);
+
+        if (deselectCoroutine != null)
+        {
+            StopCoroutine(deselectCoroutine);
+            deselectCoroutine = null;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (deselectCoroutine != null)
+        {
+            StopCoroutine(deselectCoroutine);
+            deselectCoroutine = null;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+
+public class UpgradeUseCase_5 : BaseUpgradeUseCase, IUpgradeUseCase
+{
+  public string Upgrade(string save)
+  {
+    JsonSerializerSettings settings = new JsonSerializerSettings()
+    {
+      TypeNameHandling = TypeNameHandling.All,
+      ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+    };
+    GameData gameData = JsonConvert.DeserializeObject<GameData>(save, settings);
+    if (gameData.levelSaveData.weaponCollection != null && gameData.levelSaveData.weaponCollection.Count < 8)
+      gameData.levelSaveData.weaponCollection.Insert(6, new WeaponSaveData());
+    return JsonConvert.SerializeObject((object) gameData, settings);
+  }
+}

@@ -1,0 +1,9 @@
+using System;
+
+public class VersionManagerException : Exception
+{
+  internal VersionManagerException(string message)
+    : base(message)
+  {
+  }
+}
