@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Playables;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using System;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using UnityEngine;
 
 [Serializable]

@@ -1,4 +1,4 @@
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using ScriptableObjectArchitecture;
 using UnityEngine;
 using UnityEngine.Events;

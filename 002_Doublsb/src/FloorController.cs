@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using ScriptableObjectArchitecture;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ using TalnoDex.Scripts.NonPlayer;
 using I2.Loc;
 using System;
 using ScriptableObjectArchitecture;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using TalnoDex.Scripts.NonPlayer.Weapon;
 
 
@@ -203,7 +203,7 @@ public class LevelObjecLeaver : MonoBehaviour, ISaveLoadObject, IObjectInteracta
         // Fires at most once per lever and never for the Default action type.
         if (WasInteracted && !isChallengeEventTriggered)
         {
-            if(_challengeActionType != ChallengeActionType.Default)
+            if(_challengeActionType != ChallengeActionType.None)
             {
                 ExpeditionChallengeData challengeData = new ExpeditionChallengeData();
                 challengeData.ChallengeType = ExpeditionChallengeType.Action;

@@ -4,7 +4,7 @@ using TalnoDex.Scripts.NonPlayer;
 using I2.Loc;
 using System;
 using ScriptableObjectArchitecture;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using TalnoDex.Scripts.Vehicles;
 using TalnoDex.Scripts.NonPlayer.Weapon;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using TalnoDex.Scripts.Collectable;
+using TalnoDex.Scripts;
 
 /// <summary>
 /// Marks a level object fulfilled in the save, and adds an uncollected Collectable to the hint

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using ScriptableObjectArchitecture;
 using UnityEngine;
 using UnityEngine.Events;

@@ -3,7 +3,7 @@ using ScriptableObjectArchitecture;
 using UnityEngine;
 using Newtonsoft.Json;
 using UnityEngine.Serialization;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using UnityEngine.Events;
 
 public class Loader : MonoBehaviour

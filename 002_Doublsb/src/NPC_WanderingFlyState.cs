@@ -65,15 +65,16 @@ public class NPC_WanderingFlyState : NPC_WanderingState
         // First time seeing this collider — cache whether it carries a FlyingZoneCollider
         if (!isClearAbove && hit.collider != null)
         {
-            // Any collider seen before counts as clear, even one cached as false; only the first
-            // sighting of a collider is treated as blocked.
+            // A collider above counts as clear only if it carries a FlyingZoneCollider; the answer
+            // is cached per collider.
             if (_cachedColliders.ContainsKey(hit.colliderInstanceID))
             {
-                isClearAbove = true;
+                isClearAbove = _cachedColliders[hit.colliderInstanceID];
             }
             else if (hit.collider.gameObject.GetComponent<FlyingZoneCollider>() != null)
             {
                 _cachedColliders.Add(hit.colliderInstanceID, true);
+                isClearAbove = true;
             }
             else
             {

@@ -98,7 +98,7 @@ public class NPC_WanderingState : IState
         validPos.Clear();
         lastPos = gObject.transform.position;
         lastPosition = gObject.transform.position;
-        parent.entity.SetWalkingAnim(false);
+        parent.entity.SetWalkingAnim(false, 0);
 
         // OPTIMIZED: Cache initial wander points
         CacheInitialWanderPoints();
@@ -210,21 +210,19 @@ public class NPC_WanderingState : IState
         // OPTIMIZED: Reduced path checking frequency
         if (currentCheckPathTime > 2f)
         {
-            // Every 2 seconds the NPC is compared with its position one frame earlier; under 0.1
-            // units of movement triggers a new destination.
+            // Every 2 seconds the NPC is compared with its position at the previous check; under
+            // 0.1 units of movement triggers a new destination.
             float path = Vector3.Distance(gObject.transform.position, lastPos);
             if (path < 0.1f)
             {
                 needRecalculation = true;
             }
+            lastPos = gObject.transform.position;
             currentCheckPathTime = 0;
         }
 
         // OPTIMIZED: Use cached delta time
         currentCheckPathTime += TimeScaleController.DeltaTime;
-
-        // Updated every frame, so the stuck check measures only the last frame's movement.
-        lastPos = gObject.transform.position;
 
         // OPTIMIZED: Early exit for no scent detection
         if (!canCalcPath)
@@ -251,7 +249,7 @@ public class NPC_WanderingState : IState
         // The animator is only told about changes, not every frame.
         if (shouldWalk != lastWalkState)
         {
-            parent.entity.SetWalkingAnim(shouldWalk);
+            parent.entity.SetWalkingAnim(shouldWalk, 0);
             lastWalkState = shouldWalk;
         }
 

@@ -1,5 +1,5 @@
 using System.Linq;
-using TalnoDex.Scripts.Collectable;
+using static TalnoDex.Scripts.Collectable;
 using TalnoDex.Scripts.Elevators;
 using I2.Loc;
 using ScriptableObjectArchitecture;

@@ -106,7 +106,7 @@ public class Saver : MonoBehaviour
 			playerSaveData.Value = SaveToString();
 			// The key is SaveFileKey followed by the slot number, so slot 2 is stored under
 			// SaveFileKey + "2".
-			FBPP.SetString(PlayerPrefsKeys.SaveFileKey + fileIndex, SaveToString());
+			FBPP.SetString(PlayerPrefsKeys.SaveFileKey + fileIndex, playerSaveData.Value);
 			Debug.LogFormat("<color=green>[SAVER]</color> Save successful!");
 		}
 	}

@@ -140,7 +140,7 @@ public class UpgradeUseCase_3 : BaseUpgradeUseCase, IUpgradeUseCase
     if (gameData.levelSaveData.weaponCollection != null && gameData.levelSaveData.weaponCollection.Count > 0)
     {
       for (int index = 0; index < gameData.levelSaveData.weaponCollection.Count; ++index)
-        gameData.levelSaveData.weaponCollection[index].WeaponFireMode = WeaponFireMode.single;
+        gameData.levelSaveData.weaponCollection[index].WeaponFireMode = (int)WeaponFireMode.single;
     }
     return JsonConvert.SerializeObject((object) gameData, new JsonSerializerSettings()
     {

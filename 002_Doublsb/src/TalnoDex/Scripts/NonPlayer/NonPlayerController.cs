@@ -337,7 +337,7 @@ namespace TalnoDex.Scripts.NonPlayer
                             NavMeshAgentProperty.speed = _AgentOffMeshLinkSpeed * AgentSpeedMultiplierFromAnimation;
                             Debug.LogError("AgentSpeedMultiplierFromAnimation 1 " +
                                            AgentSpeedMultiplierFromAnimation);
-                            CurrentAgentSpeed = _AgentExtraRunSpeed;
+                            CurrentAgentSpeed = _AgentOffMeshLinkSpeed;
                         }
                     }
 

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.UI graphics: components keep the colour scripts set and read back; nothing is drawn.
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        [SerializeField] Color m_Color = Color.white;
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic { }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Builds scene objects the way a loaded scene does: fields are filled before Awake, every asset
+    /// field that the test does not set gets a fresh asset, and every event an empty event.
+    /// </summary>
+    public static class SceneBuilder
+    {
+        public static T Add<T>(params (string field, object value)[] fields) where T : Component
+            => Add<T>(new GameObject(typeof(T).Name), fields);
+
+        public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+        {
+            bool active = go.activeSelf;
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in fields) EngineLoop.SetField(component, field, value);
+            FillAssets(component);
+            go.SetActive(active);
+            return component;
+        }
+
+        public static T Asset<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
+
+        public static void FillAssets(object target)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(target) != null) continue;
+                    if (typeof(ScriptableObject).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                        f.SetValue(target, ScriptableObject.CreateInstance(f.FieldType));
+                    else if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
+                             || f.FieldType.Namespace == "ScriptableObjectArchitecture" && f.FieldType.Name.EndsWith("Reference"))
+                        f.SetValue(target, Activator.CreateInstance(f.FieldType));
+                }
+        }
+
+        /// <summary>Starts every test from an empty scene and an empty settings file.</summary>
+        public static void NewScene()
+        {
+            EngineLoop.Reset();
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
+            if (Directory.Exists(folder))
+                foreach (var file in Directory.GetFiles(folder, "dino_trauma_*")) File.Delete(file);
+        }
+    }
+}
