@@ -168,7 +168,7 @@ namespace Game.Tests
 
         // ---- A3: load a save at scene start
 
-        static (Loader loader, StringVariable data, GameDataEvent loaded, HUBDataVariable hub, IntCollection items, FloatVariable stamina) MakeLoader(string save)
+        static (Loader loader, StringVariable data, GameDataEvent loaded, HUBDataVariable hub, IntCollection items, FloatVariable stamina) MakeLoader(string save, params (string, object)[] more)
         {
             var data = Asset<StringVariable>();
             data.Value = save;
@@ -176,8 +176,8 @@ namespace Game.Tests
             var hub = Asset<HUBDataVariable>();
             var items = Asset<IntCollection>();
             var stamina = Asset<FloatVariable>();
-            var loader = Add<Loader>(("playerSaveData", data), ("m_OnGameLoaded", loaded), ("m_HubSaveDataVariable", hub),
-                ("_ItemCollection", items), ("m_Stamina", stamina));
+            var loader = Add<Loader>(new[] { ("playerSaveData", (object)data), ("m_OnGameLoaded", loaded), ("m_HubSaveDataVariable", hub),
+                ("_ItemCollection", items), ("m_Stamina", stamina) }.Concat(more).ToArray());
             return (loader, data, loaded, hub, items, stamina);
         }
 
@@ -219,15 +219,17 @@ namespace Game.Tests
             {
                 NewScene();
                 var save = new GameData { saveVersion = version, levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { new BaseSaveData { saveID = 3 } } } };
-                var (loader, _, loaded, _, _, _) = MakeLoader(JsonConvert.SerializeObject(save, SaveSettings));
+                bool corrupted = false, oldNotSupported = false;
+                var onCorrupted = new UnityEngine.Events.UnityEvent();
+                onCorrupted.AddListener(() => corrupted = true);
+                var onOld = new UnityEngine.Events.UnityEvent();
+                onOld.AddListener(() => oldNotSupported = true);
+                var (_, _, loaded, _, _, _) = MakeLoader(JsonConvert.SerializeObject(save, SaveSettings), ("onSaveCorrupted", onCorrupted), ("onOldSaveNotSupported", onOld));
+                // The scene's listener hands the loaded data to the level object, whose record cast fails.
                 var door = MakeLevelObject(3);
-                var listener = Add<GameDataEventListener>(("_event", loaded), ("_response", new GameDataUnityEvent()));
                 var response = new GameDataUnityEvent();
                 response.AddListener(door.LoadFromString);
-                EngineLoop.SetField(listener, "_response", response);
-                bool corrupted = false, oldNotSupported = false;
-                ((UnityEngine.Events.UnityEvent)typeof(Loader).GetField("onSaveCorrupted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(loader)).AddListener(() => corrupted = true);
-                ((UnityEngine.Events.UnityEvent)typeof(Loader).GetField("onOldSaveNotSupported", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(loader)).AddListener(() => oldNotSupported = true);
+                Add<GameDataEventListener>(("_event", loaded), ("_response", response));
 
                 EngineLoop.Step();
 

@@ -76,8 +76,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) EngineLoop.StopCoroutine(routine); }
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, routine);
         public void StopAllCoroutines() => EngineLoop.StopAllCoroutines(this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -116,26 +114,15 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal Action m_Complete;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
         internal void Finish()
         {
             if (isDone) return;
             m_Complete?.Invoke();
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 }

@@ -116,6 +116,5 @@ namespace UnityEngine
         static string PathOf(GameObject g) => g.m_Transform.parent == null ? "/" + g.name : PathOf(g.m_Transform.parent.gameObject) + "/" + g.name;
         public static GameObject FindWithTag(string tag) => s_All.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => s_All.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

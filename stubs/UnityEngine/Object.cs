@@ -146,7 +146,7 @@ namespace UnityEngine
         static void CopySerializedFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (var f in AllFields(src.GetType()))
-                if (IsSerialized(f) || f.DeclaringType.Namespace == "UnityEngine.Events")
+                if (IsSerialized(f))
                     f.SetValue(dst, CloneValue(f.GetValue(src), map, 0));
         }
 
