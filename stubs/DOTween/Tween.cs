@@ -105,11 +105,4 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>A tween that hands its eased progress to a setter; builders capture start and end values in it.</summary>
-    internal sealed class ValueTween : Tween
-    {
-        readonly Action<float> m_Setter;
-        public ValueTween(float duration, Action<float> setter) : base(duration) { m_Setter = setter; }
-        protected override void Apply(float t) => m_Setter(t);
-    }
 }

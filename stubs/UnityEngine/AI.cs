@@ -52,9 +52,6 @@ namespace UnityEngine.AI
         public int avoidancePriority { get => m_AvoidancePriority; set => m_AvoidancePriority = value; }
         public ObstacleAvoidanceType obstacleAvoidanceType { get => m_ObstacleAvoidanceType; set => m_ObstacleAvoidanceType = value; }
         public Vector3 velocity { get; set; }
-        public bool isStopped { get; set; }
-        public bool hasPath => m_HasPath;
-        public bool pathPending => false;
         public bool isOnOffMeshLink => false;
         public Vector3 destination { get => m_HasPath ? m_Destination : transform.position; set => SetDestination(value); }
         public float remainingDistance => m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f;
@@ -95,7 +92,7 @@ namespace UnityEngine.AI
         {
             // A disabled agent drops its path, as the engine's does.
             if (!isActiveAndEnabled) { m_HasPath = false; velocity = Vector3.zero; return; }
-            if (!m_HasPath || isStopped || dt <= 0f) { if (dt > 0f) velocity = Vector3.zero; return; }
+            if (!m_HasPath || dt <= 0f) { if (dt > 0f) velocity = Vector3.zero; return; }
             var to = m_Destination - transform.position;
             float left = to.magnitude - m_StoppingDistance;
             if (left <= 1e-4f) { velocity = Vector3.zero; return; }

@@ -9,10 +9,9 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int fullPathHash { get; internal set; }
-        public int shortNameHash { get; internal set; }
         public float length { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == fullPathHash || h == shortNameHash; }
+        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == fullPathHash; }
     }
 
     [Serializable]
@@ -75,17 +74,12 @@ namespace UnityEngine
         public void SetTrigger(int id) => m_Bools[Param(id)] = true;
         public void SetFloat(int id, float value) => m_Floats[Param(id)] = value;
 
-        /// <summary>Reads a bool or trigger (a trigger stays set: there are no transitions to consume it).</summary>
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => m_Bools.TryGetValue(id, out var v) && v;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => m_Floats.TryGetValue(id, out var v) ? v : 0f;
 
         /// <summary>Makes stateName the current state (length 1, at normalizedTime); no clip plays.</summary>
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
             int h = StringToHash(stateName);
-            m_State = new AnimatorStateInfo { fullPathHash = h, shortNameHash = h, length = 1f, normalizedTime = normalizedTime };
+            m_State = new AnimatorStateInfo { fullPathHash = h, length = 1f, normalizedTime = normalizedTime };
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => m_State;

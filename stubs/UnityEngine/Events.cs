@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected List<Delegate> m_Calls = new List<Delegate>();
-        public void RemoveAllListeners() => m_Calls.Clear();
-        public int GetListenerCount() => m_Calls.Count;
         protected void Call(params object[] args)
         {
             foreach (var d in m_Calls.ToArray()) d.DynamicInvoke(args);

@@ -114,7 +114,6 @@ namespace UnityEngine
         public static GameObject Find(string name) =>
             s_All.FirstOrDefault(g => g.activeInHierarchy && (g.name == name || (name.Contains("/") && PathOf(g).EndsWith(name))));
         static string PathOf(GameObject g) => g.m_Transform.parent == null ? "/" + g.name : PathOf(g.m_Transform.parent.gameObject) + "/" + g.name;
-        public static GameObject FindWithTag(string tag) => s_All.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => s_All.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 }

@@ -27,6 +27,5 @@ namespace UnityEngine.Playables
         public PlayableAsset playableAsset { get => m_PlayableAsset; set => m_PlayableAsset = value; }
         public void SetGenericBinding(Object key, Object value) { if (!ReferenceEquals(key, null)) m_Bindings[key] = value; }
         public void ClearGenericBinding(Object key) { if (!ReferenceEquals(key, null)) m_Bindings.Remove(key); }
-        public Object GetGenericBinding(Object key) => !ReferenceEquals(key, null) && m_Bindings.TryGetValue(key, out var v) ? v : null;
     }
 }

@@ -52,7 +52,6 @@ namespace UnityEngine
         public static int width => currentResolution.width;
         public static int height => currentResolution.height;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static bool fullScreen { get => fullScreenMode != FullScreenMode.Windowed; set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static void SetResolution(int w, int h, FullScreenMode mode, int refreshRate)
         {
             currentResolution = new Resolution { width = w, height = h, refreshRate = refreshRate };
@@ -142,12 +141,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             var token = StripMetadata(JToken.Parse(json));
             return token.ToObject(type, s_Serializer);
-        }
-        public static string ToJson(object obj)
-        {
-            var w = new System.IO.StringWriter();
-            s_Serializer.Serialize(w, obj);
-            return w.ToString();
         }
 
         // Saves written with Newtonsoft's type names carry "$type" keys and wrap lists in "$values";

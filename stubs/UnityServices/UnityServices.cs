@@ -54,26 +54,25 @@ namespace Unity.Services.Analytics
 
         readonly List<Event> m_Recorded = new List<Event>();
 
-        AnalyticsService() { EngineLoop.ResetHook += () => { m_Recorded.Clear(); IsCollecting = false; PendingCount = 0; }; }
+        AnalyticsService() { EngineLoop.ResetHook += () => { m_Recorded.Clear(); m_Collecting = false; }; }
 
-        // Host side: what the game recorded while collection was on, and how many of those no Flush has passed yet.
+        bool m_Collecting;
+
+        // Host side: what the game recorded while collection was on.
         public IReadOnlyList<Event> RecordedEvents => m_Recorded;
-        public bool IsCollecting { get; private set; }
-        public int PendingCount { get; private set; }
 
-        public void StartDataCollection() { RequireServices(); IsCollecting = true; }
+        public void StartDataCollection() { RequireServices(); m_Collecting = true; }
 
         /// <summary>Events recorded before data collection starts are dropped, as the service does without consent.</summary>
         public void RecordEvent(Event e)
         {
             RequireServices();
             if (e == null) throw new ArgumentNullException(nameof(e));
-            if (!IsCollecting) return;
+            if (!m_Collecting) return;
             m_Recorded.Add(e);
-            PendingCount++;
         }
 
-        public void Flush() => PendingCount = 0;
+        public void Flush() { }
 
         static void RequireServices()
         {

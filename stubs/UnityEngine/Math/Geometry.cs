@@ -43,11 +43,6 @@ namespace UnityEngine
             Encapsulate(b.m_Center + b.m_Extents);
         }
 
-        public bool Intersects(Bounds b)
-        {
-            Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
     }
 
     [Serializable]
@@ -83,7 +78,6 @@ namespace UnityEngine
 
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
 
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
     }
 
     [Serializable]
@@ -104,7 +98,6 @@ namespace UnityEngine
         [JsonIgnore] public float distance { get => m_Distance; set => m_Distance = value; }
 
         public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_Normal, p) + m_Distance;
-        public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
 
         public bool Raycast(Ray ray, out float enter)
         {
@@ -127,6 +120,5 @@ namespace UnityEngine
         [JsonIgnore] public Vector3 origin { get => m_Origin; set => m_Origin = value; }
         [JsonIgnore] public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
 
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
             names[layer] = string.IsNullOrEmpty(name) ? null : name;
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 
         public static int NameToLayer(string layerName)
         {
