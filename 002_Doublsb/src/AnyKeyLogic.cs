@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using InputHelper;
+using static InputHelper;
 using Rewired;
 using ScriptableObjectArchitecture;
 using UnityEngine;

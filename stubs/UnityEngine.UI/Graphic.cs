@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI graphics: components keep the colour scripts set and read back; nothing is drawn.
+// Stand-in for UnityEngine.UI graphics: components keep the colour, text and sprite scripts set and read back; nothing is drawn.
 namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
@@ -9,5 +9,14 @@ namespace UnityEngine.UI
 
     public class MaskableGraphic : Graphic { }
 
-    public class Image : MaskableGraphic { }
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite { get; set; }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+    }
 }

@@ -13,7 +13,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroyOnLoad;
         internal bool m_Building;
-        readonly Transform m_Transform;
+        Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -45,6 +45,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            if (c is Transform t) { t.Replace(m_Transform); m_Components[m_Components.IndexOf(m_Transform)] = m_Transform = t; t.m_GameObject = this; return t; }
             Attach(c);
             if (activeInHierarchy) EngineLoop.Activate(c);
             return c;

@@ -16,6 +16,14 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
+        /// <summary>Takes the place of the object's old transform (RectTransform added to an object).</summary>
+        internal void Replace(Transform old)
+        {
+            (localPosition, localRotation, localScale, m_Parent) = (old.localPosition, old.localRotation, old.localScale, old.m_Parent);
+            if (m_Parent != null) m_Parent.Children[m_Parent.Children.IndexOf(old)] = this;
+            foreach (var child in old.Children) { child.m_Parent = this; Children.Add(child); }
+        }
+
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root => m_Parent == null ? this : m_Parent.root;
         public int childCount => Children.Count;
