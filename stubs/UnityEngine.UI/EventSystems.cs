@@ -11,7 +11,7 @@ namespace UnityEngine.EventSystems
         void OnDrag(PointerEventData eventData);
     }
 
-    public class EventSystem : Behaviour
+    public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
         public BaseInputModule currentInputModule => GetComponents<BaseInputModule>().FirstOrDefault(m => m.isActiveAndEnabled);
@@ -22,7 +22,7 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() => currentInputModule != null && currentInputModule.GameObjectUnderPointer() != null;
     }
 
-    public abstract class BaseInputModule : Behaviour
+    public abstract class BaseInputModule : MonoBehaviour
     {
         protected abstract Vector2 PointerPosition { get; }
 

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI graphics: components keep the colour, text and sprite scripts set and read back; nothing is drawn.
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour
+    public class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : Behaviour
+    public class Selectable : MonoBehaviour
     {
         /// <summary>Where a screen point lies along this rectangle, 0..1, horizontally or vertically.</summary>
         protected float Along(Vector2 point, bool vertical)
