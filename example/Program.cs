@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the engine's part for the game's first scene: creates the shared variable assets, the
-/// boot objects (settings, save, load) with their serialized fields filled as the scene would,
+/// boot objects (settings, input bindings, save, load) with their serialized fields filled as the scene would,
 /// steps frames, then saves to a slot through the save-request event and loads it back.
 /// </summary>
 public static class Program
@@ -28,7 +28,14 @@ public static class Program
         var fov = Asset<IntVariable>();
         var volume = Asset<IntVariable>();
 
-        // Boot scene: settings first, then the saver.
+        // The input manager's data: player 0's default keyboard map.
+        var player = Rewired.ReInput.players.GetPlayer(0);
+        var keyboardMap = new Rewired.ControllerMap(Rewired.ControllerType.Keyboard, 0, (int)InputHelper.ActionCategory.Default);
+        keyboardMap.CreateElementMap((int)InputHelper.ActionID.JUMP, Rewired.Pole.Positive, (int)KeyCode.Space);
+        player.controllers.maps.AddMap(keyboardMap);
+
+        // Boot scene: settings and saved input bindings first, then the saver.
+        Add<PlayerPrefsRewired>();
         var settings = Add<PlayerPrefsController>(("languageTag", language), ("fovValue", fov), ("mainVolumeLevel", volume));
         var saver = Add<Saver>(("playerSaveData", playerSaveData), ("m_OnSaveRequest", saveRequest),
             ("m_HUBDataVariable", hubData), ("m_CurrentLevel", currentLevel), ("m_PlayerHealth", health), ("itemCollection", items));
@@ -37,6 +44,9 @@ public static class Program
         Console.WriteLine("Settings applied: language " + LocalizationManager.CurrentLanguageCode + " (" + language + "), FOV " + fov +
                           ", main volume " + volume + ", " + Screen.fullScreenMode + ", " + Application.targetFrameRate +
                           " fps cap, vSyncCount " + QualitySettings.vSyncCount + ", shadows " + QualitySettings.shadows);
+
+        Console.WriteLine("Input bindings loaded: JUMP on " + InputHelper.GetActionElementMapForController(player, InputHelper.ActionID.JUMP,
+            Rewired.ReInput.controllers.Keyboard).elementIdentifierName);
 
         // Progress made in a level, then the pause menu asks for a save to slot 2.
         hubData.Value = new GameData.HubSaveData { collectedPoints = 1200, vitalityLevel = 2 };
