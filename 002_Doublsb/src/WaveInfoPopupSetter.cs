@@ -6,7 +6,7 @@ using UnityEngine.Events;
 using System.Diagnostics;
 using ScriptableObjectArchitecture;
 using TalnoDex.Scripts;
-using GameData;
+using static GameData;
 /// <summary>
 /// Results popup for a finished level. It pushes formatted kills, time, points and wave to the UI
 /// events and, for wave levels, updates saved personal bests and sends an end-of-level analytics

@@ -1,4 +1,4 @@
-// Stand-in for DOTween's Tween: a tween that the frame loop really advances (scaled or unscaled time), honouring delay, ease and loops, and firing its callbacks; the closure only holds and controls tweens, so no builders yet.
+// Stand-in for DOTween's Tween: a tween that the frame loop really advances (scaled or unscaled time), honouring delay, ease and loops, and firing its callbacks; the builders and settings the game calls (a material colour tween).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -105,4 +105,32 @@ namespace DG.Tweening
         }
     }
 
+    /// <summary>Fades a material's colour from its colour at the first update to the end colour.</summary>
+    public class ColorTween : Tween
+    {
+        readonly Material m_Target;
+        readonly Color m_End;
+        Color m_Start;
+        bool m_Started;
+
+        internal ColorTween(Material target, Color end, float duration) : base(duration) { m_Target = target; m_End = end; }
+
+        protected override void Apply(float t)
+        {
+            if (!m_Started) { m_Start = m_Target.color; m_Started = true; }
+            m_Target.color = Color.Lerp(m_Start, m_End, t);
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        public static ColorTween DOColor(this Material target, Color endValue, float duration) => new ColorTween(target, endValue, duration);
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.m_Loops = loops; t.m_LoopType = loopType; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.m_Ease = ease; return t; }
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.m_IndependentUpdate = isIndependentUpdate; return t; }
+    }
 }

@@ -5,6 +5,10 @@ namespace UnityEngine.Profiling { }
 namespace UnityEngine.PlayerLoop { }
 namespace UnityEngine.Scripting { }
 namespace Doozy.Engine.Utils { }
+namespace Doozy.Engine.Utils.ColorModels { }
+namespace Doozy.Engine.Settings { }
+namespace DamageNumbersPro { }
+namespace GameDevHQ.FileBase.Collections_and_Lists { }
 namespace Sirenix.OdinInspector { }
 namespace Sirenix.Utilities { }
 namespace DTT.Utils.Extensions { }

@@ -32,20 +32,29 @@ namespace UnityEngine
             }
         }
 
-        [SerializeField] float m_FieldOfView = 60f, m_Near = 0.3f, m_Far = 1000f;
+        [SerializeField] float m_FieldOfView = 60f, m_Near = 0.3f, m_Far = 1000f, m_OrthographicSize = 5f;
+        [SerializeField] bool m_Orthographic;
         [SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
         public float nearClipPlane { get => m_Near; set => m_Near = value; }
         public float farClipPlane { get => m_Far; set => m_Far = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
+        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
-        /// <summary>Perspective projection (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
+        /// <summary>Perspective or, for an orthographic camera (set in the scene), orthographic projection
+        /// (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
         public Matrix4x4 projectionMatrix
         {
             get
             {
+                if (m_Orthographic)
+                    return new Matrix4x4
+                    {
+                        m00 = 1f / (m_OrthographicSize * aspect), m11 = 1f / m_OrthographicSize,
+                        m22 = -2f / (m_Far - m_Near), m23 = -(m_Far + m_Near) / (m_Far - m_Near), m33 = 1f,
+                    };
                 float f = 1f / Mathf.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
                 return new Matrix4x4
                 {
