@@ -240,7 +240,7 @@ namespace UnityEngine
 
         public Rendering.IndexFormat indexFormat { get; set; }
         public Bounds bounds { get; set; }
-        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); }
+        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set { m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); RecalculateBounds(); } }
         public Vector3[] normals => (Vector3[])m_Normals.Clone();
         public Vector2[] uv => (Vector2[])m_UV.Clone();
         /// <summary>All submeshes' triangles in order; setting them makes a single submesh.</summary>

@@ -1,0 +1,427 @@
+using System.Collections.Generic;
+using System.Linq;
+using ScriptableObjectArchitecture;
+using TalnoDex.Scripts;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.SceneBuilder;
+
+namespace Game.Tests
+{
+    public class LevelTests
+    {
+        readonly HUBDataVariable hub = Asset<HUBDataVariable>();
+
+        public LevelTests()
+        {
+            NewScene();
+            hub.Value = new GameData.HubSaveData();
+            Add<HUBController>(("HubDataVariable", hub));
+            Add<TimeScaleController>();
+        }
+
+        static T Make<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
+
+        // A level whose one element is a decoration 30 units in front of the camera, with an 8-point LOD box.
+        static LevelInfo NewLevel(LevelType type)
+        {
+            var level = Asset<LevelInfo>();
+            level.levelName = "L1";
+            level.levelType = type;
+            level.fogInfo = new FogDataInfo { fogParameters = new[] { new FogDataInfo.FogParameters { MinDist = 10, MaxDist = 40 } } };
+            level.boundaryInfo = new BoundaryInfo();
+            level.distSettingsToOverride = new List<LevelController.DistSettings>();
+            var prefab = new GameObject("Rock");
+            prefab.AddComponent<MeshRenderer>();
+            var card = new GameObject("Card").AddComponent<Collectable>();
+            card._CollectionType = Collectable.CollectionType.RedCard;
+            var box = new LODObjectDataInfo
+            {
+                boundPoint1 = new Vector3(-1, -1, -1), boundPoint2 = new Vector3(1, -1, -1), boundPoint3 = new Vector3(-1, 1, -1), boundPoint4 = new Vector3(1, 1, -1),
+                boundPoint5 = new Vector3(-1, -1, 1), boundPoint6 = new Vector3(1, -1, 1), boundPoint7 = new Vector3(-1, 1, 1), boundPoint8 = new Vector3(1, 1, 1)
+            };
+            level.elements = new List<LevelObjectInfo>
+            {
+                new LevelObjectInfo { Tag = "Rock", Prefab = prefab, Postion = new Vector3(0, 0, 30), Scale = Vector3.one, ObjectType = GameLevelObjectType.Decoration, lODObjectDataInfo = box },
+                new LevelObjectInfo { Tag = "Card", Prefab = card.gameObject, Postion = new Vector3(0, 0, 5), Scale = Vector3.one, ObjectType = GameLevelObjectType.None, lODObjectDataInfo = box }
+            };
+            return level;
+        }
+
+        LevelController NewLevelController(LevelInfoVariable current, TierTypeVariable tier = null)
+        {
+            var camera = Make<Camera>();
+            camera.gameObject.tag = "MainCamera";
+            var dynamicLod = Asset<BoolVariable>();
+            dynamicLod.Value = true;
+            return Add<LevelController>(("tmpLevel", current), ("HubDataVariable", hub), ("tierTypeVariable", tier ?? Asset<TierTypeVariable>()),
+                ("isDynamicLODEnabled", dynamicLod), ("distSettings", new List<LevelController.DistSettings>()), ("lodParent", new GameObject("LOD")),
+                ("SkyboxRenderer", Make<MeshRenderer>()), ("SkyboxDepthRenderer", Make<MeshRenderer>()), ("Moon", new GameObject()), ("Sun", new GameObject()),
+                ("BoundaryManager", Make<BoundaryManager>()), ("OverLayColor", Make<Image>()), ("CombinedMeshes", new GameObject()),
+                ("CutsceneCamera", camera), ("mapParent", new GameObject().transform), ("mapPrefabParent", new GameObject().transform));
+        }
+
+        // ---- F1: a level built from its LevelInfo and culled by distance
+
+        [Fact]
+        public void InitLevel_BuildsTheConfiguredLevel_SetsItsTierAndFog_AndHidesFarDecoration()
+        {
+            var current = Asset<LevelInfoVariable>();
+            var tier = Asset<TierTypeVariable>();
+            var cards = Asset<IntVariable>();
+            var controller = NewLevelController(current, tier);
+            EngineLoop.SetField(controller, "levelCardsAmount", cards);
+            Resources.Register("LevelConfig_3", NewLevel(LevelType.Expedition));
+
+            controller.InitLevel(3);
+            EngineLoop.Step();
+
+            Assert.Equal(TierType.Tier1, tier.Value);
+            Assert.Equal(1, cards.Value);
+            Assert.Equal(10f, RenderSettings.fogStartDistance);
+            Assert.Equal(40f, RenderSettings.fogEndDistance);
+            var rock = controller.transform.Find("Rock").GetComponent<MeshRenderer>();
+            Assert.False(rock.enabled);
+        }
+
+        // ---- F2: a LOD area overrides the draw distances of one object type
+
+        [Fact]
+        public void LodArea_WidensDecorationDistance_AndLeavingRestoresTheLevelsSettings()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var controller = NewLevelController(current);
+            controller.InitLevel();
+            var area = Add<LOD_ChangeArea>(("currentLevel", current),
+                ("distSettings", new List<LevelController.DistSettings> { new LevelController.DistSettings { type = GameLevelObjectType.Decoration, drawDistX = 50, drawDistY = 10 } }));
+            area.onDistSettingsLODOverrride.AddListener(controller.OnDistSettingOverride);
+            EngineLoop.Step();
+            var rock = controller.transform.Find("Rock").GetComponent<MeshRenderer>();
+
+            area.ChangeOn();
+            EngineLoop.Run(0.1f);
+            Assert.True(rock.enabled);
+
+            area.ChangeOff();
+            EngineLoop.Run(0.1f);
+            Assert.False(rock.enabled);
+        }
+
+        // ---- F3: finishing a level records it in the hub
+
+        [Fact]
+        public void LevelEnd_RecordsTheRun_AddsPointsAndKnownItems()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var items = Asset<IntCollection>();
+            items.Add(600);
+            items.Add(9999);
+            var end = Add<LevelObjectEnd>(("currentLevel", current), ("hubData", hub), ("_KillCounter", Int(5)), ("_LevelTimer", Int(120)),
+                ("_TotalPoints", Int(300)), ("_LevelInventoryItemCollection", items));
+
+            end.LevelEnd();
+
+            var record = hub.Value.GetLevelInfoSaveData("L1");
+            Assert.Equal((5, 120, 300, 1), (record.killCounter, record.levelTimer, record.totalPoints, record.finishCounter));
+            Assert.Equal(300, hub.Value.collectedPoints);
+            Assert.Equal(new[] { ItemID.Flashlight }, hub.Value.unlockedItems);
+            Assert.Empty(items.List);
+            Assert.True(HUBController.HasKey("L1", HUBController.HUBPrefType.Room));
+        }
+
+        [Fact]
+        public void LevelEnd_KeepsBestResults_AndGivesTheTierRewardOnlyWhenEveryChallengeIsDone()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Expedition);
+            var reward = Asset<ItemInfo>();
+            reward.ItemID = ItemID.Flashlight;
+            current.Value.challengeLevelInfo = new ChallengeLevelInfo { rewards = new List<ChallengeLevelInfo.ChallengeRewardInfo>
+                { new ChallengeLevelInfo.ChallengeRewardInfo { item = reward, amount = 2, tierType1 = TierType.Tier2 } } };
+            var tier = Asset<TierTypeVariable>();
+            tier.Value = TierType.Tier2;
+            var challenges = Asset<ExpeditionChallengeCollection>();
+            var hunt = Hunting(2);
+            challenges.Add(new ExpeditionChallengeInfoHolder { _Info = hunt, _Progress = 1 });
+            hub.Value.finishedLevelInfos.Add(new GameData.HubSaveData.FinishedLevelInfo { key = "L1", killCounter = 9, levelTimer = 100, totalPoints = 50 });
+            var end = Add<LevelObjectEnd>(("currentLevel", current), ("hubData", hub), ("_KillCounter", Int(5)), ("_LevelTimer", Int(120)),
+                ("_TotalPoints", Int(300)), ("_ChallengeCollections", challenges), ("_TierTypeVariable", tier));
+
+            end.LevelEnd();
+            Assert.Empty(hub.Value.unlockedItems);
+            var record = hub.Value.GetLevelInfoSaveData("L1");
+            Assert.Equal((9, 100, 300), (record.killCounter, record.levelTimer, record.totalPoints));
+
+            challenges[0]._Progress = 2;
+            end.LevelEnd();
+            Assert.Equal(new[] { ItemID.Flashlight, ItemID.Flashlight }, hub.Value.unlockedItems);
+            Assert.Equal(2, record.finishCounter);
+        }
+
+        static IntVariable Int(int value)
+        {
+            var v = Asset<IntVariable>();
+            v.Value = value;
+            return v;
+        }
+
+        static ExpeditionChallengeInfo_Hunting Hunting(int amount)
+        {
+            var hunt = Asset<ExpeditionChallengeInfo_Hunting>();
+            hunt._ChallengeType = ExpeditionChallengeType.Hunting;
+            hunt._DinoTag = EnemyInfo.DinoTag.Velociraptor;
+            hunt._Amount = amount;
+            hunt._LocKey = "KILL_DINO";
+            return hunt;
+        }
+
+        // ---- F8: hub progression store
+
+        [Fact]
+        public void Hub_CountsBestiaryKills_AndGivesDnaProgressInPercent()
+        {
+            HUBController.AddKey("Velociraptor", HUBController.HUBPrefType.Bestiary);
+            HUBController.AddKey("Velociraptor", HUBController.HUBPrefType.Bestiary);
+            HUBController.AddKey("NoSuchDino", HUBController.HUBPrefType.Bestiary);
+
+            Assert.Equal(2, hub.Value.unlockedBestiary.Single(b => b.dinoTage == EnemyInfo.DinoTag.Velociraptor).killCounter);
+            Assert.Single(hub.Value.unlockedBestiary);
+            Assert.Equal(50, HUBController.GetDinoDNAProgressValue(EnemyInfo.DinoTag.Velociraptor, 4));
+            Assert.Equal(100, HUBController.GetDinoDNAProgressValue(EnemyInfo.DinoTag.Velociraptor, 1));
+            Assert.True(HUBController.HasKey("Velociraptor", HUBController.HUBPrefType.Bestiary));
+        }
+
+        [Fact]
+        public void Hub_SecondInstanceIsDestroyed_AndItemsCountPerCopy()
+        {
+            var second = Add<HUBController>(("HubDataVariable", Asset<HUBDataVariable>()));
+            EngineLoop.Step();
+            Assert.True(second == null);
+
+            HUBController.AddItem(ItemID.Flashlight);
+            HUBController.AddItem(ItemID.Flashlight);
+            HUBController.RemoveItem(ItemID.Flashlight);
+            Assert.Equal(1, HUBController.GetItemInInventoryAmount(ItemID.Flashlight));
+            Assert.False(HUBController.HasItemActive(ItemID.None));
+        }
+
+        // ---- F14: challenge text and random pick
+
+        [Fact]
+        public void HuntingChallenge_DescribesItselfWithTheTranslatedDino_AndClampsProgress()
+        {
+            I2.Loc.LocalizationManager.AddTerm("en", "KILL_DINO", "Kill {0} {1}");
+            I2.Loc.LocalizationManager.AddTerm("en", "Dinosaurs/Velociraptor", "Raptor");
+            I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+
+            Assert.Equal("KILL 5 RAPTOR|5/5", Hunting(5).GetDesc(7));
+            Assert.True(Hunting(5).IsEquals(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Hunting, Tag = (int)EnemyInfo.DinoTag.Velociraptor }));
+            Assert.False(Hunting(5).IsEquals(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Hunting, Tag = 0 }));
+        }
+
+        [Fact]
+        public void RandomizedChallenges_FollowTierCapAndCrisisRequirement()
+        {
+            var level = NewLevel(LevelType.Expedition);
+            var tier1 = Hunting(1); tier1._TierType = TierType.Tier1;
+            var tier2 = Hunting(2); tier2._TierType = TierType.Tier2;
+            var any = Hunting(3);
+            var locked = Hunting(4); locked._UnlockPlayerLevel = 5;
+            level.challengeLevelInfo = new ChallengeLevelInfo
+            {
+                hardcodedChallenges = new List<ExpeditionChallengeInfo> { tier2, tier1 },
+                randomizedChallenges = new List<ExpeditionChallengeInfo> { any, locked }
+            };
+
+            var picked = level.GetRandomizedChallenges(hub, TierType.Tier1).Select(c => c._Info).ToList();
+            Assert.Equal(new ExpeditionChallengeInfo[] { tier1, any }, picked);
+
+            level.challengesCrisisRequirement = 1;
+            Assert.Empty(level.GetRandomizedChallenges(hub, TierType.Tier1));
+        }
+
+        // ---- F15: challenge progress and the expedition countdown
+
+        [Fact]
+        public void UpdateChallenge_AddsKillsButKeepsTheBestCombo()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Expedition);
+            var challenges = Asset<ExpeditionChallengeCollection>();
+            var hunt = new ExpeditionChallengeInfoHolder { _Info = Hunting(5), _Progress = 2 };
+            var comboInfo = Asset<ExpeditionChallengeInfo_ComboScore>();
+            comboInfo._ChallengeType = ExpeditionChallengeType.Combo;
+            var combo = new ExpeditionChallengeInfoHolder { _Info = comboInfo, _Progress = 7 };
+            challenges.Add(hunt);
+            challenges.Add(combo);
+            var updated = Asset<GameEvent>();
+            int raised = 0;
+            updated.AddListener(() => raised++);
+            var stats = Add<LevelStatsController>(("CurrentLevel", current), ("challengeCollections", challenges), ("onChallengesUIUpdate", updated));
+
+            stats.UpdateChallenge(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Hunting, Amount = 1, Tag = (int)EnemyInfo.DinoTag.Velociraptor });
+            stats.UpdateChallenge(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Combo, Amount = 5, Tag = comboInfo.GetExpeditionChallengeData().Tag });
+
+            Assert.Equal(3, hunt._Progress);
+            Assert.Equal(7, combo._Progress);
+            Assert.Equal(2, raised);
+        }
+
+        [Fact]
+        public void ExpeditionCountdown_KillsThePlayerWhenTimeRunsOut()
+        {
+            var expedition = Asset<BoolVariable>();
+            expedition.Value = true;
+            var tier = Asset<TierTypeVariable>();
+            tier.Value = TierType.Tier3;
+            var player = Add<Health>(("_MaximumHealth", 100f));
+            player.SetHealth(100);
+            var target = Asset<GameObjectVariable>();
+            target.Value = player.gameObject;
+            var timer = Asset<IntVariable>();
+            var timesUp = Asset<GameEvent>();
+            bool dead = false;
+            timesUp.AddListener(() => dead = true);
+            var stats = Add<LevelStatsController>(("isExpeditionLevel", expedition), ("_TierTypeVariable", tier), ("expeditionTimer", timer),
+                ("_playerTarget", target), ("onDeathByTimesUp", timesUp));
+            stats.LevelStarted();
+
+            EngineLoop.Run(10f);
+            Assert.Equal(AlgorithmsHolder.GetExpeditionTimeLimit(TierType.Tier3) - 11, timer.Value);
+            EngineLoop.Run(AlgorithmsHolder.GetExpeditionTimeLimit(TierType.Tier3));
+            Assert.True(dead);
+            Assert.True(player.IsDead);
+        }
+
+        // ---- F23: level ammo balanced against what the player carries
+
+        [Fact]
+        public void AmmoBalance_RemovesPickupsTheCarriedAmmoCovers_AndKeepsTheFirstShopAmount()
+        {
+            var (controller, pickups, _) = AmmoLevel(false);
+
+            controller.Set();
+            controller.AddItemAmount(ItemID.Flashlight, 3);
+            controller.AddItemAmount(ItemID.Flashlight, 5);
+
+            Assert.Equal(1, pickups.Count);
+            Assert.Equal(Collectable.CollectionType.Weapon, pickups[0]._CollectionType);
+            Assert.Equal(5, pickups[0]._AmmoInWeapon);
+            Assert.Equal(3, controller.GetItemAmount(ItemID.Flashlight));
+            Assert.Equal(0, controller.GetItemAmount(ItemID.None));
+        }
+
+        [Fact]
+        public void AmmoBalance_InIntruderMode_LeavesPickups_ButStillTakesConsumables()
+        {
+            var (controller, pickups, _) = AmmoLevel(true);
+            hub.Value.unlockedItems.Add(ItemID.Flashlight);
+
+            controller.Set();
+
+            Assert.Equal(5, pickups.Count);
+            Assert.Empty(hub.Value.unlockedItems);
+        }
+
+        (LevelAmmoController, CollectableCollection, Weapon) AmmoLevel(bool intruder)
+        {
+            var ammo = Asset<Ammo>();
+            ammo.name = "Small Bullets";
+            var weapon = Asset<Weapon>();
+            weapon.AmmoProperty = ammo;
+            var weapons = Asset<WeaponCollection>();
+            weapons.WeaponDetailsList.Add(new WeaponCollection.WeaponDetails { WeaponScriptableObject = weapon });
+            hub.Value.collectedWeapons.Add(new WeaponSaveData { IsEnabled = true, TotalAmmount = 30, WeaponAmmoCount = 10 });
+            var pickups = Asset<CollectableCollection>();
+            for (int i = 0; i < 4; i++)
+                pickups.Add(Add<Collectable>(("_CollectionType", Collectable.CollectionType.Ammo), ("_Ammo", ammo), ("addToAmmoTotal", 12)), true);
+            pickups.Add(Add<Collectable>(("_CollectionType", Collectable.CollectionType.Weapon), ("_Weapon", weapon), ("_AmmoInWeapon", 10)));
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var mode = Asset<BoolVariable>();
+            mode.Value = intruder;
+            var controller = Add<LevelAmmoController>(("collectableCollection", pickups), ("_intruderMode", mode), ("_currentLevelInfo", current),
+                ("_hubDataVariable", hub), ("_weaponCollection", weapons), ("_consumableItemsToRemove", new List<ItemID> { ItemID.Flashlight }));
+            return (controller, pickups, weapon);
+        }
+
+        // ---- F24: kill points and combos
+
+        [Fact]
+        public void DinoPoints_SameKillsWithinFiveSecondsBuildACombo_ThenItResets()
+        {
+            var enemies = Asset<EnemyDatabase>();
+            enemies.DifficultyLevelVariable = Asset<DifficultyLevelVariable>();
+            enemies.DifficultyLevelVariable.Value = DifficultyLevel.Standard;
+            enemies.enemies.Add(new EnemyInfo { _DinoTag = EnemyInfo.DinoTag.Velociraptor,
+                dinoStats = new List<EnemyInfo.DinoStats> { new EnemyInfo.DinoStats { points = 100, comboValue = 10, maxCombo = 5 } } });
+            var kills = Asset<DinoPointEvent>();
+            var shown = Asset<IntGameEvent>();
+            var hidden = Asset<GameEvent>();
+            var values = new List<int>();
+            shown.AddListener(values.Add);
+            var total = Asset<IntVariable>();
+            var points = Add<PointsController>(("_enemyDatabase", enemies), ("TotalPoints", total), ("hubDataVariable", hub), ("OnPointsShow", shown), ("OnComboHide", hidden));
+            var listener = Add<DinoPointEventListener>(("_event", kills));
+            var response = new DinoPointUnityEvent();
+            response.AddListener(points.AddDinoPoint);
+            EngineLoop.SetField(listener, "_response", response);
+            EngineLoop.Step();
+            var raptor = new DinoPoint { _DinoTag = EnemyInfo.DinoTag.Velociraptor };
+
+            kills.Raise(raptor);
+            EngineLoop.Run(2f);
+            kills.Raise(raptor);
+            EngineLoop.Run(6f);
+            kills.Raise(raptor);
+
+            Assert.Equal(new[] { 100, 110, 100 }, values);
+            Assert.Equal(310, total.Value);
+        }
+
+        // ---- F25: floor map and room discovery
+
+        [Fact]
+        public void EnteringARoom_RecordsIt_AndTheFloorMapShowsOnlyDiscoveredRooms()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var room = Asset<IntVariable>();
+            var map = Add<MapObject>(("id", 3), ("currentRoomIndex", room), ("CurrentLevel", current));
+            var rooms = new List<MapRoomInfo>();
+            foreach (int id in new[] { 3, 4 })
+            {
+                var pivot = new GameObject("Room" + id);
+                pivot.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, 1, 0) } };
+                var anim = new GameObject("Anim" + id);
+                anim.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Map"));
+                rooms.Add(new MapRoomInfo { RoomID = id, Pivot = pivot, PivotAnim = anim });
+            }
+            var camera = Make<Camera>();
+            EngineLoop.SetField(camera, "m_Orthographic", true);
+            camera.orthographicSize = 1;
+            var cameraVariable = Asset<GameObjectVariable>();
+            cameraVariable.Value = camera.gameObject;
+            var floor = Add<FloorController>(("_LevelInfos", new List<MapLevelInfo> { new MapLevelInfo { levelID = 1, _roomInfos = rooms } }),
+                ("_MapHintsInfo", new List<MapHintsInfo>()), ("currentRoomIndex", room), ("mapCameraVariable", cameraVariable), ("CurrentLevel", current),
+                ("boxEdge1", Make<MeshRenderer>().gameObject), ("boxEdge2", Make<MeshRenderer>().gameObject), ("boxCenter", new GameObject()));
+
+            map.SetStay();
+            floor.Set();
+            EngineLoop.Run(1f);
+
+            Assert.Equal(3, room.Value);
+            Assert.True(HUBController.HasKey("L1_room3", HUBController.HUBPrefType.Room));
+            Assert.Equal(new[] { 1 }, floor.GetUnlockedFloorsId());
+            Assert.True(rooms[0].Pivot.activeSelf);
+            Assert.False(rooms[1].Pivot.activeSelf);
+            Assert.True(floor.isMapSet);
+            Assert.InRange(camera.orthographicSize, 5f, 12f);
+            Assert.NotEqual(Color.black, rooms[0].PivotAnim.GetComponent<MeshRenderer>().material.color);
+            Assert.Equal(Color.black, rooms[1].PivotAnim.GetComponent<MeshRenderer>().material.color);
+        }
+    }
+}
