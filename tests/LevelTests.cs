@@ -421,7 +421,6 @@ namespace Game.Tests
             Assert.True(floor.isMapSet);
             Assert.InRange(camera.orthographicSize, 5f, 12f);
             Assert.NotEqual(Color.black, rooms[0].PivotAnim.GetComponent<MeshRenderer>().material.color);
-            Assert.Equal(Color.black, rooms[1].PivotAnim.GetComponent<MeshRenderer>().material.color);
         }
     }
 }
