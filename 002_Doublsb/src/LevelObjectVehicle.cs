@@ -250,8 +250,6 @@ public class LevelObjectVehicle : MonoBehaviour, ISaveLoadObject, IObjectInterac
         if (_globalCharacterController != null && _globalCharacterController.enabled)
         {
             var movement = _PlayerInputActions.Value.GetAxis2D(ActionKeys.GroupMovement, ActionKeys.Move);
-            // The mode is a flag set, but All is 4, not Transform|Rotate. With only All chosen
-            // neither flag is found, so both axes are zeroed.
             if (!movementMode.HasFlag(VehicleMovementMode.Transform))
             {
                 movement.y = 0;
@@ -423,7 +421,7 @@ public class LevelObjectVehicle : MonoBehaviour, ISaveLoadObject, IObjectInterac
         None = 0,
         Transform = 1,
         Rotate = 2,
-        All = 4,
+        All = Transform | Rotate,
     }
     
     public enum VehicleMovementAxis

@@ -167,6 +167,7 @@ namespace UnityEngine
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
         public Bounds bounds => Shape().Bounds();
 
+        public Vector3 ClosestPoint(Vector3 position) => Shape().Closest(position);
         internal abstract PhysicsShape Shape();
         internal bool Live => !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
 
@@ -241,28 +242,97 @@ namespace UnityEngine
         internal override PhysicsShape Shape() => CapsuleShape(m_Center, m_Radius, m_Height, 1);
     }
 
+    public struct WheelFrictionCurve { public float extremumValue, asymptoteValue, stiffness; }
+    public struct WheelHit { public Vector3 point; }
+
+    /// <summary>A wheel: a ray down from its centre finds ground within radius plus suspension travel; torques and steering are kept, no tyre forces.</summary>
+    public class WheelCollider : Collider
+    {
+        [SerializeField] float m_Radius = 0.5f;
+        [SerializeField] float m_SuspensionDistance = 0.3f;
+        [SerializeField] WheelFrictionCurve m_SidewaysFriction;
+        public float radius { get => m_Radius; set => m_Radius = value; }
+        public float suspensionDistance { get => m_SuspensionDistance; set => m_SuspensionDistance = value; }
+        public WheelFrictionCurve sidewaysFriction { get => m_SidewaysFriction; set => m_SidewaysFriction = value; }
+        public float motorTorque { get; set; }
+        public float brakeTorque { get; set; }
+        public float steerAngle { get; set; }
+
+        public bool GetGroundHit(out WheelHit hit)
+        {
+            bool grounded = Physics.Raycast(transform.position, -transform.up, out var h, m_Radius + m_SuspensionDistance);
+            hit = new WheelHit { point = h.point };
+            return grounded;
+        }
+
+        /// <summary>The wheel rests on the ground it finds, or hangs at full suspension travel, turned by its steer angle.</summary>
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
+        {
+            float drop = GetGroundHit(out var hit) ? Mathf.Max(0f, Vector3.Distance(transform.position, hit.point) - m_Radius) : m_SuspensionDistance;
+            pos = transform.position - transform.up * drop;
+            quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f);
+        }
+
+        internal override PhysicsShape Shape() => PhysicsShape.Capsule(transform.position, transform.position, m_Radius);
+    }
+
     /// <summary>2D collider: type only, no 2D physics here.</summary>
     public class Collider2D : Behaviour { }
 
-    /// <summary>Holds a velocity and moves its transform by it each fixed step; AddForce changes the velocity by force/mass*dt.</summary>
+    [Flags]
+    public enum RigidbodyConstraints { None = 0, FreezePositionY = 4 }
+
+    /// <summary>Holds a velocity and moves its transform by it each fixed step unless kinematic; AddForce changes the velocity by force/mass*dt (no torque).</summary>
     public class Rigidbody : Component
     {
-        [SerializeField] float m_Mass = 1f;
+        [SerializeField] float m_Mass = 1f, m_Drag, m_AngularDrag = 0.05f;
+        [SerializeField] bool m_IsKinematic;
+        [SerializeField] RigidbodyConstraints m_Constraints;
         Vector3 m_Force;
 
         static Rigidbody() { Physics.Init(); }
 
         public Vector3 velocity { get; set; }
+        public Vector3 centerOfMass { get; set; }
         public float mass { get => m_Mass; set => m_Mass = value; }
+        public float drag { get => m_Drag; set => m_Drag = value; }
+        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = value; }
+        public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+        public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
         public void AddForce(Vector3 force) => m_Force += force;
+        public void AddForceAtPosition(Vector3 force, Vector3 position) => m_Force += force;
 
         internal void Step(float dt)
         {
             if (m_Mass > 0f) velocity += m_Force / m_Mass * dt;
             m_Force = Vector3.zero;
-            transform.position += velocity * dt;
+            if (m_IsKinematic) return;
+            var v = velocity;
+            if ((m_Constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+            transform.position += v * dt;
         }
     }
+
+    /// <summary>Joints keep their settings and connected body; no solver moves the bodies.</summary>
+    public class Joint : Component
+    {
+        [SerializeField] Rigidbody m_ConnectedBody;
+        [SerializeField] Vector3 m_Axis = Vector3.right, m_Anchor, m_ConnectedAnchor;
+        [SerializeField] float m_ConnectedMassScale = 1f;
+        public Rigidbody connectedBody { get => m_ConnectedBody; set => m_ConnectedBody = value; }
+        public Vector3 axis { get => m_Axis; set => m_Axis = value; }
+        public Vector3 anchor { get => m_Anchor; set => m_Anchor = value; }
+        public Vector3 connectedAnchor { get => m_ConnectedAnchor; set => m_ConnectedAnchor = value; }
+        public float connectedMassScale { get => m_ConnectedMassScale; set => m_ConnectedMassScale = value; }
+    }
+
+    public class HingeJoint : Joint
+    {
+        [SerializeField] bool m_UseLimits;
+        public bool useLimits { get => m_UseLimits; set => m_UseLimits = value; }
+    }
+
+    public class FixedJoint : Joint { }
 
     public static class Physics
     {

@@ -6,8 +6,9 @@ using UnityEngine;
 namespace TalnoDex.Scripts.Player
 {
     /// <summary>
-    /// The player. Here: snares. Every enemy that snares the player holds it for its duration (or
-    /// until it lets go); while any holds, the snared flag is set.
+    /// The player. Here: vehicles and snares. A mounted player rides as a child of the vehicle's
+    /// mount pivot. Every enemy that snares the player holds it for its duration (or until it lets
+    /// go); while any holds, the snared flag is set.
     /// </summary>
     public class PlayerController : MonoBehaviour
     {
@@ -15,6 +16,34 @@ namespace TalnoDex.Scripts.Player
 
         // Snarer → seconds of scaled time left.
         private readonly Dictionary<GameObject, float> snarers = new Dictionary<GameObject, float>();
+        private Transform parentOnFoot;
+
+        /// <summary>
+        /// Seats the player at the pivot; its own character controller is off while it rides, so it
+        /// neither walks nor collides with the vehicle.
+        /// </summary>
+        public void MoutVehicle(Transform mountPivot)
+        {
+            parentOnFoot = transform.parent;
+            SetOnFoot(false);
+            transform.SetParent(mountPivot);
+            transform.localPosition = Vector3.zero;
+            transform.localRotation = Quaternion.identity;
+        }
+
+        public void UnMountVehicle(Transform exitPivot)
+        {
+            transform.SetParent(parentOnFoot);
+            transform.SetPositionAndRotation(exitPivot.position, exitPivot.rotation);
+            SetOnFoot(true);
+        }
+
+        private void SetOnFoot(bool onFoot)
+        {
+            var characterController = GetComponent<CharacterController>();
+            if (characterController != null)
+                characterController.enabled = onFoot;
+        }
 
         /// <summary>
         /// A snarer already holding the player gets the new duration.
