@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: box/sphere/capsule colliders from their transform, raycasts, overlaps and trigger/collision messages each fixed step; a Rigidbody only moves by its velocity (no gravity, no solver).
+// Stand-in for UnityEngine physics: box/sphere/capsule/wheel colliders from their transform, raycasts, overlaps and trigger/collision messages each fixed step; a Rigidbody only moves by its velocity and joints only keep their settings (no gravity, no solver).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -304,7 +304,7 @@ namespace UnityEngine
 
         internal void Step(float dt)
         {
-            if (m_Mass > 0f) velocity += m_Force / m_Mass * dt;
+            if (!m_IsKinematic && m_Mass > 0f) velocity += m_Force / m_Mass * dt;
             m_Force = Vector3.zero;
             if (m_IsKinematic) return;
             var v = velocity;
