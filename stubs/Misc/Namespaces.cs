@@ -14,3 +14,4 @@ namespace Demo._10_Kart.Scripts { }
 namespace UG.Scripts.HighlightSubsystem { }
 namespace RandomNameGenerator { }
 namespace Sounds { }
+namespace UnityEngine.Rendering.PostProcessing { }

@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using System.Linq;
+using Doozy.Engine.UI;
+using I2.Loc;
+using ScriptableObjectArchitecture;
+using Solitaire.DoozyUIExtensions;
+using Unity.Services.Analytics;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.SceneBuilder;
+
+namespace Game.Tests
+{
+    public class MenuTests
+    {
+        public MenuTests()
+        {
+            NewScene();
+            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
+            System.IO.Directory.CreateDirectory(folder);
+            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+        }
+
+        static UIPopup RegisterPopup(string name, bool queued = true, bool duplicates = false)
+        {
+            var prefab = new GameObject(name).AddComponent<UIPopup>();
+            prefab.AddToPopupQueue = queued;
+            prefab.DuplicatesAllowedInQueue = duplicates;
+            UIPopup.Register(name, prefab);
+            return prefab;
+        }
+
+        static LevelInfo Level(string name)
+        {
+            var level = Asset<LevelInfo>();
+            level.name = level.levelName = name;
+            level.levelNameKey = name + "_KEY";
+            return level;
+        }
+
+        static EpisodeInfo Episode(string name, params LevelInfo[] levels)
+        {
+            var episode = Asset<EpisodeInfo>();
+            episode.episodeName = name;
+            episode.episodeNameKey = name + "_KEY";
+            episode.levels = levels.Select(l => new EpisodeInfo.LevelInfoWrapper { level = l }).ToList();
+            return episode;
+        }
+
+        // ---- B12: popup proxy and popup-queue reactions
+
+        [Fact]
+        public void Proxy_ShowsNamedPopupThroughQueue_AndOnlyHidesWhenDisabled()
+        {
+            RegisterPopup("Pause");
+            var proxy = Add<DoozyUIPopupProxy>();
+
+            proxy.ShowPopup("Pause");
+
+            var shown = Assert.Single(UIPopup.VisiblePopups);
+            Assert.Equal("Pause", shown.PopupName);
+            Assert.Same(shown, UIPopupManager.CurrentVisibleQueuePopup);
+            proxy.SetEnableState(false);
+            proxy.ShowPopup("Pause");
+            Assert.Single(UIPopup.VisiblePopups);
+            proxy.HidePopup("Pause");
+            Assert.Empty(UIPopup.VisiblePopups);
+            Assert.True(UIPopupManager.QueueIsEmpty);
+        }
+
+        [Fact]
+        public void Proxy_DropsSecondCopyOfQueuedPopup_UnlessDuplicatesAllowed()
+        {
+            RegisterPopup("Save");
+            RegisterPopup("Note", duplicates: true);
+            var proxy = Add<DoozyUIPopupProxy>();
+
+            proxy.ShowPopup("Save");
+            proxy.ShowPopup("Save");
+            proxy.ShowPopup("Note");
+            proxy.ShowPopup("Note");
+
+            Assert.Equal(3, UIPopupManager.PopupQueue.Count);
+            Assert.Equal(new[] { "Save", "Note", "Note" }, UIPopupManager.PopupQueue.Select(d => d.Popup.PopupName));
+            UIPopupManager.CurrentVisibleQueuePopup.Hide(false);
+            Assert.Equal("Note", UIPopupManager.CurrentVisibleQueuePopup.PopupName);
+            proxy.ClearQueueAfterCurrentPopup();
+            Assert.True(UIPopupManager.QueueIsEmpty);
+        }
+
+        [Fact]
+        public void QueueUpdater_TellsWhichPopupsAreVisible_AndDestroyClearEmptiesQueue()
+        {
+            RegisterPopup("Map");
+            RegisterPopup("Other", queued: false);
+            var updater = Add<UIObjectPopupQueueUpdater>(("checkPopupNames", new List<string> { "Map" }), ("ignorePopupNames", new List<string>()));
+            var calls = new List<string>();
+            EngineLoop.SetField(updater, "m_OnQueueEmptyAction", Listen(calls, "empty"));
+            EngineLoop.SetField(updater, "m_OnOtherPopupVisible", Listen(calls, "other"));
+            EngineLoop.SetField(updater, "m_OnCheckPopupVisible", Listen(calls, "check"));
+            var proxy = Add<DoozyUIPopupProxy>();
+
+            proxy.ShowPopup("Map");
+            proxy.ShowPopup("Other");
+            proxy.HidePopup("Other");
+            proxy.HidePopup("Map");
+            Assert.Equal(new[] { "check", "other", "check", "empty" }, calls);
+
+            proxy.ShowPopup("Map");
+            proxy.ShowPopup("Map2");
+            var clear = Add<PopupOnDestroyClear>();
+            Object.Destroy(clear.gameObject);
+            EngineLoop.Step();
+            Assert.True(UIPopupManager.QueueIsEmpty);
+            Assert.Null(UIPopupManager.CurrentVisibleQueuePopup);
+        }
+
+        static UnityEngine.Events.UnityEvent Listen(List<string> calls, string name)
+        {
+            var e = new UnityEngine.Events.UnityEvent();
+            e.AddListener(() => calls.Add(name));
+            return e;
+        }
+
+        // ---- B24: gameplay analytics
+
+        [Fact]
+        public void EarlyAccessPopup_SendsSummedLevelTimes_OnceServicesRun()
+        {
+            var database = Asset<EpisodesDatabase>();
+            database.items = new List<EpisodeInfo> { Episode("E1", Level("L1")) };
+            FBPP.SetInt("L1_levelTimerFirstTime", 100);
+            FBPP.SetInt("L1_levelTimer", 80);
+
+            Add<EarlyAccessPopupSetter>(("_database", database));
+            EngineLoop.Step();
+            Assert.Empty(AnalyticsService.Instance.RecordedEvents);
+
+            Add<Analytics>();
+            Add<EarlyAccessPopupSetter>(("_database", database));
+            EngineLoop.Step();
+
+            var e = (CustomEvent)Assert.Single(AnalyticsService.Instance.RecordedEvents);
+            Assert.Equal("earlyAccess1FinishedEvent", e.Name);
+            Assert.Equal(100, e.Parameters["earlyAccess1_totalFirstTimes"]);
+            Assert.Equal(80, e.Parameters["earlyAccess1_totalFastestTimes"]);
+        }
+
+        // ---- rules the screens rest on
+
+        [Fact]
+        public void Timer_WritesMinutesOrTapeClock()
+        {
+            var sb = new System.Text.StringBuilder();
+            Timer.AppendFormattedTimeToStringBuilderMinutes(3725, sb);
+            sb.Append(' ');
+            Timer.AppendFormattedTimeToStringBuilder(3725, sb);
+            Assert.Equal("62:05 01:02:05", sb.ToString());
+        }
+
+        [Fact]
+        public void EpisodesDatabase_NextLevelCrossesEpisodes_AndEndsWithNull()
+        {
+            LevelInfo l1 = Level("L1"), l2 = Level("L2"), l3 = Level("L3");
+            var database = Asset<EpisodesDatabase>();
+            database.items = new List<EpisodeInfo> { Episode("A", l1, l2), Episode("B"), Episode("C", l3) };
+
+            Assert.Same(l2, database.GetNextLevel(l1, out var index));
+            Assert.Equal(0, index);
+            Assert.Same(l3, database.GetNextLevel(l2, out index));
+            Assert.Equal(2, index);
+            Assert.Null(database.GetNextLevel(l3, out _));
+            Assert.Same(l3, database.GetLevelByScriptableName("L3"));
+            Assert.Null(database.GetLevelByScriptableName("missing"));
+        }
+    }
+}
