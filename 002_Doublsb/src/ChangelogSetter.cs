@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Text;
-using GameData;
+using static GameData;
 using ScriptableObjectArchitecture;
 using TMPro;
 using UnityEngine;

@@ -85,9 +85,7 @@ public class ComboUISetter : MonoBehaviour
 
             pointsText.text = cachedPoints.ToString();
             pointsText.color = new Color(pointsText.color.r, pointsText.color.g, pointsText.color.b, 1f);
-            // The RGB comes from pointsText, not ptsText, so both texts end up the same colour
-            // with alpha 1.
-            ptsText.color = new Color(pointsText.color.r, pointsText.color.g, pointsText.color.b, 1f);
+            ptsText.color = new Color(ptsText.color.r, ptsText.color.g, ptsText.color.b, 1f);
             comboPointsText.color = new Color(comboPointsText.color.r, comboPointsText.color.g, comboPointsText.color.b, 1f);
             comboPtsText.color = new Color(comboPtsText.color.r, comboPtsText.color.g, comboPtsText.color.b, 1f);
 
@@ -153,7 +151,7 @@ public class ComboUISetter : MonoBehaviour
         pointsPart.SetActive(false);
 
         pointsText.color = new Color(pointsText.color.r, pointsText.color.g, pointsText.color.b, 1f);
-        ptsText.color = new Color(pointsText.color.r, pointsText.color.g, pointsText.color.b, 1f);
+        ptsText.color = new Color(ptsText.color.r, ptsText.color.g, ptsText.color.b, 1f);
         comboPointsText.color = new Color(comboPointsText.color.r, comboPointsText.color.g, comboPointsText.color.b, 1f);
         comboPtsText.color = new Color(comboPtsText.color.r, comboPtsText.color.g, comboPtsText.color.b, 1f);
 

@@ -39,8 +39,6 @@ using System.Text;
 
 		public void StartTimerIfNotRunning()
 		{
-			// The flag is set when the coroutine starts and is never cleared, so after the first
-			// start this never restarts.
 			if (!m_TimerRunning)
 			{
                 RestartTimerCoroutine();
@@ -83,6 +81,7 @@ using System.Text;
 		public void StopTimer()
 		{
 			if (m_TimerCoroutine != null) StopCoroutine(m_TimerCoroutine);
+			m_TimerRunning = false;
 		}
 
 		IEnumerator TimerCoroutine()

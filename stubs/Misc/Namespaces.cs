@@ -15,3 +15,4 @@ namespace UG.Scripts.HighlightSubsystem { }
 namespace RandomNameGenerator { }
 namespace Sounds { }
 namespace UnityEngine.Rendering.PostProcessing { }
+namespace DarkTonic.MasterAudio { }
