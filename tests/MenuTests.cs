@@ -146,6 +146,46 @@ namespace Game.Tests
             Assert.Equal(80, e.Parameters["earlyAccess1_totalFastestTimes"]);
         }
 
+        // ---- B23: death view
+
+        [Fact]
+        public void DeathCamera_TakesMainTag_AndFreesCursor()
+        {
+            var oldCam = new GameObject("Cam").AddComponent<Camera>();
+            oldCam.tag = "MainCamera";
+            var deathCam = new GameObject("DeathCam").AddComponent<Camera>();
+            var sound = new GameObject("DeathSound");
+            sound.SetActive(false);
+            var calls = new List<string>();
+            var controller = Add<DeathCameraController>(("deathCam", deathCam), ("DeathSound", sound), ("onDeath", Listen(calls, "death")));
+            Cursor.lockState = CursorLockMode.Locked;
+
+            controller.SetUnlocked();
+
+            Assert.Same(deathCam, Camera.main);
+            Assert.Equal("Untagged", oldCam.tag);
+            Assert.True(sound.activeSelf);
+            Assert.Equal(new[] { "death" }, calls);
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        }
+
+        // ---- B26: main-menu odds and ends
+
+        [Fact]
+        public void MainMenu_LinkOpensUrl_QuitQuits_MenuKeepsCursorFree()
+        {
+            Add<LinkController>(("Link", "https://example.org/news")).OnClick();
+            Add<QuitGame>().Quit();
+            Add<MenuSceneCursorUnlocker>();
+            Cursor.lockState = CursorLockMode.Locked;
+            EngineLoop.Step();
+
+            Assert.Equal("https://example.org/news", Application.lastOpenedURL);
+            Assert.True(Application.quitRequested);
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Assert.True(Cursor.visible);
+        }
+
         // ---- rules the screens rest on
 
         [Fact]
