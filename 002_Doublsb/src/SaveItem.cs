@@ -64,6 +64,8 @@ public class SaveItem : MonoBehaviour
         this.onClick = onClick;
     }
 
+    public void Set(string labelText, string valueText, Action buttonAction, Action labelAction, bool _ = false) => Set(labelText, valueText, buttonAction);
+
     public void OverrideTimeText(string timeText)
     {
         time.text = timeText;

@@ -97,6 +97,12 @@ namespace Doozy.Engine.Soundy
         public void Lock() => IsLocked = true;
         public void Unlock() => IsLocked = false;
 
+        /// <summary>Stops and destroys every controller, locked ones too.</summary>
+        public static void KillAll()
+        {
+            foreach (var c in new List<SoundyController>(SoundyManager.Controllers)) { if (c.m_Source != null) c.m_Source.Stop(); SoundyManager.Recycle(c); }
+        }
+
         // A clip without a length (0) plays until it is stopped. Audio time ignores timeScale.
         void Update()
         {

@@ -5,6 +5,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
+        public RectTransform rectTransform => transform as RectTransform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public class MaskableGraphic : Graphic { }
@@ -12,6 +14,7 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
+        public bool preserveAspect { get; set; }
     }
 
     public class Text : MaskableGraphic

@@ -1,0 +1,549 @@
+using System.Collections.Generic;
+using System.Linq;
+using Doozy.Engine.Progress;
+using I2.Loc;
+using ScriptableObjectArchitecture;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.SceneBuilder;
+
+namespace Game.Tests
+{
+    public class MenuScreenTests
+    {
+        public MenuScreenTests()
+        {
+            NewScene();
+            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
+            System.IO.Directory.CreateDirectory(folder);
+            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+        }
+
+        // A UI object (with its RectTransform), optionally under a parent.
+        static T Ui<T>(Component parent = null) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.AddComponent<RectTransform>();
+            if (parent != null) go.transform.SetParent(parent.transform);
+            return go.AddComponent<T>();
+        }
+
+        // An option row or save slot as the prefabs hold it: a label and a value text as children.
+        static SaveItem Row()
+        {
+            var row = Ui<RectTransform>();
+            return Add<SaveItem>(row.gameObject, ("text", Ui<Text>(row)), ("time", Ui<Text>(row)));
+        }
+        static string Label(SaveItem row) => Text(row, "text");
+        static string Value(SaveItem row) => Text(row, "time");
+        static string Text(Component c, string field) => ((Text)c.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c)).text;
+
+        // A list entry prefab with its label, and the content it is instantiated under.
+        static GameObject Entry<T>() where T : Component
+        {
+            var entry = Ui<RectTransform>();
+            return Add<T>(entry.gameObject, ("text", Ui<Text>(entry))).gameObject;
+        }
+        static RectTransform Content() => new GameObject("Content").AddComponent<RectTransform>();
+
+        static IntVariable Int(int value) { var v = Asset<IntVariable>(); v.Value = value; return v; }
+        static BoolVariable Bool(bool value) { var v = Asset<BoolVariable>(); v.Value = value; return v; }
+
+        static UnityEvent Listen(List<string> calls, string name)
+        {
+            var e = new UnityEvent();
+            e.AddListener(() => calls.Add(name));
+            return e;
+        }
+
+        static LevelInfo Level(string name, LevelType type = LevelType.Story)
+        {
+            var level = Asset<LevelInfo>();
+            level.name = level.levelName = name;
+            level.levelNameKey = name;
+            level.levelType = type;
+            return level;
+        }
+
+        static EpisodesDatabase Database(params EpisodeInfo[] episodes)
+        {
+            var database = Asset<EpisodesDatabase>();
+            database.items = episodes.ToList();
+            return database;
+        }
+
+        static EpisodeInfo Episode(string name, params LevelInfo[] levels)
+        {
+            var episode = Asset<EpisodeInfo>();
+            episode.episodeName = name;
+            episode.levels = levels.Select(l => new EpisodeInfo.LevelInfoWrapper { level = l }).ToList();
+            return episode;
+        }
+
+        // ---- B2: general and HUD options
+
+        [Fact]
+        public void GeneralOptions_FovArrowWrapsAndSaves_ResetRestoresDefaults()
+        {
+            var fov = Int(60);
+            var flashlight = Bool(true);
+            var fovText = Add<Text>();
+            SaveItem left = Row(), reset = Row();
+            var popup = Add<GeneralOptionsPopupSetter>(("fovVariable", fov), ("fovText", fovText), ("fovButton_left", left),
+                ("resetToDefaultButton", reset), ("isFlashlightRotateEffectEnabled", flashlight));
+            popup.Set();
+
+            left.Click();
+
+            Assert.Equal(90, fov.Value);
+            Assert.Equal(90, FBPP.GetInt(PlayerPrefsKeys.FovValueKey));
+            Assert.Equal("90", fovText.text);
+            Assert.Equal("90", Value(left));
+            reset.Click();
+            Assert.Equal(65, fov.Value);
+            Assert.False(flashlight.Value);
+            Assert.Equal(0, FBPP.GetInt(PlayerPrefsKeys.IsFlashlightRotateEffectEnabledKey, 9));
+        }
+
+        [Fact]
+        public void HudOptions_ToggleFlipsSavesAndRelabels()
+        {
+            LocalizationManager.AddTerm("en", "ON", "on");
+            LocalizationManager.AddTerm("en", "OFF", "off");
+            var hud = Bool(true);
+            var row = Row();
+            Add<HudOptionsPopupSetter>(("isHUDEnabled", hud), ("hudButton", row)).Set();
+            Assert.Equal("ON", Value(row));
+
+            row.Click();
+
+            Assert.False(hud.Value);
+            Assert.False(PlayerPrefsController.GetBoolValue(PlayerPrefsKeys.IsHUDEnabledKey, true));
+            Assert.Equal("OFF", Value(row));
+        }
+
+        // ---- B3: video options
+
+        [Fact]
+        public void VideoOptions_WindowModeCyclesToExclusiveFullscreen()
+        {
+            var mode = Int(2);
+            var row = Row();
+            var popup = Add<VideoOptionsPopupSetter>(("fullscreenMode", mode), ("fullscreenButton", row), ("resolutionText", Add<Text>()),
+                ("resolutionScaleProgressor", Add<Progressor>()), ("brightnessProgressor", Add<Progressor>()));
+            popup.Set();
+            Assert.Equal("WINDOW_MODE_WINDOWED", Value(row));
+
+            row.Click();
+
+            Assert.Equal(0, mode.Value);
+            Assert.Equal(0, FBPP.GetInt(PlayerPrefsKeys.FullscreenModeKey, 9));
+            Assert.Equal(FullScreenMode.ExclusiveFullScreen, Screen.fullScreenMode);
+            Assert.Equal("WINDOW_MODE_EXCLUSIVE_FULLSCREEN", Value(row));
+        }
+
+        // ---- B4: controls options
+
+        [Fact]
+        public void ControlsOptions_SensitivityRightArrowWrapsToOne()
+        {
+            var x = Int(30);
+            var right = Row();
+            var bar = Add<Progressor>();
+            Add<ControlsOptionsPopupSetter>(("xAxisSensitivityLevel", x), ("x_sens_arrow_right_button", right),
+                ("xAxisSensitivityProgressor", bar), ("yAxisSensitivityProgressor", Add<Progressor>())).Set();
+            Assert.Equal(1f, bar.Value);
+
+            right.Click();
+
+            Assert.Equal(1, x.Value);
+            Assert.Equal(1 / 30f, bar.Value, 5);
+            Assert.Equal(1, FBPP.GetInt(PlayerPrefsKeys.X_AxisSensitivityKey));
+        }
+
+        // ---- B5: language
+
+        [Fact]
+        public void Language_ClickFrenchStoresAndSwitches()
+        {
+            LocalizationManager.AddTerm("fr", "ON", "oui");
+            var tag = Asset<StringVariable>();
+            tag.Value = "en";
+            SaveItem english = Row(), french = Row();
+            Add<LanguagePopupSetter>(("languageTag", tag), ("englishButton", english), ("frenchButton", french)).Set();
+            Assert.Equal("ON", Value(english));
+
+            french.Click();
+
+            Assert.Equal("fr", tag.Value);
+            Assert.Equal("fr", FBPP.GetString("LANG"));
+            Assert.Equal("fr", LocalizationManager.CurrentLanguageCode);
+            Assert.Equal("OUI", Value(french));
+            Assert.Equal("", Value(english));
+            Assert.Equal("LANGUAGES/FRENCH", Label(french));
+        }
+
+        // ---- B6: new game difficulty
+
+        [Fact]
+        public void Difficulty_ChoosingHardStartsNewGame()
+        {
+            var content = Content();
+            var hub = Asset<HUBDataVariable>();
+            var level = Asset<DifficultyLevelVariable>();
+            var multiplier = Asset<FloatVariable>();
+            var save = Asset<StringVariable>();
+            save.Value = "old";
+            var next = Bool(false);
+            var calls = new List<string>();
+            Add<DifficultyPopupSetter>(("contentRectTransform", content), ("itemUnlockedPrefab", Entry<SelectItem>()), ("itemUnlockedPrefab_Hard", Entry<SelectItem>()),
+                ("hubDataVariable", hub), ("selectedDifficultyLevel", level), ("difficulityMultiplier", multiplier), ("playerSaveData", save),
+                ("_IsMoveToNextLevel", next), ("onDifficulitySelected", Listen(calls, "selected")));
+            EngineLoop.Step();
+
+            var items = content.GetComponentsInChildren<SelectItem>();
+            Assert.Equal(System.Enum.GetValues(typeof(DifficultyLevel)).Length, items.Length);
+            var hard = items.Single(i => Text(i, "text") == "HARD");
+            hard.Click();
+
+            Assert.Equal(new[] { ItemID.Flashlight }, hub.Value.unlockedItems);
+            Assert.Equal("", save.Value);
+            Assert.Equal(DifficultyLevel.Hard, level.Value);
+            Assert.Equal(AlgorithmsHolder.GetDifficulityMultiplier(DifficultyLevel.Hard), multiplier.Value);
+            Assert.True(next.Value);
+            Assert.Equal(new[] { "selected" }, calls);
+        }
+
+        // ---- B7: episode select
+
+        [Fact]
+        public void EpisodeSelect_OpenEpisodePicksFirstLevel_EmptyOneIsLocked()
+        {
+            LevelInfo l1 = Level("L1"), l2 = Level("L2");
+            EpisodeInfo a = Episode("A", l1, l2), b = Episode("B");
+            var content = Content();
+            var episode = Asset<EpisodeInfoVariable>();
+            var level = Asset<LevelInfoVariable>();
+            var calls = new List<string>();
+            var locked = new BoolUnityEvent();
+            locked.AddListener(v => calls.Add("locked " + v));
+            Add<EpisodeSelectPopupSetter>(("contentRectTransform", content), ("itemUnlockedPrefab", Entry<SelectItem>()), ("itemLockedPrefab", Entry<SelectItem>()),
+                ("episodesDatabase", Database(a, b)), ("selectedEpisodeInfoVariable", episode), ("selectedLevelInfoVariable", level),
+                ("onEpisodeSelected", Listen(calls, "selected")), ("onLockedSelected", locked));
+            EngineLoop.Step();
+
+            var items = content.GetComponentsInChildren<SelectItem>();
+            Assert.Equal(new[] { "A", "???" }, items.Select(i => Text(i, "text")));
+            items[0].Click();
+            items[1].OnFocus();
+            items[1].OnUnFocus();
+
+            Assert.Same(a, episode.Value);
+            Assert.Same(l1, level.Value);
+            Assert.Equal(new[] { "selected", "locked True", "locked False" }, calls);
+        }
+
+        // ---- B8: level select
+
+        [Fact]
+        public void LevelSelect_FirstUnplayedLevelOpen_RestLocked()
+        {
+            LocalizationManager.AddTerm("en", "LOCKED", "locked");
+            var content = Content();
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData();
+            Add<LevelSelectPopupSetter>(("contentRectTransform", content), ("itemUnlockedPrefab", Entry<SelectItem>()), ("itemLockedPrefab", Entry<SelectItem>()),
+                ("episodesDatabase", Database(Episode("A", Level("L1"), Level("L2")))), ("hubDataVariable", hub));
+            EngineLoop.Step();
+
+            var labels = content.GetComponentsInChildren<SelectItem>().Select(i => Text(i, "text")).ToArray();
+            Assert.Equal(8, labels.Length);
+            Assert.Equal("L1", labels[0]);
+            Assert.All(labels.Skip(1), l => Assert.Equal("[LOCKED]", l));
+        }
+
+        // ---- B9: changelog and credits
+
+        [Fact]
+        public void Changelog_HeadingsYellow_TitleDropped_ScrolledToTopAtFrameEnd()
+        {
+            var text = Add<TextMeshProUGUI>();
+            var scroll = Add<ScrollRect>();
+            var group = Add<CanvasGroup>();
+            group.alpha = 0f;
+            var popup = Add<ChangelogSetter>(("_scrollRect", scroll), ("_canvasGroup", group), ("_textMeshProUGUI", text),
+                ("_changelog", new TextAsset("Changelog\n## 1.2\nFixed X")));
+
+            popup.Set();
+            Assert.Equal(0f, group.alpha);
+            EngineLoop.Step();
+
+            var nl = System.Environment.NewLine;
+            Assert.Equal("<b><color=\"yellow\">## 1.2</color></b>" + nl + "Fixed X" + nl, text.text);
+            Assert.Equal(1f, scroll.verticalNormalizedPosition);
+            Assert.Equal(1f, group.alpha);
+        }
+
+        [Fact]
+        public void Credits_KeepEveryLine()
+        {
+            var text = Add<TextMeshProUGUI>();
+            var popup = Add<CreditsPopupSetter>(("_scrollRect", Add<ScrollRect>()), ("_canvasGroup", Add<CanvasGroup>()), ("_textMeshProUGUI", text),
+                ("_credits", new TextAsset("Credits\nCode")));
+            popup.Set();
+            var nl = System.Environment.NewLine;
+            Assert.Equal("Credits" + nl + "Code" + nl, text.text);
+        }
+
+        // ---- B10: extras
+
+        [Fact]
+        public void Extras_EntriesLockedAndReportFocus()
+        {
+            var item = Entry<SelectItem>().GetComponent<SelectItem>();
+            var calls = new List<bool>();
+            var locked = new BoolUnityEvent();
+            locked.AddListener(calls.Add);
+            Add<ExtrasPopupSetter>(("disabledItems", new List<SelectItem> { item }), ("onLockedSelected", locked));
+            EngineLoop.Step();
+
+            item.OnFocus();
+            item.OnUnFocus();
+            item.OnUnFocus();
+
+            Assert.Equal("???", Text(item, "text"));
+            Assert.Equal(new[] { true, false }, calls);
+        }
+
+        // ---- B11: save/load slots
+
+        [Fact]
+        public void SaveSlots_EmptySlotsListed_ClickSavesToSlot()
+        {
+            LocalizationManager.AddTerm("en", "EMPTY", "<EMPTY>");
+            var content = Content();
+            var selected = new List<int>();
+            var onSave = new IntUnityEvent();
+            onSave.AddListener(selected.Add);
+            var database = Database();
+            database.hubLevel = Level("HUB");
+            Add<SaveLoadPopupSetter>(("contentRectTransform", content), ("itemUnlockedPrefab", Row().gameObject), ("episodesDatabase", database), ("onSaveSelected", onSave));
+            EngineLoop.Step();
+
+            var slots = content.GetComponentsInChildren<SaveItem>();
+            Assert.Equal(8, slots.Length);
+            Assert.All(slots, s => Assert.Equal("--- <EMPTY> ---", Label(s)));
+            slots[3].Click();
+            Assert.Equal(new[] { 3 }, selected);
+        }
+
+        // ---- B13: in-game menu
+
+        [Fact]
+        public void InGameMenu_WaveLevelRaisesOnlyWaveMode()
+        {
+            var level = Asset<LevelInfoVariable>();
+            level.Value = Level("W", LevelType.Wave);
+            var calls = new List<string>();
+            Add<InGameMenuPopupSetter>(("_CurrentLevel", level), ("onWaveMode", Listen(calls, "wave")), ("onHubLevel", Listen(calls, "hub")),
+                ("onExpeditionLevel", Listen(calls, "expedition"))).Set();
+            Assert.Equal(new[] { "wave" }, calls);
+        }
+
+        // ---- B14: loading screen
+
+        [Fact]
+        public void Loader_BackToMenuShowsFallback_AndTapeCounterRuns()
+        {
+            var fallback = new Sprite();
+            var image = Add<Image>();
+            var timer = Add<Text>();
+            var back = Bool(true);
+            var calls = new List<string>();
+            Add<LoaderBackgroundSetter>(("backgroundImage", image), ("fallbackSprite", fallback), ("vhsTimer", timer), ("_IsBackToMainMenu", back),
+                ("rewindImagesGroup", Add<CanvasGroup>()), ("backToMainMenu", Listen(calls, "menu")), ("normalLoad", Listen(calls, "load")));
+            EngineLoop.Step();
+
+            Assert.Same(fallback, image.sprite);
+            Assert.False(back.Value);
+            Assert.Equal(new[] { "menu" }, calls);
+            Assert.Matches(@"^TCR: --:[0-4]\d:\d\d\t CAM1$", timer.text);
+            var first = timer.text;
+            EngineLoop.Run(0.3f);
+            Assert.NotEqual(first, timer.text);
+        }
+
+        // ---- B15: pickup notices
+
+        [Fact]
+        public void PickupNotice_AddsUpperCasedLine()
+        {
+            LocalizationManager.AddTerm("en", "YOU_GOT", "You got {0}");
+            var content = Content();
+            var calls = new List<string>();
+            var info = Add<CollectableInfoUI>(("contentRectTransform", content), ("itemPrefab", Add<CollectableUI>(("_Text", Add<Text>())).gameObject),
+                ("onCollect", Listen(calls, "collect")));
+            EngineLoop.Step();
+
+            info.OnCollected("key");
+
+            var line = Assert.Single(content.GetComponentsInChildren<CollectableUI>());
+            Assert.Equal("YOU GOT KEY", Text(line, "_Text"));
+            Assert.Equal(new[] { "collect" }, calls);
+        }
+
+        // ---- B17: badges
+
+        [Fact]
+        public void Badges_OnePerCollectionType_NewestFirst()
+        {
+            var sprite = new Sprite();
+            var database = Asset<CollectedItemUIDatabase>();
+            database.items = new List<CollectedItemUI> { new CollectedItemUI { collectionType = TalnoDex.Scripts.Collectable.CollectionType.RedCard, Sprite = sprite } };
+            var content = Content();
+            new GameObject("Old").transform.SetParent(content.transform);
+            var got = new List<Sprite>();
+            var onSet = new SpriteUnityEvent();
+            onSet.AddListener(got.Add);
+            var badge = Add<BadgeCollectedUI>(("onSpriteSet", onSet));
+            var controller = Add<BadgeCollectedControllerUI>(("inventoryItemsDatabase", database), ("contentRectTransform", content), ("itemPrefab", badge.gameObject));
+            EngineLoop.Step();
+            new GameObject("Other").transform.SetParent(content.transform);
+
+            controller.OnCollected(TalnoDex.Scripts.Collectable.CollectionType.RedCard);
+            controller.OnCollected(TalnoDex.Scripts.Collectable.CollectionType.RedCard);
+            controller.OnCollected(TalnoDex.Scripts.Collectable.CollectionType.BlueCard);
+
+            Assert.Equal(2, content.transform.childCount);
+            Assert.NotNull(content.transform.GetChild(0).GetComponent<BadgeCollectedUI>());
+            Assert.Equal(new[] { sprite }, got);
+        }
+
+        // ---- B18: level timer
+
+        [Fact]
+        public void LevelTimer_StartsFromStoredSeconds()
+        {
+            var seconds = new List<int>();
+            var onSet = new IntUnityEvent();
+            onSet.AddListener(seconds.Add);
+            var text = Add<TextMeshProUGUI>();
+            Add<UITimer>(("startTimeVal", Int(65)), ("textUI", text), ("onTimerCounterSet", onSet));
+            EngineLoop.Step();
+
+            Assert.Equal(65, seconds[0]);
+            Assert.Equal("01:05", text.text);
+        }
+
+        // ---- B19: combo
+
+        [Fact]
+        public void Combo_ShownNextFrameWithTwoDigits_SingleHitIgnored()
+        {
+            GameObject main = new GameObject("Main"), combo = new GameObject("Combo"), points = new GameObject("Points");
+            var number = Add<Text>();
+            var setter = Add<ComboUISetter>(("main", main), ("numberText", number), ("pointsText", Add<Text>()), ("ptsText", Add<Text>()),
+                ("comboPointsText", Add<Text>()), ("comboPtsText", Add<Text>()), ("comboRect", Content()), ("pointsRect", Content()),
+                ("comboPart", combo), ("pointsPart", points));
+
+            setter.ShowCombo(7);
+            EngineLoop.Step();
+            Assert.Equal("07", number.text);
+            Assert.True(combo.activeSelf);
+            Assert.False(points.activeSelf);
+
+            number.text = "";
+            setter.ShowCombo(1);
+            EngineLoop.Step();
+            Assert.Equal("", number.text);
+        }
+
+        // ---- B20: damage overlay
+
+        [Fact]
+        public void DamageOverlay_HidesForUnknownTag_ShowsRotatedSpriteForKnown()
+        {
+            var canvas = Ui<Canvas>();
+            var image = Ui<Image>(canvas);
+            var sprite = new Sprite();
+            var database = Asset<DamageOverlaySpriteDatabase>();
+            database.overlays.Add(new DamageOverlayUI { dinoTag = EnemyInfo.DinoTag.Velociraptor, weightedSprite = new[] { new WeightedSprite { sprite = sprite, weight = 1f } } });
+            var overlay = Add<DamageOverlay>(("overlayImage", image), ("overlayDatabase", database));
+            EngineLoop.Step();
+
+            overlay.ShowRandomDamage(EnemyInfo.DinoTag.None);
+            Assert.False(image.enabled);
+            overlay.ShowRandomDamage(EnemyInfo.DinoTag.Velociraptor);
+            Assert.True(image.enabled);
+            Assert.Same(sprite, image.sprite);
+            var z = image.rectTransform.rotation.eulerAngles.z;
+            Assert.True(z <= 90f || z >= 270f);
+        }
+
+        // ---- B21: enemy health bar
+
+        [Fact]
+        public void EnemyHealth_NeverShowsZeroWhileAlive_DeadClearsAndIgnoresName()
+        {
+            var bar = Add<Progressor>();
+            Text percent = Add<Text>(), name = Add<Text>();
+            var image = Add<Image>();
+            var ui = Add<EnemyHealthInfoUI>(("Progressor", bar), ("percentageTxt", percent), ("enemyNameTxt", name), ("healthImage", image), ("endColor", Color.red));
+
+            ui.Set(0.004f);
+            Assert.Equal("1%", percent.text);
+            ui.Set(0f);
+            ui.SetName("Rex");
+
+            Assert.Equal(Color.red, image.color);
+            Assert.Equal("", percent.text);
+            Assert.Equal("", name.text);
+        }
+
+        // ---- B25: list entries
+
+        [Fact]
+        public void ShopItem_PadsCost_AndNeedsMoreThanCost()
+        {
+            GameObject available = new GameObject("A"), unavailable = new GameObject("U");
+            var cost = Add<Text>();
+            var item = Add<ShopItem>(("itemName", Add<TextMeshProUGUI>()), ("costAvailableText", cost), ("costUnavailableText", Add<Text>()),
+                ("image", Add<Image>()), ("costAvailableParent", available), ("costUnavailableParent", unavailable));
+
+            item.Set("Gun", 42, true, ItemType.Default, null, null, false);
+            Assert.Equal("0042", cost.text);
+            Assert.True(available.activeSelf);
+            item.UpdateCost(42);
+            Assert.False(available.activeSelf);
+            Assert.True(unavailable.activeSelf);
+        }
+
+        [Fact]
+        public void SelectChallenge_ToggleEntrySelectsAndDeselects()
+        {
+            var calls = new List<string>();
+            var entry = Add<SelectChallenge>(("_challengeDesc", Add<TextMeshProUGUI>()), ("isToggle", true), ("onSelect", Listen(calls, "select")), ("onDeselect", Listen(calls, "deselect")));
+            entry.OnSelect();
+            entry.OnFocus();
+            entry.OnSelect();
+            Assert.Equal(new[] { "select", "deselect" }, calls);
+            Assert.False(entry.IsSelected());
+        }
+
+        // ---- B26: version text
+
+        [Fact]
+        public void VersionText_ShowsEarlyAccessAndVersion()
+        {
+            LocalizationManager.AddTerm("en", "EARLY_ACCESS", "<EARLY_ACCESS>");
+            Application.version = "0.9.1";
+            var text = Add<Text>();
+            Add<VersionTextSetter>(("_text", text));
+            EngineLoop.Step();
+            Assert.Equal("<EARLY_ACCESS> - ver. 0.9.1", text.text);
+        }
+    }
+}
