@@ -20,6 +20,7 @@ namespace Game.Tests
             var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
             System.IO.Directory.CreateDirectory(folder);
             FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+            LocalizationManager.CurrentLanguageCode = "en";
         }
 
         // A UI object (with its RectTransform), optionally under a parent.
@@ -81,6 +82,25 @@ namespace Game.Tests
             episode.episodeName = name;
             episode.levels = levels.Select(l => new EpisodeInfo.LevelInfoWrapper { level = l }).ToList();
             return episode;
+        }
+
+        // ---- B1: popup input mode
+
+        [Fact]
+        public void PopupInputMode_OnDemandTakesUiInputUntilDestroyed_AwakeModeIgnoresOverrides()
+        {
+            var events = new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            UnityEngine.EventSystems.EventSystem.current = events;
+            var module = events.gameObject.AddComponent<Rewired.Integration.UnityUI.RewiredStandaloneInputModule>();
+            module.enabled = false;
+            var popup = Add<InGameMenuPopupSetter>(("_InputState", BasicPopupSetter.InputStateOverrideMode.OnDemand));
+            Assert.True(module.enabled);
+            Object.Destroy(popup.gameObject);
+            EngineLoop.Step();
+            Assert.False(module.enabled);
+
+            Add<InGameMenuPopupSetter>(("_InputState", BasicPopupSetter.InputStateOverrideMode.Awake)).OverrideInputState(false);
+            Assert.True(module.enabled);
         }
 
         // ---- B2: general and HUD options
@@ -395,6 +415,49 @@ namespace Game.Tests
             Assert.Equal(new[] { "collect" }, calls);
         }
 
+        // ---- B16: notice feed
+
+        [Fact]
+        public void NoticeFeed_FirstResupplySkipped_SecondTranslatedAndUpperCased()
+        {
+            LocalizationManager.AddTerm("en", "RESUPPLY_READY", "{0} ready");
+            LocalizationManager.AddTerm("en", "AMMO", "Bullets");
+            var content = Content();
+            var feed = Add<SecretsInfo>(("contentRectTransform", content), ("itemPrefab", Add<CollectableUI>(("_Text", Add<Text>())).gameObject),
+                ("dontClearList", new List<GameObject>()));
+            EngineLoop.Step();
+
+            feed.OnResupply("ammo");
+            Assert.Equal(0, content.transform.childCount);
+            feed.OnResupply("ammo");
+
+            var line = Assert.Single(content.GetComponentsInChildren<CollectableUI>());
+            Assert.Equal("BULLETS READY", Text(line, "_Text"));
+        }
+
+        [Fact]
+        public void NoticeFeed_TutorialHintShowsItsTerm_AndHiddenFeedAddsHiddenLines()
+        {
+            LocalizationManager.AddTerm("en", "HINT_JUMP", "Press jump");
+            var content = Content();
+            var hint = Ui<TutorialHintUI>();
+            var label = Ui<Text>(hint);
+            EngineLoop.SetField(hint, "_Text", label);
+            EngineLoop.SetField(hint, "_TextLoc", label.gameObject.AddComponent<Localize>());
+            var feed = Add<SecretsInfo>(("contentRectTransform", content), ("tutorialHintPrefab", hint.gameObject), ("dontClearList", new List<GameObject>()));
+            EngineLoop.Step();
+
+            feed.HideTutorialMessages();
+            feed.OnTutorialDataTriggered(new TutorialHintData { LocKey = "HINT_JUMP" });
+            EngineLoop.Step();
+
+            var line = content.transform.GetChild(0);
+            Assert.False(line.gameObject.activeSelf);
+            feed.ShowTutorialMessages();
+            EngineLoop.Step();
+            Assert.Equal("Press jump", line.GetComponentInChildren<Text>().text);
+        }
+
         // ---- B17: badges
 
         [Fact]
@@ -503,6 +566,75 @@ namespace Game.Tests
             Assert.Equal("", name.text);
         }
 
+        // ---- B22: arrow hints
+
+        static SingleUIHint Hint(Component parent)
+        {
+            var hint = Ui<SingleUIHint>(parent);
+            var group = hint.gameObject.AddComponent<CanvasGroup>();
+            group.alpha = 0.5f;
+            EngineLoop.SetField(hint, "rect", hint.transform);
+            EngineLoop.SetField(hint, "angle", Ui<RectTransform>(hint));
+            EngineLoop.SetField(hint, "canvasGroup", group);
+            return hint;
+        }
+
+        [Fact]
+        public void ArrowHints_OnePerEnemy_FarthestBeyondLimitFadeOut()
+        {
+            new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var level = Asset<LevelInfoVariable>();
+            level.Value = Level("L1");
+            level.Value.arrowHints = ArrowHints.Enemy;
+            var player = Asset<GameObjectVariable>();
+            player.Value = new GameObject("Player");
+            var enemies = Asset<GameObjectCollection>();
+            for (int i = 0; i < 12; i++) enemies.Add(new GameObject("Enemy" + i) { transform = { position = new Vector3(0, 0, 10 + i) } });
+            var hud = Ui<RectTransform>();
+            var prefab = Hint(hud);
+            TimeScaleController.DeltaTime = 0.1f;
+            Add<ArrowHintController>(("currentLevelInfo", level), ("playerTarget", player), ("enemyArrowTargets", enemies), ("arrow", prefab),
+                ("exit", Hint(hud)), ("hud", hud), ("maxEnemyHints", 10));
+
+            EngineLoop.Step();
+
+            var alphas = hud.GetComponentsInChildren<SingleUIHint>().Where(h => h != prefab).Select(h => h.GetFade()).ToArray();
+            Assert.Equal(12, alphas.Length);
+            Assert.Equal(10, alphas.Count(a => System.Math.Abs(a - 0.6f) < 1e-4));
+            Assert.Equal(2, alphas.Count(a => a == 0f)); // 0.5 - 5 * 0.1
+        }
+
+        [Fact]
+        public void SingleHint_FadesByDeltaTimeAndStopsAtZero()
+        {
+            var hint = Hint(Ui<RectTransform>());
+            TimeScaleController.DeltaTime = 0.1f;
+            hint.ResetFade();
+            Assert.Equal(0.4f, hint.GetFade(), 5);
+            hint.ResetFade(5f);
+            Assert.True(hint.GetFade() < 0f);
+            hint.ResetFade();
+            Assert.Equal(0f, hint.GetFade());
+        }
+
+        // ---- B23: death popup
+
+        [Fact]
+        public void DeathPopup_WaveLevelEnablesOnlyWaveObjects()
+        {
+            var level = Asset<LevelInfoVariable>();
+            level.Value = Level("W", LevelType.Wave);
+            GameObject wave = new GameObject("Wave"), story = new GameObject("Story"), hide = new GameObject("Hide");
+            wave.SetActive(false);
+            story.SetActive(false);
+            Add<DeadInfoPopupSetter>(("_levelInfo", level), ("gameObjectsToEnableOnWave", new List<GameObject> { wave }),
+                ("gameObjectsToEnable", new List<GameObject> { story }), ("gameObjectsToDisable", new List<GameObject> { hide }));
+            EngineLoop.Step();
+            Assert.True(wave.activeSelf);
+            Assert.False(story.activeSelf);
+            Assert.True(hide.activeSelf);
+        }
+
         // ---- B25: list entries
 
         [Fact]
@@ -531,6 +663,73 @@ namespace Game.Tests
             entry.OnSelect();
             Assert.Equal(new[] { "select", "deselect" }, calls);
             Assert.False(entry.IsSelected());
+        }
+
+        [Fact]
+        public void SelectItem_UnfocusOnlyAfterFocus_SelectTurnsHoverCheckOff()
+        {
+            var calls = new List<string>();
+            var item = Entry<SelectItem>().GetComponent<SelectItem>();
+            var check = item.gameObject.AddComponent<CheckMouseOver>();
+            item.Set("A", () => calls.Add("click"), () => calls.Add("focus"), () => calls.Add("unfocus"));
+            item.OnUnFocus();
+            item.OnFocus();
+            item.OnUnFocus();
+            item.Click();
+            item.OnSelect();
+            Assert.False(check.enabled);
+            item.OnDeselect();
+            Assert.True(check.enabled);
+            Assert.Equal(new[] { "focus", "unfocus", "click" }, calls);
+        }
+
+        [Fact]
+        public void InventoryItem_PadsCost()
+        {
+            var cost = Add<Text>();
+            GameObject available = new GameObject("A"), unavailable = new GameObject("U");
+            var item = Add<InventoryItem>(("itemName", Add<TextMeshProUGUI>()), ("itemDesc", Add<TextMeshProUGUI>()), ("itemDescLong", Add<TextMeshProUGUI>()),
+                ("costAvailableText", cost), ("costUnavailableText", Add<Text>()), ("image", Add<Image>()),
+                ("costAvailableParent", available), ("costUnavailableParent", unavailable));
+            item.Set("Vest", "Armor", 50, false, null, null);
+            Assert.Equal("0050", cost.text);
+            Assert.True(unavailable.activeSelf);
+            Assert.False(available.activeSelf);
+        }
+
+        // ---- mends
+
+        [Fact]
+        public void Combo_PointsKeepTheirOwnUnitColour()
+        {
+            Text points = Add<Text>(), pts = Add<Text>();
+            points.color = Color.red;
+            pts.color = new Color(0f, 0f, 1f, 0f);
+            var setter = Add<ComboUISetter>(("main", new GameObject("Main")), ("numberText", Add<Text>()), ("pointsText", points), ("ptsText", pts),
+                ("comboPointsText", Add<Text>()), ("comboPtsText", Add<Text>()), ("comboRect", Content()), ("pointsRect", Content()),
+                ("comboPart", new GameObject("Combo")), ("pointsPart", new GameObject("Points")));
+            setter.ShowPoints(120);
+            EngineLoop.Step();
+            Assert.Equal("120", points.text);
+            Assert.Equal(Color.blue, pts.color);
+        }
+
+        [Fact]
+        public void LevelTimer_StoppedTimerCanStartAgain()
+        {
+            var seconds = new List<int>();
+            var onSet = new IntUnityEvent();
+            onSet.AddListener(seconds.Add);
+            var timer = Add<UITimer>(("onTimerCounterSet", onSet));
+            EngineLoop.Step();
+            timer.StopTimer();
+            EngineLoop.Step();
+            int count = seconds.Count;
+            EngineLoop.Step();
+            Assert.Equal(count, seconds.Count);
+            timer.StartTimerIfNotRunning();
+            EngineLoop.Step();
+            Assert.True(seconds.Count > count);
         }
 
         // ---- B26: version text

@@ -3,6 +3,7 @@ namespace UnityEngine
 {
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
+        [SerializeField] float m_Alpha = 1f;
+        public float alpha { get => m_Alpha; set => m_Alpha = value; }
     }
 }

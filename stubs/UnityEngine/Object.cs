@@ -106,6 +106,11 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
         {
             var go = new GameObject(src.name, true);
+            if (src.transform is RectTransform srt)
+            {
+                var rt = (RectTransform)go.AddComponent(typeof(RectTransform));
+                (rt.sizeDelta, rt.pivot) = (srt.sizeDelta, srt.pivot);
+            }
             map[src] = go;
             map[src.transform] = go.transform;
             go.tag = src.tag;
