@@ -122,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(0, index.Value);
 
             var guid = new System.Guid("19002688-7406-4f4a-8340-8d25335406c8");
-            var pad = new Joystick(3, "Pad", guid);
+            var pad = new Joystick(3, guid);
             var padMap = new ControllerMap(ControllerType.Joystick, 3, (int)ActionCategory.Default, 0, guid);
             padMap.CreateElementMap((int)ActionID.JUMP, Pole.Positive, 0);
             player.controllers.maps.AddMap(padMap);
@@ -288,7 +288,7 @@ namespace Game.Tests
             Assert.Equal(KeyCode.K, GetActionElementMapForController(player, ActionID.JUMP, keyboard).keyCode);
 
             player.controllers.maps.LoadDefaultMaps(ControllerType.Keyboard);
-            ReInput.ConnectJoystick(new Joystick(1, "Pad", System.Guid.Empty));
+            ReInput.ConnectJoystick(new Joystick(1, System.Guid.Empty));
             Assert.Equal(KeyCode.K, GetActionElementMapForController(player, ActionID.JUMP, keyboard).keyCode);
         }
     }

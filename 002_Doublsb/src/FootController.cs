@@ -69,9 +69,7 @@ public class FootController : MonoBehaviour
                 var hitHealth = GetHealth(hit.collider.gameObject);
                 if (hitHealth != null)
                 {
-                    // Damage is a fixed 10 here and kickDamage is not used, so changing kickDamage
-                    // does not change kick damage.
-                    hitHealth.InflictDamage(10f, null, hit.point, String.Empty);
+                    hitHealth.InflictDamage(kickDamage, null, hit.point, String.Empty);
                     if (hit.collider != null)
                     {
                         SpawnParticles(hit);
@@ -145,8 +143,7 @@ public class FootController : MonoBehaviour
             var bloodIndex = random.Next(0, BloodSplatterImpact.Length);
             var blood = Instantiate(BloodSplatterImpact[bloodIndex], hit.point, Quaternion.LookRotation(hit.normal));
             blood.transform.localScale = blood.transform.localScale * 1.5f;
-            // kickDamage is used as the particle lifetime in seconds.
-            Destroy(blood, kickDamage);
+            Destroy(blood, 10f);
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Rewired
         readonly Dictionary<int, int> m_DownAt = new Dictionary<int, int>(), m_UpAt = new Dictionary<int, int>();
 
         public int id { get; protected set; }
-        public string name { get; protected set; }
         public abstract ControllerType type { get; }
         public Guid hardwareTypeGuid { get; protected set; }
 
@@ -36,7 +35,6 @@ namespace Rewired
     /// <summary>Keys are elements whose identifier id is their KeyCode.</summary>
     public sealed class Keyboard : Controller
     {
-        public Keyboard() { name = "Keyboard"; }
         public override ControllerType type => ControllerType.Keyboard;
         /// <summary>Host side: presses or releases a key.</summary>
         public void SetKey(KeyCode key, bool pressed) => SetButton((int)key, pressed);
@@ -46,7 +44,6 @@ namespace Rewired
     /// <summary>Buttons 0..2 are the left, right and middle buttons.</summary>
     public sealed class Mouse : Controller
     {
-        public Mouse() { name = "Mouse"; }
         public override ControllerType type => ControllerType.Mouse;
         internal override string ElementName(int elementIdentifierId) => elementIdentifierId == 0 ? "Left Mouse Button"
             : elementIdentifierId == 1 ? "Right Mouse Button" : "Mouse Button " + elementIdentifierId;
@@ -54,7 +51,7 @@ namespace Rewired
 
     public sealed class Joystick : Controller
     {
-        public Joystick(int id, string name, Guid hardwareTypeGuid) { this.id = id; this.name = name; this.hardwareTypeGuid = hardwareTypeGuid; }
+        public Joystick(int id, Guid hardwareTypeGuid) { this.id = id; this.hardwareTypeGuid = hardwareTypeGuid; }
         public override ControllerType type => ControllerType.Joystick;
     }
 

@@ -74,7 +74,7 @@ namespace Rewired
 
         public sealed class PlayerHelper
         {
-            internal readonly List<Player> m_Players = new List<Player> { new Player(0, "Player0") };
+            internal readonly List<Player> m_Players = new List<Player> { new Player(0) };
             public Player GetPlayer(int playerId) => m_Players.FirstOrDefault(p => p.id == playerId);
         }
 
@@ -95,10 +95,9 @@ namespace Rewired
         readonly Dictionary<int, int> m_DownAt = new Dictionary<int, int>(), m_UpAt = new Dictionary<int, int>();
         readonly Dictionary<int, float> m_Axes = new Dictionary<int, float>();
 
-        public Player(int id, string name) { this.id = id; this.name = name; }
+        public Player(int id) { this.id = id; }
 
         public int id { get; }
-        public string name { get; }
         public ControllerHelper controllers { get; } = new ControllerHelper();
 
         /// <summary>Host side: presses or releases an action's button; a press counts as "down" in the current frame.</summary>
