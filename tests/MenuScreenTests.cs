@@ -285,6 +285,41 @@ namespace Game.Tests
             Assert.All(labels.Skip(1), l => Assert.Equal("[LOCKED]", l));
         }
 
+        [Fact]
+        public void LevelSelect_FocusOnPlayedLevelShowsBestScores_UnplayedShowsNoneFound()
+        {
+            var content = Content();
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData();
+            hub.Value.finishedLevelInfos.Add(new GameData.HubSaveData.FinishedLevelInfo { key = "L2", levelTimer = 125, secretCounter = 1 });
+            LevelInfo l1 = Level("L1"), l2 = Level("L2");
+            l1.TotalSecrets = l2.TotalSecrets = 4;
+            var scores = new GameObject("Scores");
+            Text time = Add<Text>(), secrets = Add<Text>();
+            Add<LevelSelectPopupSetter>(("contentRectTransform", content), ("itemUnlockedPrefab", Entry<SelectItem>()), ("itemLockedPrefab", Entry<SelectItem>()),
+                ("episodesDatabase", Database(Episode("A", l1, l2))), ("hubDataVariable", hub), ("bestScores", scores), ("levelTimeInfo", time), ("secretsInfo", secrets));
+            EngineLoop.Step();
+
+            var items = content.GetComponentsInChildren<SelectItem>();
+            Assert.Equal(new[] { "L1", "L2" }, items.Take(2).Select(i => Text(i, "text")));
+            items[1].OnFocus();
+            Assert.True(scores.activeSelf);
+            Assert.Equal("02:05", time.text);
+            Assert.Equal("1/4", secrets.text);
+            items[0].OnFocus();
+            Assert.False(scores.activeSelf);
+            Assert.Equal("0/4", secrets.text);
+        }
+
+        [Fact]
+        public void EpisodeSelect_EmptyDatabaseListsNothing()
+        {
+            var content = Content();
+            Add<EpisodeSelectPopupSetter>(("contentRectTransform", content), ("episodesDatabase", Database()));
+            EngineLoop.Step();
+            Assert.Equal(0, content.transform.childCount);
+        }
+
         // ---- B9: changelog and credits
 
         [Fact]
@@ -358,6 +393,44 @@ namespace Game.Tests
             Assert.All(slots, s => Assert.Equal("--- <EMPTY> ---", Label(s)));
             slots[3].Click();
             Assert.Equal(new[] { 3 }, selected);
+        }
+
+        [Fact]
+        public void LoadSlots_LoadKnownLevelWithBadDifficultyAsStandard_UnknownLevelNotLoadable()
+        {
+            LocalizationManager.AddTerm("en", "L7", "Docks");
+            FBPP.SetString(PlayerPrefsKeys.SaveFileKey + 1, "{\"appVersion\":\"0.9\",\"saveVersion\":5,\"levelSaveData\":{\"levelName\":\"L7\",\"difficultyLevel\":99,\"time\":86400}}");
+            FBPP.SetString(PlayerPrefsKeys.SaveFileKey + 2, "{\"appVersion\":\"0.8\",\"saveVersion\":5,\"levelSaveData\":{\"levelName\":\"OLD\"}}");
+            Add<VersionManager>();
+            var content = Content();
+            var selected = new List<int>();
+            var onSave = new IntUnityEvent();
+            onSave.AddListener(selected.Add);
+            var database = Database(Episode("A", Level("L7")));
+            database.hubLevel = Level("HUB");
+            var difficulty = Asset<DifficultyLevelVariable>();
+            var toLoad = Asset<LevelInfoVariable>();
+            var saveData = Asset<StringVariable>();
+            var next = Bool(true);
+            var popup = Add<SaveLoadPopupSetter>(("contentRectTransform", content), ("itemUnlockedPrefab", Row().gameObject), ("episodesDatabase", database), ("onSaveSelected", onSave),
+                ("m_difficultyLevelVariable", difficulty), ("levelToLoad", toLoad), ("playerSaveData", saveData), ("_IsMoveToNextLevel", next));
+            popup.isLoad = true;
+            EngineLoop.Step();
+
+            var slots = content.GetComponentsInChildren<SaveItem>();
+            Assert.Equal("DOCKS", Label(slots[1]));
+            Assert.Equal("70/01/02 00:00:00 ", Value(slots[1]));
+            Assert.Equal("[NOT SUPPORTED SAVE 0.8]", Label(slots[2]));
+            slots[0].Click();
+            slots[2].Click();
+            Assert.Empty(selected);
+            slots[1].Click();
+
+            Assert.Equal(new[] { 1 }, selected);
+            Assert.Equal(DifficultyLevel.Standard, difficulty.Value);
+            Assert.Equal("L7", toLoad.Value.levelName);
+            Assert.Equal(FBPP.GetString(PlayerPrefsKeys.SaveFileKey + 1), saveData.Value);
+            Assert.False(next.Value);
         }
 
         // ---- B13: in-game menu
@@ -735,7 +808,7 @@ namespace Game.Tests
         // ---- B26: version text
 
         [Fact]
-        public void VersionText_ShowsEarlyAccessAndVersion()
+        public void VersionText_ShowsEarlyAccessAndVersion_PositionSetterMovesOnlyX()
         {
             LocalizationManager.AddTerm("en", "EARLY_ACCESS", "<EARLY_ACCESS>");
             Application.version = "0.9.1";
@@ -743,6 +816,10 @@ namespace Game.Tests
             Add<VersionTextSetter>(("_text", text));
             EngineLoop.Step();
             Assert.Equal("<EARLY_ACCESS> - ver. 0.9.1", text.text);
+            var mover = Ui<RectTransformPositionSetter>();
+            ((RectTransform)mover.transform).anchoredPosition = new Vector2(1f, 7f);
+            mover.Set(40);
+            Assert.Equal(new Vector2(40f, 7f), ((RectTransform)mover.transform).anchoredPosition);
         }
     }
 }
