@@ -192,6 +192,9 @@ namespace Game.Tests
             LocalizationManager.AddTerm("fr", "ON", "oui");
             var tag = Asset<StringVariable>();
             tag.Value = "en";
+            LocalizationManager.AddTerm("fr", "TITLE", "Langue");
+            var title = Add<Text>();
+            title.gameObject.AddComponent<Localize>().Term = "TITLE";
             SaveItem english = Row(), french = Row();
             Add<LanguagePopupSetter>(("languageTag", tag), ("englishButton", english), ("frenchButton", french)).Set();
             Assert.Equal("ON", Value(english));
@@ -204,6 +207,7 @@ namespace Game.Tests
             Assert.Equal("OUI", Value(french));
             Assert.Equal("", Value(english));
             Assert.Equal("LANGUAGES/FRENCH", Label(french));
+            Assert.Equal("Langue", title.text);
         }
 
         // ---- B6: new game difficulty

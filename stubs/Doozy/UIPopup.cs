@@ -16,7 +16,7 @@ namespace Doozy.Engine.UI
 
         public string PopupName;
         public bool AddToPopupQueue, DuplicatesAllowedInQueue, OnlyOneInstance;
-        public VisibilityState Visibility = VisibilityState.NotVisible;
+        VisibilityState Visibility = VisibilityState.NotVisible;
         public bool IsShowing => Visibility == VisibilityState.Showing;
         public bool IsVisible => Visibility == VisibilityState.Visible;
 
@@ -37,7 +37,7 @@ namespace Doozy.Engine.UI
                 if (popup.PopupName == popupName) popup.Hide(instantAction);
         }
 
-        public void Show(bool instantAction = false)
+        internal void Show(bool instantAction = false)
         {
             Visibility = VisibilityState.Visible;
             if (!VisiblePopups.Contains(this)) VisiblePopups.Add(this);

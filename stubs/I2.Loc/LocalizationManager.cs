@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's LocalizationManager: terms per language code added by the host; a missing text gives back the term itself.
+// Stand-in for I2 Localization's LocalizationManager: terms per language code added by the host; a missing text gives back the term itself; switching the language re-localizes live Localize components.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,7 +12,7 @@ namespace I2.Loc
         public static string CurrentLanguageCode
         {
             get => s_Code;
-            set => s_Code = value;
+            set { s_Code = value; foreach (var localize in Object.FindObjectsOfType<Localize>()) localize.OnLocalize(true); }
         }
 
         // Host side: load texts.
