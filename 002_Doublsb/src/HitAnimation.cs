@@ -33,9 +33,9 @@ public class HitAnimation : MonoBehaviour
         if(StartLevelEndCutscene.isPlaying)
             return;
         
-        // Hit and ExtraHit both send the same Hit notification to the controller; only the
+        // Hit and ExtraHit both send the same BITE notification to the controller; only the
         // UnityEvent they raise differs.
-        _nonPlayerController?.Notify(NonPlayerController.PlayerNotification.Hit);
+        _nonPlayerController?.Notify((int)NPC_AI.StateNotifications.BITE, null);
         onHit?.Invoke();
 
     }
@@ -45,7 +45,7 @@ public class HitAnimation : MonoBehaviour
         if(StartLevelEndCutscene.isPlaying)
             return;
         
-        _nonPlayerController?.Notify(NonPlayerController.PlayerNotification.Hit);
+        _nonPlayerController?.Notify((int)NPC_AI.StateNotifications.BITE, null);
         onExtraHit?.Invoke();
     }
 

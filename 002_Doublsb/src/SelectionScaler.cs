@@ -93,7 +93,7 @@ public class SelectionScaler : MonoBehaviour
 
 	public string GetSourceName()
 	{
-		var movementMode = _nonPlayerController != null ? _nonPlayerController._MovementMode : NonPlayerController.MovementMode.PATROL_WALK;
+		var movementMode = _nonPlayerController != null ? _nonPlayerController._MovementMode : NonPlayerController.MovementMode.Normal;
 		return _DinoTag.ToString() + '_' + movementMode.ToString();
     }
 

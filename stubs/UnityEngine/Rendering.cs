@@ -39,6 +39,7 @@ namespace UnityEngine
         public float nearClipPlane { get => m_Near; set => m_Near = value; }
         public float farClipPlane { get => m_Far; set => m_Far = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
+        public Vector2 lensShift { get; set; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         /// <summary>Perspective projection (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
@@ -187,6 +188,8 @@ namespace UnityEngine
         public bool receiveShadows { get => m_ReceiveShadows; set => m_ReceiveShadows = value; }
         public Rendering.ShadowCastingMode shadowCastingMode { get => m_ShadowCastingMode; set => m_ShadowCastingMode = value; }
     }
+
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class MeshFilter : Component
     {
