@@ -1,0 +1,358 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ScriptableObjectArchitecture;
+using TalnoDex.Scripts;
+using TalnoDex.Scripts.NonPlayer;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+using static Game.Tests.SceneBuilder;
+
+namespace Game.Tests
+{
+    public class EnemyTests
+    {
+        readonly GameObject player;
+        readonly GameObjectVariable playerVar = Asset<GameObjectVariable>();
+        readonly PlayerDeathVariable playerDeath = Asset<PlayerDeathVariable>();
+        readonly ScentCollection scents = Asset<ScentCollection>();
+
+        float agentSpeed = 3.5f;
+        GameObject nextEnemy;
+
+        public EnemyTests()
+        {
+            NewScene();
+            Add<TimeScaleController>();
+            player = new GameObject("Player") { tag = "Player" };
+            player.transform.position = new Vector3(0, 0, 8);
+            playerDeath.Value = player.AddComponent<Health>();
+            playerVar.Value = player;
+        }
+
+        // An enemy as a level holds it: agent, animator, health, contact trigger, the player's variables
+        // and a state table; it runs from its first frame.
+        NonPlayerController Enemy(AIState init, params (string field, object value)[] fields)
+        {
+            var go = nextEnemy ?? new GameObject("Raptor");
+            go.AddComponent<Health>();
+            go.AddComponent<NavMeshAgent>().speed = agentSpeed;
+            var contactGo = new GameObject("Contact");
+            contactGo.transform.SetParent(go.transform);
+            contactGo.AddComponent<SphereCollider>().radius = 1f;
+            var all = new Dictionary<string, object>
+            {
+                ["_CharacterPlayerContactDetection"] = contactGo.AddComponent<ContactDetectionWithPlayer>(),
+                ["AnimatorProperty"] = go.AddComponent<Animator>(),
+                ["_MovementMode"] = NonPlayerController.MovementMode.Normal,
+                ["_MovementModeSkins"] = new List<NonPlayerController.MovementModeSkin>(),
+                ["playerTarget"] = playerVar, ["playerScents"] = scents, ["_TargetPlayerDeath"] = playerDeath,
+                ["_InitAIState"] = init, ["_SetOnAwake"] = true, ["BoxEdges"] = new Transform[0],
+                ["_TranstormAIStateInfo"] = new List<AIStateTransformData>
+                {
+                    new AIStateTransformData { from = AIState.Waiting, to = AIState.Wandering },
+                    new AIStateTransformData { from = AIState.Wandering, to = AIState.Attack },
+                    new AIStateTransformData { from = AIState.Attack, to = AIState.Wandering },
+                    new AIStateTransformData { from = AIState.WaitingForTrigger, to = AIState.Wandering },
+                    new AIStateTransformData { from = AIState.WaitingForPlayerInRange, to = AIState.Attack },
+                    new AIStateTransformData { from = AIState.WanderingAttackRange, to = AIState.Attack },
+                },
+                ["_AIStateOverridesOnLoad"] = new List<AIStateTransformData>(),
+            };
+            foreach (var (f, v) in fields) all[f] = v;
+            return Add<NonPlayerController>(go, all.Select(p => (p.Key, p.Value)).ToArray());
+        }
+
+        void Scent(Vector3 position)
+        {
+            var s = Add<ScentObject>();
+            s.transform.position = position;
+            scents.Add(s);
+        }
+
+        static bool AnimBool(NonPlayerController c, string name)
+        {
+            var animator = (Animator)typeof(NonPlayerController).GetField("AnimatorProperty", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
+            var bools = (Dictionary<int, bool>)typeof(Animator).GetField("m_Bools", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(animator);
+            return bools.TryGetValue(Animator.StringToHash(name), out var v) && v;
+        }
+
+        static UnityEngine.Events.UnityEvent Counted(List<string> log, string name)
+        {
+            var e = new UnityEngine.Events.UnityEvent();
+            e.AddListener(() => log.Add(name));
+            return e;
+        }
+
+        static IState State(NonPlayerController c) =>
+            ((NPC_AI)typeof(NonPlayerController).GetField("enemyAI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c)).GetState();
+
+        // ---- E1/E3/E4/E6: waiting → wandering → attacking, heading for the player's scent
+
+        [Fact]
+        public void Enemy_WithPlayerScentInRange_GoesFromWaitingToAttackAndHeadsForThePlayer()
+        {
+            Scent(new Vector3(0, 0, 7));
+            Scent(new Vector3(0, 0, 6));
+            var enemy = Enemy(AIState.Waiting);
+
+            EngineLoop.Step();
+            Assert.Equal(AIState.Wandering, enemy.currentAIState);
+            EngineLoop.Step();
+            Assert.Equal(AIState.Attack, enemy.currentAIState);
+            EngineLoop.Run(0.5f);
+
+            Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
+            Assert.True(enemy.transform.position.z > 1f);
+            Assert.True(AnimBool(enemy, "IsWalking"));
+        }
+
+        [Fact]
+        public void ShootIfPossible_InRunModeFiresThreeWaySpread_OncePerDelay()
+        {
+            var bullet = Add<Bullet>();
+            bullet.BoxCollider = bullet.gameObject.AddComponent<BoxCollider>();
+            bullet.transform.position = new Vector3(0, 0, -50);
+            var log = new List<string>();
+            var muzzle = new GameObject("Muzzle").transform;
+            var enemy = Enemy(AIState.WaitingForTrigger, ("_MovementMode", NonPlayerController.MovementMode.Run),
+                ("_DistanceProjectileParent", muzzle), ("onDistanceAttack", Counted(log, "shot")),
+                ("_MovementModeSkins", new List<NonPlayerController.MovementModeSkin>
+                {
+                    new NonPlayerController.MovementModeSkin { mode = NonPlayerController.MovementMode.Run, distanceProjectile = bullet.gameObject, distanceParticleGameObject = new GameObject("Spark") }
+                }));
+
+            enemy.ShootIfPossible();
+            enemy.ShootIfPossible();
+
+            var yaws = Object.FindObjectsOfType<Bullet>().Where(b => b != bullet).Select(b => (float)System.Math.Round(b.transform.eulerAngles.y)).OrderBy(y => y);
+            Assert.Equal(new[] { 0f, 15f, 345f }, yaws);
+            Assert.Single(log);
+        }
+
+        // ---- E2: save record restores an enemy dead or alive
+
+        [Fact]
+        public void SavedEnemy_LoadedIntoFreshEnemy_RestoresDeadOrAlive()
+        {
+            var dead = Enemy(AIState.WaitingForTrigger);
+            dead.transform.position = new Vector3(3, 0, 3);
+            dead.GetComponent<Health>().SetHealth(0);
+            dead._IsPointsGained = true;
+            EngineLoop.Step();
+            var deadRecord = dead.GetSaveData();
+            var alive = Enemy(AIState.WaitingForTrigger);
+            alive.GetComponent<Health>().SetHealth(40);
+            EngineLoop.Step();
+            var aliveRecord = alive.GetSaveData();
+
+            var log = new List<string>();
+            var fresh = Enemy(AIState.WaitingForTrigger, ("onFoundDeadInSave", Counted(log, "dead")), ("onFoundAliveInSave", Counted(log, "alive")));
+            fresh.LoadFromSaveData(deadRecord);
+            Assert.True(AnimBool(fresh, "InstantDeath"));
+            Assert.Equal(new Vector3(3, 0, 3), fresh.transform.position);
+            Assert.True(fresh._IsPointsGained);
+            Assert.False(fresh.NavMeshAgentProperty.enabled);
+
+            var fresh2 = Enemy(AIState.WaitingForTrigger, ("onFoundAliveInSave", Counted(log, "alive")));
+            fresh2.LoadFromSaveData(aliveRecord);
+            Assert.Equal(40, fresh2.GetComponent<Health>().HealthCount);
+            Assert.True(AnimBool(fresh2, "InstantIdle"));
+            Assert.True(fresh2.NavMeshAgentProperty.enabled);
+            Assert.Equal(new[] { "dead", "alive" }, log);
+        }
+
+        [Fact]
+        public void LegacySaveRecord_CountsAsDead_AndHidesTheEnemy()
+        {
+            var enemy = Enemy(AIState.WaitingForTrigger);
+            enemy.LoadFromSaveData(new BaseSaveData());
+            Assert.True(enemy.GetComponent<Health>().IsDead);
+            Assert.True(enemy._IsPointsGained && enemy._IsChallengeUpdated);
+            Assert.False(enemy.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void LoadFromString_MatchesSaveID_AndRestoresOrOverridesTheAIState()
+        {
+            var record = new NonPlayerController.EnemySaveData { saveID = 7, health = 50, aiState = (int)AIState.Attack };
+            var data = new GameData { levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { new BaseSaveData { saveID = 3 }, record } } };
+            var classic = Enemy(AIState.WaitingForTrigger, ("_LoadAIStateMode", LoadAIStateMode.Classic));
+            classic.gameObject.AddComponent<SaveIDComponent>().saveID = 7;
+            classic.LoadFromString(data);
+            Assert.Equal(AIState.Attack, State(classic).GetState());
+            Assert.Equal(50, classic.GetComponent<Health>().HealthCount);
+
+            var overridden = Enemy(AIState.WaitingForTrigger, ("_LoadAIStateMode", LoadAIStateMode.Override),
+                ("_AIStateOverridesOnLoad", new List<AIStateTransformData> { new AIStateTransformData { from = AIState.Attack, to = AIState.Wandering } }));
+            overridden.gameObject.AddComponent<SaveIDComponent>().saveID = 7;
+            overridden.LoadFromString(data);
+            Assert.Equal(AIState.Wandering, State(overridden).GetState());
+        }
+
+        // ---- E3: idle states
+
+        [Fact]
+        public void WaitingForTrigger_TakesNextWaitingPriority_AndLeavesWhenTriggered()
+        {
+            NavMeshObstacleAvoidDataHolder.WaitingAvoidancePriority = 90;
+            var enemy = Enemy(AIState.WaitingForTrigger);
+            Assert.Equal(91, enemy.NavMeshAgentProperty.avoidancePriority);
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.WaitingForTrigger, enemy.currentAIState);
+
+            enemy.SetEnemyTriggered();
+            Assert.Equal(AIState.Wandering, State(enemy).GetState());
+        }
+
+        [Fact]
+        public void WaitingForPlayerInRange_MovesOnOnlyForScentWithinRange()
+        {
+            Scent(new Vector3(20, 0, 10));
+            Scent(new Vector3(20, 0, 11));
+            var enemy = Enemy(AIState.WaitingForPlayerInRange, ("_HasWaitingForPlayerDelay", false));
+            enemy.transform.position = new Vector3(20, 0, 0);
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.WaitingForPlayerInRange, enemy.currentAIState);
+
+            scents[0].transform.position = new Vector3(20, 0, 5);
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.Attack, State(enemy).GetState());
+        }
+
+        // ---- E4: wandering
+
+        [Fact]
+        public void Wandering_SetDestNotification_SendsTheAgentThere()
+        {
+            var enemy = Enemy(AIState.Wandering);
+            EngineLoop.Step();
+            enemy.Notify((int)NPC_AI.StateNotifications.SET_DEST, new Vector3(5, 0, 5));
+            Assert.Equal(new Vector3(5, 0, 5), enemy.NavMeshAgentProperty.destination);
+        }
+
+        [Fact]
+        public void WanderingRangeAttack_AttacksOnlyScentWithinItsRange()
+        {
+            Scent(new Vector3(0, 0, 15));
+            Scent(new Vector3(0, 0, 16));
+            agentSpeed = 0f;
+            var enemy = Enemy(AIState.WanderingAttackRange, ("_WanderingAttackRange", 10f));
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.WanderingAttackRange, enemy.currentAIState);
+
+            scents[0].transform.position = new Vector3(0, 0, 5);
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.Attack, enemy.currentAIState);
+        }
+
+        // ---- E5: burrowing wander
+
+        [Fact]
+        public void UndergroundWander_DigsInWhenPlayerBeyondFocusDistance()
+        {
+            var attackSound = Add<SoundyProxy>();
+            var pivot = new GameObject("Pivot").transform;
+            var under = new GameObject("Under").transform;
+            under.localPosition = new Vector3(0, -2, 0);
+            var states = new List<bool>();
+            var onUnderground = new UnityEngine.Events.UnityEvent<bool>();
+            onUnderground.AddListener(states.Add);
+            agentSpeed = 0f;
+            var enemy = Enemy(AIState.WanderingUndergroundState, ("_IsUndergroundEnemy", true), ("_UndergroundDistanceMin", 2f), ("_UndergroundDistanceMax", 2f),
+                ("_UndergroundPivot", pivot), ("_UndergroundPos", under), ("_AttackSound", attackSound), ("onUnderground", onUnderground));
+            enemy.GetComponentInChildren<SphereCollider>().radius = 3f;
+            player.transform.position = new Vector3(0, 0, 7);
+            EngineLoop.Step();
+            Assert.True(states.Last());
+            Assert.True(AnimBool(enemy, "IsUnderground"));
+            Assert.False(attackSound.IsEnabled);
+
+            player.transform.position = new Vector3(0, 0, 5);
+            EngineLoop.Step();
+            Assert.False(states.Last());
+            Assert.True(attackSound.IsEnabled);
+        }
+
+        // ---- E6: chase and attack
+
+        [Fact]
+        public void Attack_WithoutReachableScent_StopsAndGoesBackToWandering()
+        {
+            Scent(new Vector3(0, 0, 7));
+            Scent(new Vector3(0, 0, 6));
+            var enemy = Enemy(AIState.Attack);
+            EngineLoop.Run(0.2f);
+            Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
+
+            scents.List.Clear();
+            EngineLoop.Step();
+            Assert.Equal(AIState.Wandering, enemy.currentAIState);
+        }
+
+        [Fact]
+        public void Attack_Stun_HoldsTheEnemyForHalfASecond()
+        {
+            Scent(new Vector3(0, 0, 7));
+            Scent(new Vector3(0, 0, 6));
+            var enemy = Enemy(AIState.Attack);
+            EngineLoop.Step();
+            enemy.Notify((int)NPC_AI.StateNotifications.STUN, 0);
+            EngineLoop.Run(0.4f);
+            Assert.True(AnimBool(enemy, "IsStun"));
+            Assert.Equal(enemy.transform.position, enemy.NavMeshAgentProperty.destination);
+
+            EngineLoop.Run(0.2f);
+            Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
+        }
+
+        // ---- E7: vine snare
+
+        [Fact]
+        public void VineSnare_HoldsPlayerInRadiusWithLineOfSight_AndLetsGoWhenOutOfReach()
+        {
+            LayerMask.SetLayerName(9, "ThirdPerson");
+            Add<CoroutineHandler>();
+            var snared = Asset<BoolVariable>();
+            var playerController = Add<TalnoDex.Scripts.Player.PlayerController>(player, ("_IsSnared", snared));
+            player.AddComponent<BoxCollider>();
+            player.layer = 9;
+            player.transform.position = new Vector3(0, 0, 4);
+            Scent(new Vector3(0, 0, 4.2f));
+            Scent(new Vector3(0, 0, 4.4f));
+            agentSpeed = 0f;
+            nextEnemy = new GameObject("Vine plant");
+            var vine = Add<VineGrowTowardsPlayer>(nextEnemy, ("vineTransform", new GameObject("Vine").transform), ("playerTarget", playerVar), ("isSnared", Asset<BoolVariable>()));
+            var enemy = Enemy(AIState.AttackVineSnare, ("_SnareRadius", 5f), ("_SnareCooldown", 10f), ("_SnareDuration", 2f));
+
+            EngineLoop.Step();
+            Assert.True(vine.isActive);
+            Assert.True(snared.Value);
+
+            scents[0].transform.position = new Vector3(0, 0, 9);
+            EngineLoop.Step();
+            Assert.False(snared.Value);
+            Assert.Equal(10f, enemy._SnareTimer, 1);
+        }
+
+        // ---- E8: projectile
+
+        [Fact]
+        public void Bullet_FliesForwardUntilItOverlapsTheMask()
+        {
+            var log = new List<string>();
+            var bullet = Add<Bullet>(("_DistanceMask", (LayerMask)(1 << 17)), ("onHit", Counted(log, "hit")));
+            EngineLoop.Step();
+            Assert.Equal(5f / 60f, bullet.transform.position.z, 3);
+
+            var wall = new GameObject("Wall") { layer = 17 };
+            wall.AddComponent<BoxCollider>();
+            wall.transform.position = bullet.transform.position;
+            var at = bullet.transform.position;
+            EngineLoop.Step();
+            Assert.Equal(at, bullet.transform.position);
+            Assert.Equal(new[] { "hit" }, log);
+        }
+    }
+}
