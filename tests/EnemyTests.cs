@@ -354,5 +354,216 @@ namespace Game.Tests
             Assert.Equal(at, bullet.transform.position);
             Assert.Equal(new[] { "hit" }, log);
         }
+
+        // ---- E9: waves
+
+        [Fact]
+        public void WaveLevel_StartsAWave_SpawnsIt_AndMovesOnWhenItIsDead()
+        {
+            var prefab = Enemy(AIState.WaitingForTrigger);
+            prefab.transform.position = new Vector3(100, 0, 100);
+            var root = new GameObject("Root").transform;
+            NonPlayerRespawn Point() => Add<NonPlayerRespawn>(("_EnemyPrefab", prefab.gameObject), ("_EnemyAmount", 3), ("_SpawnRoot", root));
+            var number = Asset<IntVariable>();
+            var total = Asset<IntVariable>();
+            var log = new List<string>();
+            var waves = Add<WaveController>(("_Waves", new[]
+                {
+                    new WaveController.Wave { _WaveDelay = 5, _Items = new[] { Point() } },
+                    new WaveController.Wave { _WaveDelay = 5, _Items = new[] { Point() } },
+                }), ("playerTarget", playerVar), ("_CurrentWaveNumber", number), ("_TotalEnemiesInCurrentWave", total), ("_OnWaveStarted", Counted(log, "wave")));
+
+            waves.Set();
+            Assert.Equal(0, number.Value);
+            Assert.Equal(3, total.Value);
+            Assert.Single(log);
+
+            EngineLoop.Run(4.9f);
+            Assert.Equal(0, root.childCount);
+            EngineLoop.Run(0.3f);
+            Assert.Equal(3, root.childCount);
+
+            foreach (Transform enemy in root) enemy.GetComponent<Health>().SetHealth(0);
+            EngineLoop.Step();
+            EngineLoop.Step();
+            Assert.Equal(1, number.Value);
+            Assert.Equal(0, root.childCount);
+        }
+
+        [Fact]
+        public void WaveLoad_BelowRequiredPlayerLevel_HidesTheWaves()
+        {
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData { vitalityLevel = 1 };
+            var waves = Add<WaveController>(("_Waves", new WaveController.Wave[0]), ("_hubDataVariable", hub), ("RequiredPlayerLevel", 3));
+            waves.LoadFromString(new GameData());
+            Assert.False(waves.gameObject.activeSelf);
+        }
+
+        // ---- E10: the director's enemy groups
+
+        AI.AIDirector Director(EnemyDirectorSpawnSettings mob, params (string, object)[] fields)
+        {
+            var points = new[] { 10f, 40f, 25f }.Select(z => new GameObject("Point").transform).ToList();
+            points[0].position = new Vector3(0, 0, 18);
+            points[1].position = new Vector3(0, 0, 48);
+            points[2].position = new Vector3(0, 0, -17);
+            var all = new List<(string, object)>
+            {
+                ("_PlayerTarget", playerVar), ("_SpawnPoints", points), ("_MobSettings", mob),
+                ("_WandererSettings", new EnemyDirectorSpawnSettings { enabled = false, _Prefabs = new List<GameObject>() }),
+            };
+            all.AddRange(fields);
+            return Add<AI.AIDirector>(all.ToArray());
+        }
+
+        EnemyDirectorSpawnSettings Mob(int size, params GameObject[] prefabs) => new EnemyDirectorSpawnSettings
+        {
+            SpawnMinTime = 5, SpawnMaxTime = 8, MinSize = size, MaxSize = size, _Prefabs = prefabs.ToList(), _SpwnOptions = SpawnOption.CheckLocalSpawnLimit | SpawnOption.CheckGlobalNotDeadMax
+        };
+
+        [Fact]
+        public void Director_SpawnsAGroupAtTheNearestPointBeyondSpawnRange_AfterItsTimer()
+        {
+            var prefab = Enemy(AIState.WaitingForTrigger).gameObject;
+            prefab.AddComponent<NonPlayerDeath>();
+            prefab.transform.position = new Vector3(100, 0, 100);
+            var mob = Mob(2, prefab);
+            var director = Director(mob);
+
+            EngineLoop.Run(4.9f);
+            Assert.Empty(director.GetAllEnemies());
+            EngineLoop.Run(3.2f);
+
+            var enemies = director.GetAllEnemies();
+            Assert.Equal(2, enemies.Count);
+            Assert.All(enemies, e => Assert.Equal(new Vector3(0, 0, -17), e.controller.transform.position));
+            Assert.Equal(2, mob._CachedCurrentSessionAmount);
+        }
+
+        [Fact]
+        public void Director_StopsAtLocalSpawnLimit_AndAtGlobalNotDeadMaxUntilOneDies()
+        {
+            var go = Enemy(AIState.WaitingForTrigger).gameObject;
+            go.AddComponent<NonPlayerDeath>();
+            go.transform.position = new Vector3(100, 0, 100);
+            var limited = Mob(2, go);
+            limited.LocalSpawnLimit = 3;
+            var director = Director(limited);
+            EngineLoop.Run(16.1f);
+            Assert.Equal(3, director.GetAllEnemies().Count);
+            Assert.False(limited.IsPossibleToSpawn(director));
+
+            var capped = Mob(3, go);
+            var director2 = Director(capped, ("GlobalNotDeadMax", 2));
+            EngineLoop.Run(8.1f);
+            Assert.Equal(2, director2.GetAllEnemies().Count);
+            director2.GetAllEnemies()[0].controller.GetComponent<Health>().SetHealth(0);
+            EngineLoop.Step();
+            EngineLoop.Step();
+            Assert.Equal(3, director2.GetAllEnemies().Count);
+        }
+
+        [Fact]
+        public void Director_DiscardsEnemiesOutOfRange_AndDeadOnesAtTheShorterRange()
+        {
+            var go = Enemy(AIState.WaitingForTrigger).gameObject;
+            go.AddComponent<NonPlayerDeath>();
+            go.transform.position = new Vector3(100, 0, 100);
+            var outOfRange = Mob(1, go);
+            outOfRange.discardOption = DiscardOption.DiscardOnOutOfRange;
+            var whenDead = Mob(2, go);
+            whenDead.discardOption = DiscardOption.DiscardWhenDisabled;
+            whenDead.enabled = false;
+            var director = Director(outOfRange, ("_SpecialsSettings", new List<EnemyDirectorSpawnSettings> { whenDead }));
+            EngineLoop.Run(8.1f);
+            whenDead.AddCachedSpawned(Object.Instantiate(go, new Vector3(0, 0, 45), Quaternion.identity).GetComponent<NonPlayerController>(), 0);
+            whenDead.AddCachedSpawned(Object.Instantiate(go, new Vector3(0, 0, 45), Quaternion.identity).GetComponent<NonPlayerController>(), 0);
+            var enemy = outOfRange.GetAllEnemies()[0].controller;
+            enemy.transform.position = new Vector3(0, 0, 70);
+            whenDead.GetAllEnemies()[0].controller.GetComponent<Health>().SetHealth(0);
+            EngineLoop.Step();
+            EngineLoop.Step();
+
+            Assert.True(enemy == null);
+            Assert.Single(whenDead.GetAllEnemies());
+            Assert.False(whenDead.GetAllEnemies()[0].nonPlayerDeath.IsDead);
+        }
+
+        [Fact]
+        public void Director_SaveRecord_RestoresItsEnemiesAndCounters()
+        {
+            var go = Enemy(AIState.WaitingForTrigger).gameObject;
+            go.AddComponent<NonPlayerDeath>();
+            go.transform.position = new Vector3(100, 0, 100);
+            var director = Director(Mob(2, go));
+            EngineLoop.Run(8.1f);
+            director.GetAllEnemies()[0].controller.GetComponent<Health>().SetHealth(0);
+            EngineLoop.Step();
+            var record = (AIDirectorSaveData)director.GetSaveData();
+
+            var mob = Mob(2, go);
+            var loaded = Director(mob);
+            loaded.LoadFromString(new GameData { levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { record } } });
+
+            Assert.Equal(2, mob._CachedCurrentSessionAmount);
+            var enemies = loaded.GetAllEnemies();
+            Assert.Equal(new[] { true, false }, enemies.Select(e => e.controller.GetComponent<Health>().IsDead));
+            Assert.All(enemies, e => Assert.Equal(new Vector3(0, 0, -17), e.controller.transform.position));
+        }
+
+        // ---- E11: the director's resupply pickups
+
+        ItemDirectorSpawnSettings Items(Collectable.CollectionType type, GameObject prefab) => new ItemDirectorSpawnSettings
+        {
+            CollectionType = type, prefab = prefab, SpawnBelowAmount = 30, SpawnMinTime = 1, SpawnMaxTime = 1, SpawnRange = 0,
+            discardOption = DiscardOption.DiscardWhenDisabled, _Directions = new List<AI.AIDirector.SpawnDirection>()
+        };
+
+        [Fact]
+        public void Director_SpawnsAHealthPickupWhenPlayerIsLow_OneAtATime()
+        {
+            var pickup = Add<Collectable>(("_CollectionType", Collectable.CollectionType.Health)).gameObject;
+            pickup.transform.position = new Vector3(0, 50, 0);
+            var items = Items(Collectable.CollectionType.Health, pickup);
+            var resupply = Asset<GameObjectCollection>();
+            var director = Director(Mob(1), ("_ItemSettings", new List<ItemDirectorSpawnSettings> { items }), ("WaveResupplyPositions", resupply));
+            player.GetComponent<Health>().SetHealth(31);
+            EngineLoop.Run(2.1f);
+            Assert.Empty(director.GetAllSpawnedItemsObject());
+
+            player.GetComponent<Health>().SetHealth(30);
+            EngineLoop.Run(3.1f);
+            var spawned = Assert.Single(director.GetAllSpawnedItemsObject());
+            Assert.Equal(spawned, Assert.Single(resupply.List));
+            Assert.Equal(new Vector3(0, 0, 18), spawned.transform.position);
+
+            spawned.SetActive(false);
+            EngineLoop.Step();
+            Assert.Empty(director.GetAllSpawnedItemsObject());
+            Assert.Empty(resupply.List);
+        }
+
+        [Fact]
+        public void AmmoPickup_SpawnsOnlyForACarriedWeaponAtOrBelowThreshold()
+        {
+            var weapon = Asset<Weapon>();
+            weapon.AmmoProperty = Asset<Ammo>();
+            weapon.AmmoProperty.name = "Shells";
+            var space = Add<WeaponSpaceManager>();
+            var spaceVar = Asset<WeaponSpaceManagerVariable>();
+            spaceVar.Value = space;
+            var items = Items(Collectable.CollectionType.Ammo, null);
+            items.weapon = weapon;
+            var director = Director(Mob(1), ("_WeaponSpaceManagerVariable", spaceVar));
+            Assert.False(items.IsPossibleToSpawn(director));
+
+            space.Weapons.Add(weapon);
+            space.WeaponRuntimeHandlers.Add(new TalnoDex.Utilities.WeaponSystems.WeaponRuntimeHandler { IsWeaponEnabled = true, WeaponAmmoCount = 5 });
+            space.AmmoManager.TotalAmmoCounts["Shells"] = 25;
+            Assert.True(items.IsPossibleToSpawn(director));
+            space.AmmoManager.TotalAmmoCounts["Shells"] = 26;
+            Assert.False(items.IsPossibleToSpawn(director));
+        }
     }
 }
