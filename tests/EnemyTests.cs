@@ -565,5 +565,258 @@ namespace Game.Tests
             space.AmmoManager.TotalAmmoCounts["Shells"] = 26;
             Assert.False(items.IsPossibleToSpawn(director));
         }
+
+        // ---- E12: bestiary and inventory previews
+
+        EnemyDatabase Database(params (EnemyInfo.DinoTag tag, GameObject prefab)[] enemies)
+        {
+            var db = Asset<EnemyDatabase>();
+            foreach (var (tag, prefab) in enemies)
+            {
+                var v = Asset<GameObjectVariable>();
+                v.Value = prefab;
+                db.enemies.Add(new EnemyInfo { _DinoTag = tag, prefab = v, inventoryPrefab = v, lensShift = new Vector2(0.5f, 0.2f), cameraFov = 40f });
+            }
+            return db;
+        }
+
+        [Fact]
+        public void Bestiary_SpawnsTheNamedEnemyUnderThePivot_AndEasesTheLens()
+        {
+            var prefab = Enemy(AIState.WaitingForTrigger).gameObject;
+            var pivot = new GameObject("Pivot").transform;
+            var camera = new GameObject("Cam").AddComponent<Camera>();
+            var bestiary = Add<BestiarySpawner>(("enemyDatabase", Database((EnemyInfo.DinoTag.Velociraptor, prefab))), ("pivot", pivot), ("bestiaryCamera", camera));
+            EngineLoop.Step();
+
+            bestiary.SpawnPrefab("Velociraptor");
+            var shown = Assert.Single(pivot.Cast<Transform>());
+            Assert.Equal("Velociraptor", shown.name);
+            Assert.True(AnimBool(shown.GetComponent<NonPlayerController>(), "InstantIdle"));
+            EngineLoop.Run(2f);
+            Assert.Equal(0.5f, camera.lensShift.x, 2);
+
+            bestiary.SpawnPrefab("Unicorn");
+            Assert.Equal(0, pivot.childCount);
+        }
+
+        [Fact]
+        public void InventoryPreview_ShowsTheSelectedEnemyInTagOrder_AfterARealtimeDelay()
+        {
+            var raptor = Enemy(AIState.WaitingForTrigger).gameObject;
+            var trike = Enemy(AIState.WaitingForTrigger).gameObject;
+            trike.name = "Trike";
+            trike.AddComponent<SkinnedMeshRenderer>();
+            var pivot = Asset<GameObjectVariable>();
+            pivot.Value = new GameObject("Pivot");
+            var camera = new GameObject("EnemyCam") { tag = "EnemyCam" }.AddComponent<Camera>();
+            var index = Asset<IntVariable>();
+            index.Value = 1;
+            var spawner = Add<EnemyInvSpawner>(("enemyDatabase", Database((EnemyInfo.DinoTag.Triceratops, trike), (EnemyInfo.DinoTag.Velociraptor, raptor))),
+                ("pivot", pivot), ("selectedUIEnemyIndex", index));
+            EngineLoop.Step();
+
+            spawner.SpawnPrefab(NonPlayerController.MovementMode.Normal);
+            var shown = Assert.Single(pivot.Value.transform.Cast<Transform>());
+            Assert.Equal("Trike", shown.name);
+            Assert.False(shown.GetComponent<SkinnedMeshRenderer>().enabled);
+            Time.timeScale = 0f;
+            EngineLoop.Run(0.1f);
+            Assert.True(shown.GetComponent<SkinnedMeshRenderer>().enabled);
+            EngineLoop.Run(3f);
+            Assert.Equal(48f, camera.fieldOfView, 0);
+        }
+
+        // ---- E13: kill record
+
+        // What the boot scene and the hub give the kill record: the settings store and the hub data.
+        static HUBDataVariable StartHub()
+        {
+            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
+            System.IO.Directory.CreateDirectory(folder);
+            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData();
+            Add<HUBController>(("HubDataVariable", hub));
+            return hub;
+        }
+
+        [Fact]
+        public void EnemyKilled_RecordsBestiaryPointsStressAndHuntingChallenge_Once()
+        {
+            StartHub();
+            var stress = Asset<FloatVariable>();
+            var points = Asset<DinoPointEvent>();
+            var challenges = Asset<ExpeditionChallengeDataEvent>();
+            var log = new List<object>();
+            points.AddListener(p => log.Add(p));
+            challenges.AddListener(c => log.Add(c));
+            var enemy = Enemy(AIState.WaitingForTrigger);
+            var scaler = Add<SelectionScaler>(enemy.gameObject, ("_DinoTag", EnemyInfo.DinoTag.Triceratops), ("_DinoPointEvent", points),
+                ("_PlayerStressLevelVariable", stress), ("_PlayerTarget", playerVar), ("challengeDataEvent", challenges));
+            var onDeath = new UnityEngine.Events.UnityEvent();
+            onDeath.AddListener(scaler.SaveDeathInPrefs);
+            var death = Add<NonPlayerDeath>(enemy.gameObject, ("onDeath", onDeath));
+
+            enemy.GetComponent<Health>().SetHealth(0);
+            EngineLoop.Step();
+            Assert.True(death.IsDead);
+            Assert.False(enemy.NavMeshAgentProperty.enabled);
+            Assert.True(FBPP.HasKey("Triceratops"));
+            Assert.True(HUBController.HasKey("Triceratops", HUBController.HUBPrefType.Bestiary));
+            Assert.Equal(0.125f, stress.Value, 4);
+            Assert.Equal(EnemyInfo.DinoTag.Triceratops, ((DinoPoint)log[0])._DinoTag);
+            var challenge = (ExpeditionChallengeData)log[1];
+            Assert.Equal((ExpeditionChallengeType.Hunting, 1, 5), (challenge.ChallengeType, challenge.Amount, challenge.Tag));
+
+            scaler.SaveDeathInPrefs();
+            Assert.Equal(2, log.Count);
+            Assert.Equal(0.125f, stress.Value, 4);
+            Assert.Equal("Triceratops_Normal", scaler.GetSourceName());
+        }
+
+        [Fact]
+        public void KillStress_DependsOnTheKindAndTheDistance()
+        {
+            StartHub();
+            float Stress(EnemyInfo.DinoTag tag, float distance)
+            {
+                var enemy = Enemy(AIState.WaitingForTrigger);
+                enemy.transform.position = player.transform.position + new Vector3(distance, 0, 0);
+                var stress = Asset<FloatVariable>();
+                Add<SelectionScaler>(enemy.gameObject, ("_DinoTag", tag), ("_PlayerStressLevelVariable", stress), ("_PlayerTarget", playerVar)).SaveDeathInPrefs();
+                return stress.Value;
+            }
+            Assert.Equal(0.25f, Stress(EnemyInfo.DinoTag.Tyrannosaurus, 1), 4);
+            Assert.Equal(0.05f, Stress(EnemyInfo.DinoTag.Velociraptor, 2), 4);
+            Assert.Equal(0.0125f, Stress(EnemyInfo.DinoTag.Velociraptor, 4), 4);
+        }
+
+        // ---- E14: scent markers
+
+        [Fact]
+        public void Scent_CanBeRecalculatedOnlyFiveSecondsAfterItsUpdate()
+        {
+            var scent = Add<ScentObject>();
+            EngineLoop.Step();
+            scent.UpdateTime();
+            EngineLoop.Run(4.9f);
+            Assert.False(scent.IsPossibleToRecalculate());
+            EngineLoop.Run(0.2f);
+            Assert.True(scent.IsPossibleToRecalculate());
+        }
+
+        // ---- E15: poison trail
+
+        [Fact]
+        public void PoisonPuddle_GrowsBehindTheDino_StaysAndShrinksAway()
+        {
+            Add<PoisonTrailManager>();
+            var dino = new GameObject("Dino").transform;
+            var spawner = Add<PoisonTrailSpawner>(("dino", dino), ("poisonPrefab", new GameObject("Puddle")), ("spawnInterval", 100f));
+            EngineLoop.Step();
+
+            spawner.ForceSpawn();
+            var puddle = Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("Puddle") && t.gameObject.activeSelf && t.parent != null);
+            Assert.Equal(new Vector3(0, 0.05f, -1.5f), puddle.position);
+            EngineLoop.Run(0.25f);
+            Assert.InRange(puddle.localScale.x, 0.3f, 0.7f);
+            EngineLoop.Run(5f);
+            Assert.Equal(1f, puddle.localScale.x);
+            EngineLoop.Run(1.5f);
+            Assert.False(puddle.gameObject.activeSelf);
+        }
+
+        // ---- E16: burrowing trail
+
+        [Fact]
+        public void BurrowingTrail_LaysPiecesBehindTheDino_ReusingTheOldest()
+        {
+            var manager = Add<BurrowingTrailManager>();
+            var dino = new GameObject("Dino").transform;
+            Add<BurrowingTrailSpawner>(("dino", dino), ("trailPrefab", new GameObject("Piece")), ("spawnInterval", 0.02f), ("_DigSound", Add<SoundyProxy>()));
+            EngineLoop.Run(0.15f);
+            Assert.Contains(manager.transform.Cast<Transform>(), t => t.gameObject.activeSelf && t.position == new Vector3(0, 0.05f, -1.5f));
+
+            dino.position = new Vector3(10, 0, 0);
+            EngineLoop.Run(1.5f);
+            Assert.Equal(10, manager.transform.childCount);
+            Assert.All(manager.transform.Cast<Transform>(), t => Assert.Equal(new Vector3(10, 0.05f, -1.5f), t.position));
+        }
+
+        // ---- E17: hit flinch
+
+        [Fact]
+        public void Hit_FlinchesTheModelOnce_AndEasesItBack()
+        {
+            var model = new GameObject("Model").transform;
+            nextEnemy = new GameObject("Raptor");
+            model.SetParent(nextEnemy.transform);
+            var flinch = Add<SkinnedMeshFlinch>(nextEnemy, ("modelTransform", model));
+            var enemy = Enemy(AIState.WaitingForTrigger, ("meshFlinch", flinch));
+            EngineLoop.Step();
+
+            enemy.Notify((int)NPC_AI.StateNotifications.HIT, Vector3.right);
+            enemy.Notify((int)NPC_AI.StateNotifications.HIT, Vector3.right);
+            Assert.Equal(12f, Quaternion.Angle(model.localRotation, Quaternion.identity), 1);
+            EngineLoop.Run(2f);
+            Assert.Equal(Quaternion.identity, model.localRotation);
+            Assert.Equal(Vector3.zero, model.localPosition);
+        }
+
+        // ---- E18: animation events
+
+        [Fact]
+        public void QuakeAnimationEvent_PassesFlatDistance_AndShakesOnlyWithinRange()
+        {
+            player.transform.position = new Vector3(3, 5, 4);
+            var log = new List<string>();
+            var shaker = Add<EarthQuakeForceController>(("onQuake", Counted(log, "quake")));
+            var quake = new FloatUnityEvent();
+            quake.AddListener(d => log.Add("dist " + d));
+            quake.AddListener(shaker.CheckQuake);
+            var anim = Add<HitAnimation>(("_player", playerVar), ("onGroundQuake", quake));
+            anim.Quake();
+            shaker.CheckQuake(10f);
+            Assert.Equal(new[] { "dist 5", "quake" }, log);
+        }
+
+        [Fact]
+        public void HitAnimationEvents_BiteThroughTheController_AndStayQuietDuringTheEndCutscene()
+        {
+            Scent(new Vector3(0, 0, 7));
+            Scent(new Vector3(0, 0, 6));
+            var log = new List<string>();
+            var enemy = Enemy(AIState.Attack);
+            var anim = Add<HitAnimation>(enemy.gameObject, ("_player", playerVar), ("_nonPlayerController", enemy), ("onHit", Counted(log, "hit")), ("onExtraHit", Counted(log, "extra")));
+            EngineLoop.Step();
+            anim.Hit();
+            anim.ExtraHit();
+            StartLevelEndCutscene.isPlaying = true;
+            anim.Hit();
+            StartLevelEndCutscene.isPlaying = false;
+            Assert.Equal(new[] { "hit", "extra" }, log);
+        }
+
+        // ---- E19: player stress
+
+        [Fact]
+        public void StressIncrease_AddsScaledIntensity_AndInhibitsForTwentyToFortySeconds()
+        {
+            var stress = Add<StressController>();
+            stress._PlayerStressLevelVariable = Asset<FloatVariable>();
+            stress._AllowPlayerStressInhabitVariable = Asset<BoolVariable>();
+            stress._AllowPlayerStressInhabitVariable.Value = true;
+            stress.Increase(StressController.IntensityType.HIGH);
+            Assert.Equal(0.125f, stress._PlayerStressLevelVariable.Value, 4);
+            Assert.False(stress._AllowPlayerStressInhabitVariable.Value);
+            EngineLoop.Run(19.9f);
+            Assert.False(stress._AllowPlayerStressInhabitVariable.Value);
+            EngineLoop.Run(20f);
+            Assert.True(stress._AllowPlayerStressInhabitVariable.Value);
+
+            stress.Increase(StressController.IntensityType.MAXIMUM);
+            Assert.Equal(1f, stress._PlayerStressLevelVariable.Value);
+        }
     }
 }
