@@ -247,6 +247,24 @@ namespace Game.Tests
             Assert.Equal(AIState.Attack, enemy.currentAIState);
         }
 
+        [Fact]
+        public void Wandering_PicksANewDestinationOnlyWhenStuckForTwoSeconds()
+        {
+            Random.InitState(3);
+            var walker = Enemy(AIState.Wandering, ("_WanderingAttackRange", 50f));
+            agentSpeed = 0f;
+            var stuck = Enemy(AIState.Wandering, ("_WanderingAttackRange", 50f));
+            EngineLoop.Step();
+            var walkerDest = walker.NavMeshAgentProperty.destination;
+            var stuckDest = stuck.NavMeshAgentProperty.destination;
+            EngineLoop.Run(1.9f);
+            Assert.Equal(stuckDest, stuck.NavMeshAgentProperty.destination);
+
+            EngineLoop.Run(0.3f);
+            Assert.NotEqual(stuckDest, stuck.NavMeshAgentProperty.destination);
+            Assert.Equal(walkerDest, walker.NavMeshAgentProperty.destination);
+        }
+
         // ---- E5: burrowing wander
 
         [Fact]
