@@ -675,6 +675,7 @@ namespace Game.Tests
             var onDeath = new UnityEngine.Events.UnityEvent();
             onDeath.AddListener(scaler.SaveDeathInPrefs);
             var death = Add<NonPlayerDeath>(enemy.gameObject, ("onDeath", onDeath));
+            EngineLoop.Step();
 
             enemy.GetComponent<Health>().SetHealth(0);
             EngineLoop.Step();
@@ -691,6 +692,18 @@ namespace Game.Tests
             Assert.Equal(2, log.Count);
             Assert.Equal(0.125f, stress.Value, 4);
             Assert.Equal("Triceratops_Normal", scaler.GetSourceName());
+        }
+
+        [Fact]
+        public void EnemyRestoredDead_CountsAsDead_WithoutDyingAgain()
+        {
+            var log = new List<string>();
+            var enemy = Enemy(AIState.WaitingForTrigger);
+            var death = Add<NonPlayerDeath>(enemy.gameObject, ("onDeath", Counted(log, "death")));
+            enemy.LoadFromSaveData(new NonPlayerController.EnemySaveData { health = 0 });
+            EngineLoop.Step();
+            Assert.True(death.IsDead);
+            Assert.Empty(log);
         }
 
         [Fact]
