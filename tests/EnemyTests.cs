@@ -460,6 +460,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Director_SpawnsOnlyAtPointsInTheSettingsDirections()
+        {
+            var prefab = Enemy(AIState.WaitingForTrigger).gameObject;
+            prefab.AddComponent<NonPlayerDeath>();
+            prefab.transform.position = new Vector3(100, 0, 100);
+            var mob = Mob(1, prefab);
+            mob._Directions = new List<AI.AIDirector.SpawnDirection> { AI.AIDirector.SpawnDirection.Front };
+            var director = Director(mob);
+            EngineLoop.Run(8.1f);
+            Assert.Equal(new Vector3(0, 0, 48), Assert.Single(director.GetAllEnemies()).controller.transform.position);
+        }
+
+        [Fact]
         public void Director_StopsAtLocalSpawnLimit_AndAtGlobalNotDeadMaxUntilOneDies()
         {
             var go = Enemy(AIState.WaitingForTrigger).gameObject;
