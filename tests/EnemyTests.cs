@@ -375,21 +375,39 @@ namespace Game.Tests
 
         // ---- E9: waves
 
-        [Fact]
-        public void WaveLevel_StartsAWave_SpawnsIt_AndMovesOnWhenItIsDead()
+        WaveController Waves(GameObject prefab, Transform root, int perWave, params (string, object)[] fields)
         {
-            var prefab = Enemy(AIState.WaitingForTrigger);
-            prefab.transform.position = new Vector3(100, 0, 100);
-            var root = new GameObject("Root").transform;
-            NonPlayerRespawn Point() => Add<NonPlayerRespawn>(("_EnemyPrefab", prefab.gameObject), ("_EnemyAmount", 3), ("_SpawnRoot", root));
-            var number = Asset<IntVariable>();
-            var total = Asset<IntVariable>();
-            var log = new List<string>();
-            var waves = Add<WaveController>(("_Waves", new[]
+            NonPlayerRespawn Point() => Add<NonPlayerRespawn>(("_EnemyPrefab", prefab), ("_EnemyAmount", perWave), ("_SpawnRoot", root));
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData();
+            var all = new List<(string, object)>
+            {
+                ("_Waves", new[]
                 {
                     new WaveController.Wave { _WaveDelay = 5, _Items = new[] { Point() } },
                     new WaveController.Wave { _WaveDelay = 5, _Items = new[] { Point() } },
-                }), ("playerTarget", playerVar), ("_CurrentWaveNumber", number), ("_TotalEnemiesInCurrentWave", total), ("_OnWaveStarted", Counted(log, "wave")));
+                }),
+                ("playerTarget", playerVar), ("_SpawnRoot", root), ("_hubDataVariable", hub),
+            };
+            all.AddRange(fields);
+            return Add<WaveController>(all.ToArray());
+        }
+
+        GameObject WaveEnemyPrefab()
+        {
+            var prefab = Enemy(AIState.WaitingForTrigger);
+            prefab.transform.position = new Vector3(100, 0, 100);
+            return prefab.gameObject;
+        }
+
+        [Fact]
+        public void WaveLevel_StartsAWave_SpawnsIt_AndMovesOnWhenItIsDead()
+        {
+            var root = new GameObject("Root").transform;
+            var number = Asset<IntVariable>();
+            var total = Asset<IntVariable>();
+            var log = new List<string>();
+            var waves = Waves(WaveEnemyPrefab(), root, 3, ("_CurrentWaveNumber", number), ("_TotalEnemiesInCurrentWave", total), ("_OnWaveStarted", Counted(log, "wave")));
 
             waves.Set();
             Assert.Equal(0, number.Value);
@@ -406,6 +424,27 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.Equal(1, number.Value);
             Assert.Equal(0, root.childCount);
+        }
+
+        [Fact]
+        public void WaveSave_LoadedIntoFreshWaves_RespawnsItsEnemiesDeadOrAlive()
+        {
+            var prefab = WaveEnemyPrefab();
+            var first = new GameObject("Root").transform;
+            var waves = Waves(prefab, first, 2);
+            waves.gameObject.AddComponent<SaveIDComponent>().saveID = 5;
+            waves.Set();
+            EngineLoop.Run(5.2f);
+            first.GetChild(0).GetComponent<Health>().SetHealth(0);
+            EngineLoop.Step();
+            var record = waves.GetSaveData();
+
+            var root = new GameObject("Root2").transform;
+            var loaded = Waves(prefab, root, 2);
+            loaded.gameObject.AddComponent<SaveIDComponent>().saveID = 5;
+            loaded.LoadFromString(new GameData { levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { record } } });
+
+            Assert.Equal(new[] { true, false }, root.Cast<Transform>().Select(t => t.GetComponent<Health>().IsDead));
         }
 
         [Fact]
@@ -651,7 +690,7 @@ namespace Game.Tests
             var shown = Assert.Single(pivot.Value.transform.Cast<Transform>());
             Assert.Equal("Trike", shown.name);
             Assert.False(shown.GetComponent<SkinnedMeshRenderer>().enabled);
-            Time.timeScale = 0f;
+            TimeScaleController.IsGamePaused = true;
             EngineLoop.Run(0.1f);
             Assert.True(shown.GetComponent<SkinnedMeshRenderer>().enabled);
             EngineLoop.Run(3f);
