@@ -265,6 +265,37 @@ namespace Game.Tests
             Assert.Equal(walkerDest, walker.NavMeshAgentProperty.destination);
         }
 
+        [Fact]
+        public void FlyingEnemy_AttacksScentOnlyUnderOpenSkyOrAFlyingZone()
+        {
+            GameObject Roof(float x)
+            {
+                var roof = new GameObject("Roof") { layer = 18 };
+                roof.AddComponent<BoxCollider>();
+                roof.transform.position = new Vector3(x, 2.5f, 6.5f);
+                roof.transform.localScale = new Vector3(2, 1, 4);
+                return roof;
+            }
+            Roof(0);
+            Roof(10).AddComponent<FlyingZoneCollider>();
+            Scent(new Vector3(0, 0, 6));
+            Scent(new Vector3(0, 0, 7));
+            agentSpeed = 0f;
+            var enemy = Enemy(AIState.Waiting, ("_FlyingMask", (LayerMask)(1 << 18)), ("_TranstormAIStateInfo", new List<AIStateTransformData>
+            {
+                new AIStateTransformData { from = AIState.Waiting, to = AIState.WanderingFly },
+                new AIStateTransformData { from = AIState.WanderingFly, to = AIState.AttackFly },
+            }));
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.WanderingFly, enemy.currentAIState);
+
+            scents[0].transform.position = new Vector3(10, 0, 6);
+            scents[1].transform.position = new Vector3(10, 0, 7);
+            EngineLoop.Run(1f);
+            Assert.Equal(AIState.AttackFly, enemy.currentAIState);
+            Assert.Equal(new Vector3(10, 0, 6), enemy.NavMeshAgentProperty.destination);
+        }
+
         // ---- E5: burrowing wander
 
         [Fact]
