@@ -356,6 +356,20 @@ namespace Game.Tests
             Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
         }
 
+        [Fact]
+        public void LockOnAttack_FirstStandsAndAims_ThenChargesTheLockedScent()
+        {
+            Scent(new Vector3(0, 0, 7));
+            Scent(new Vector3(0, 0, 6));
+            var enemy = Enemy(AIState.AttackLock, ("_TargetTimeChange", 9f), ("_TargetTimeFirstPhasePercent", 0.5f), ("_TargetTimeSecondPhasePercent", 0.8f));
+            EngineLoop.Run(2f);
+            Assert.Equal(Vector3.zero, enemy.transform.position);
+
+            EngineLoop.Run(1f);
+            Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
+            Assert.True(enemy.transform.position.z > 1f);
+        }
+
         // ---- E7: vine snare
 
         [Fact]
