@@ -9,6 +9,8 @@ namespace I2.Loc
         static readonly Dictionary<string, Dictionary<string, string>> s_Terms = new Dictionary<string, Dictionary<string, string>>();
         static string s_Code = "en";
 
+        static LocalizationManager() { EngineLoop.ResetHook += () => { s_Terms.Clear(); s_Code = "en"; }; }
+
         public static string CurrentLanguageCode
         {
             get => s_Code;

@@ -8,7 +8,8 @@ namespace TMPro
 
     public class TMP_Text : MaskableGraphic
     {
-        public virtual string text { get; set; } = "";
+        [SerializeField] string m_text = "";
+        public virtual string text { get => m_text; set => m_text = value; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.Left;
         public bool enableWordWrapping { get; set; } = true;
         Mesh m_Mesh;

@@ -13,13 +13,15 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public Sprite sprite { get; set; }
+        [SerializeField] Sprite m_Sprite;
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public bool preserveAspect { get; set; }
     }
 
     public class Text : MaskableGraphic
     {
-        public virtual string text { get; set; } = "";
+        [SerializeField] string m_Text = "";
+        public virtual string text { get => m_Text; set => m_Text = value; }
         public int fontSize { get; set; } = 14;
     }
 }
