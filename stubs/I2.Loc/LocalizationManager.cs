@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's LocalizationManager: terms per language code added by the host; a missing text gives back the term itself.
+// Stand-in for I2 Localization's LocalizationManager: terms per language code added by the host; a missing text gives back the term itself; switching the language re-localizes live Localize components.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,10 +9,12 @@ namespace I2.Loc
         static readonly Dictionary<string, Dictionary<string, string>> s_Terms = new Dictionary<string, Dictionary<string, string>>();
         static string s_Code = "en";
 
+        static LocalizationManager() { EngineLoop.ResetHook += () => { s_Terms.Clear(); s_Code = "en"; }; }
+
         public static string CurrentLanguageCode
         {
             get => s_Code;
-            set => s_Code = value;
+            set { s_Code = value; foreach (var localize in Object.FindObjectsOfType<Localize>()) localize.OnLocalize(true); }
         }
 
         // Host side: load texts.

@@ -18,3 +18,5 @@ namespace Demo._10_Kart.Scripts { }
 namespace UG.Scripts.HighlightSubsystem { }
 namespace RandomNameGenerator { }
 namespace Sounds { }
+namespace UnityEngine.Rendering.PostProcessing { }
+namespace DarkTonic.MasterAudio { }

@@ -41,6 +41,7 @@ namespace UnityEngine
         public float farClipPlane { get => m_Far; set => m_Far = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
+        public Vector2 lensShift { get; set; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         /// <summary>Perspective or, for an orthographic camera (set in the scene), orthographic projection
@@ -196,6 +197,8 @@ namespace UnityEngine
         public bool receiveShadows { get => m_ReceiveShadows; set => m_ReceiveShadows = value; }
         public Rendering.ShadowCastingMode shadowCastingMode { get => m_ShadowCastingMode; set => m_ShadowCastingMode = value; }
     }
+
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class MeshFilter : Component
     {
