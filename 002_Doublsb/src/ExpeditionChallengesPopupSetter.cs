@@ -42,9 +42,9 @@ public class ExpeditionChallengesPopupSetter : MonoBehaviour
         // headers keep their scene text.
         var requiredCrisisFormat = I2.Loc.LocalizationManager.GetTranslation("EXPEDITION_TIER")?.ToUpper();
 
-        requiredCrisis1.Set(AlgorithmsHolder.GetRequredCrisisLevelForTier(TierType.Tier1));
-        requiredCrisis2.Set(AlgorithmsHolder.GetRequredCrisisLevelForTier(TierType.Tier2));
-        requiredCrisis3.Set(AlgorithmsHolder.GetRequredCrisisLevelForTier(TierType.Tier3));
+        requiredCrisis1.Set(AlgorithmsHolder.GetRequredCrisisLevelForTier(TierType.Tier1), null);
+        requiredCrisis2.Set(AlgorithmsHolder.GetRequredCrisisLevelForTier(TierType.Tier2), null);
+        requiredCrisis3.Set(AlgorithmsHolder.GetRequredCrisisLevelForTier(TierType.Tier3), null);
 
         if (!string.IsNullOrEmpty(requiredCrisisFormat))
         {

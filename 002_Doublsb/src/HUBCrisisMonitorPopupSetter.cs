@@ -180,7 +180,7 @@ public class HUBCrisisMonitorPopupSetter : MonoBehaviour
                             // Kills count only from the first bestiary entry that matches the tag.
                             // With no tag, or no match, the count is 0, so the requirement can
                             // only be met when its value is 0.
-                            if (requirement.dinoTag != DinosaurusTag.None)
+                            if (requirement.dinoTag != EnemyInfo.DinoTag.None)
                             {
                                 for (int j = 0; j < _hubDataVariable.Value.unlockedBestiary.Count; j++)
                                 {

@@ -506,7 +506,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                     {
                         switch (mod.modiffierType)
                         {
-                            case ModiffierType.Lvl:
+                            case ModiffierType.PlayerLevel:
                             {
                                 // A level modifier shows as unlocked once the player level is at
                                 // least mod.level - 1. For example, with player level 4, a

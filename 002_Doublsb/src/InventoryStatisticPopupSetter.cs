@@ -93,15 +93,15 @@ public class InventoryStatisticPopupSetter : MonoBehaviour
             onSecretsCounterrSet?.Invoke($"{_SecretCounter.Value}/{_LevelSecretAmount}");
             
             // Only the four card item kinds count, and duplicates in the collection count each
-            // time; for example, two GoldCard entries plus one RedCard give 3.
+            // time; for example, two YellowCard entries plus one RedCard give 3.
             int countedCards = 0;
             for (int i = 0; i < _ItemCollection.List.Count; i++)
             {
-                var tempItem = (ItemInfo)_ItemCollection.List[i];
-                if (tempItem == ItemInfo.GoldCard ||
-                    tempItem == ItemInfo.WhiteCard ||
-                    tempItem == ItemInfo.BlackCard ||
-                    tempItem == ItemInfo.RedCard)
+                var tempItem = (TalnoDex.Scripts.Collectable.CollectionType)_ItemCollection.List[i];
+                if (tempItem == TalnoDex.Scripts.Collectable.CollectionType.YellowCard ||
+                    tempItem == TalnoDex.Scripts.Collectable.CollectionType.BlueCard ||
+                    tempItem == TalnoDex.Scripts.Collectable.CollectionType.BlackCard ||
+                    tempItem == TalnoDex.Scripts.Collectable.CollectionType.RedCard)
                 {
                     countedCards++;
                 }
