@@ -19,6 +19,16 @@ namespace Game.Tests
             hub.Value = new GameData.HubSaveData();
             Add<HUBController>(("HubDataVariable", hub));
             Add<TimeScaleController>();
+            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
+            System.IO.Directory.CreateDirectory(folder);
+            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_level_test.sav", SaveFilePath = folder });
+        }
+
+        static List<string> Texts(UnityEngine.Events.UnityEvent<string> e)
+        {
+            var list = new List<string>();
+            e.AddListener(list.Add);
+            return list;
         }
 
         static T Make<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
@@ -28,6 +38,7 @@ namespace Game.Tests
         {
             var level = Asset<LevelInfo>();
             level.levelName = "L1";
+            level.levelNameKey = "L1_NAME";
             level.levelType = type;
             level.fogInfo = new FogDataInfo { fogParameters = new[] { new FogDataInfo.FogParameters { MinDist = 10, MaxDist = 40 } } };
             level.boundaryInfo = new BoundaryInfo();
@@ -421,6 +432,160 @@ namespace Game.Tests
             Assert.True(floor.isMapSet);
             Assert.InRange(camera.orthographicSize, 5f, 12f);
             Assert.NotEqual(Color.black, rooms[0].PivotAnim.GetComponent<MeshRenderer>().material.color);
+        }
+
+        // ---- F4: on to the next level or the hub
+
+        [Fact]
+        public void LevelFinished_MovesToTheNextEpisodesLevel_AndPicksItsChallenges()
+        {
+            var (finished, current, episodes, challenges) = Finisher();
+            var moved = Asset<BoolVariable>();
+            EngineLoop.SetField(finished, "_IsMoveToNextLevel", moved);
+            int events = 0;
+            ((UnityEngine.Events.UnityEvent)typeof(LevelFinishedController).GetField("onLevelFinished", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(finished)).AddListener(() => events++);
+
+            finished.LevelFinished();
+
+            Assert.Same(episodes[1], current.Value);
+            Assert.Single(challenges.List);
+            Assert.Equal(1, hub.Value.selectedEpisodeUI);
+            Assert.Equal(1, events);
+            Assert.True(moved.Value);
+            Assert.False(finished.ForceLevelLoad("unknown"));
+            Assert.True(finished.ForceLevelLoad("L1"));
+            Assert.Same(episodes[0], current.Value);
+        }
+
+        [Fact]
+        public void LevelFinished_AfterTheLastLevel_EndsTheEarlyAccessGame_AndPlayHubGoesHome()
+        {
+            var (finished, current, episodes, _) = Finisher();
+            current.Value = episodes[1];
+            var hubLevel = Asset<LevelInfo>();
+            EngineLoop.SetField(finished, "_HubLevel", hubLevel);
+
+            finished.LevelFinished();
+            Assert.Same(episodes[1], current.Value);
+            Assert.True(FBPP.HasKey("ENABLE_ENDLESS_MODE"));
+
+            finished.PlayHub();
+            Assert.Same(hubLevel, current.Value);
+        }
+
+        (LevelFinishedController, LevelInfoVariable, List<LevelInfo>, ExpeditionChallengeCollection) Finisher()
+        {
+            var levels = new List<LevelInfo> { NewLevel(LevelType.Story), NewLevel(LevelType.Story) };
+            levels[0].name = "L1";
+            levels[1].name = "L2";
+            levels[1].challengeLevelInfo = new ChallengeLevelInfo { hardcodedChallenges = new List<ExpeditionChallengeInfo> { Hunting(1) } };
+            var database = Asset<EpisodesDatabase>();
+            database.items = levels.Select(l =>
+            {
+                var episode = Asset<EpisodeInfo>();
+                episode.levels = new List<EpisodeInfo.LevelInfoWrapper> { new EpisodeInfo.LevelInfoWrapper { level = l } };
+                return episode;
+            }).ToList();
+            var current = Asset<LevelInfoVariable>();
+            current.Value = levels[0];
+            var challenges = Asset<ExpeditionChallengeCollection>();
+            var finished = Add<LevelFinishedController>(("_CurrentLevel", current), ("_EpisodesDatabase", database), ("_hubDataVariable", hub),
+                ("_challengeCollections", challenges));
+            return (finished, current, levels, challenges);
+        }
+
+        // ---- F5: results screen
+
+        [Fact]
+        public void ResultsScreen_ShowsKillsAndPaddedPoints_AndHidesNextLevelOnExpeditions()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Expedition);
+            var next = new GameObject("Next");
+            var popup = Add<LevelEndInfoPopupSetter>(new GameObject(), ("_KillCounter", Int(7)), ("_TotalPoints", Int(42)), ("_LevelInfo", current),
+                ("_ExpeditionTimer", Int(75)), ("challengesPivot", new GameObject()), ("nextLevelButtonPivot", next), ("buttonLayoutGroup", Make<VerticalLayoutGroup>()));
+            var kills = Texts((UnityEngine.Events.UnityEvent<string>)Field(popup, "onKillTextSet"));
+            var points = Texts((UnityEngine.Events.UnityEvent<string>)Field(popup, "onPointsTextSet"));
+            var timer = Texts((UnityEngine.Events.UnityEvent<string>)Field(popup, "onLevelTimerSet"));
+
+            EngineLoop.Step();
+
+            Assert.Equal(new[] { "7" }, kills);
+            Assert.Equal(new[] { "+0042" }, points);
+            Assert.Equal(new[] { "01:15" }, timer);
+            Assert.False(next.activeSelf);
+            Assert.True(AudioListener.pause);
+        }
+
+        static object Field(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null) return f.GetValue(target);
+            }
+            return null;
+        }
+
+        // ---- F6: wave results and bests
+
+        [Fact]
+        public void WaveResults_ShowTheWaveReached_AndRecordBestsOnce()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Wave);
+            var popup = Add<WaveInfoPopupSetter>(new GameObject(), ("_KillCounter", Int(12)), ("_TotalPoints", Int(42)), ("_CurrentWaveNumber", Int(4)),
+                ("_LevelTimer", Int(30)), ("_levelIndo", current), ("hubData", hub));
+            var kills = Texts((UnityEngine.Events.UnityEvent<string>)Field(popup, "onKillTextSet"));
+            var wave = Texts((UnityEngine.Events.UnityEvent<string>)Field(popup, "onCurrentWaveNumberSet"));
+
+            EngineLoop.Step();
+            popup.Set();
+
+            Assert.Equal(new[] { "12", "12" }, kills);
+            Assert.Equal("5", wave[0]);
+            var record = hub.Value.GetLevelInfoSaveData("L1");
+            Assert.Equal((12, 4, 42, 2), (record.killCounter, record.waveCounter, record.totalPoints, record.finishCounter));
+            Assert.Equal(42, hub.Value.collectedPoints);
+        }
+
+        // ---- F13: expedition tier choice
+
+        [Fact]
+        public void ExpeditionTiers_UnlockByCrisisLevel_AndPlayingATierPicksItsChallenges()
+        {
+            hub.Value.crisisLevel = 3;
+            var selected = Asset<LevelInfoVariable>();
+            selected.Value = NewLevel(LevelType.Expedition);
+            var tier1 = Hunting(1); tier1._TierType = TierType.Tier1;
+            var tier2 = Hunting(2); tier2._TierType = TierType.Tier2;
+            selected.Value.challengeLevelInfo = new ChallengeLevelInfo { hardcodedChallenges = new List<ExpeditionChallengeInfo> { tier1, tier2 } };
+            var tier = Asset<TierTypeVariable>();
+            var challenges = Asset<ExpeditionChallengeCollection>();
+            var selects = new SelectChallenge[3];
+            var canvases = new CanvasGroup[3];
+            var fields = new List<(string, object)> { ("selectedLevelInfoVariable", selected), ("hubDataVariable", hub), ("_TierTypeVariable", tier), ("challengeCollections", challenges) };
+            for (int i = 0; i < 3; i++)
+            {
+                selects[i] = Add<SelectChallenge>();
+                canvases[i] = Make<CanvasGroup>();
+                var modifier = Add<ModdifierUI>(("_iconElements", new List<ModdifierUI_IconElement>()), ("questionMarks", new List<GameObject>()), ("levelText", Make<TMPro.TextMeshProUGUI>()));
+                fields.AddRange(new (string, object)[] { ($"tier{i + 1}Challenges", selects[i]), ($"tier{i + 1}Canvas", canvases[i]), ($"requiredCrisis{i + 1}", modifier),
+                    ($"tier{i + 1}Locked", new GameObject()), ($"requireCrisisTier{i + 1}_Header", Make<TMPro.TextMeshProUGUI>()) });
+            }
+            var popup = Add<ExpeditionChallengesPopupSetter>(fields.ToArray());
+            EngineLoop.Step();
+
+            Assert.Equal(new[] { 1f, 1f, 0.25f }, canvases.Select(c => c.alpha));
+            hub.Value.crisisLevel = 2;
+            Add<ExpeditionChallengesPopupSetter>(fields.ToArray());
+            EngineLoop.Step();
+            Assert.Equal(new[] { 1f, 0.25f, 0.25f }, canvases.Select(c => c.alpha));
+
+            selects[0].Click();
+            Assert.Equal(TierType.Tier1, tier.Value);
+            Assert.Equal(new ExpeditionChallengeInfo[] { tier1 }, challenges.List.Cast<ExpeditionChallengeInfoHolder>().Select(c => c._Info));
         }
     }
 }

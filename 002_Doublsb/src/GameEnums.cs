@@ -249,5 +249,6 @@ public enum VHS_Type
     NightOfTheDead = 7,
     WhiteZombie = 8,
     ItsAlive = 9,
-    SnowCreature = 10
+    SnowCreature = 10,
+    Loreta_intro_complex = 11
 }

@@ -102,7 +102,7 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
             if (i < _vhsCollectionDatabase.vhs.Count)
             {
                 // This tape type counts as unlocked even when it is not in the found list.
-                if (_hubDataVariable.Value.foundVHS.Contains(_vhsCollectionDatabase.vhs[i]._VhsType) || _vhsCollectionDatabase.vhs[i]._VhsType == VHSCollectionType.Loreta_intro_complex)
+                if (_hubDataVariable.Value.foundVHS.Contains(_vhsCollectionDatabase.vhs[i]._VhsType) || _vhsCollectionDatabase.vhs[i]._VhsType == VHS_Type.Loreta_intro_complex)
                 {
                     tmpVHS_Info = _vhsCollectionDatabase.vhs[i];
 
