@@ -518,6 +518,32 @@ namespace Game.Tests
             Assert.True(AudioListener.pause);
         }
 
+        // A screen as the scene holds it: every serialized object and component field (a child, with its own
+        // fields filled, two levels deep), asset and event field that the test does not set gets a fresh one.
+        static T Ui<T>(params (string field, object value)[] fields) where T : Component => (T)Ui(typeof(T), 2, fields);
+
+        static Component Ui(System.Type type, int depth, params (string field, object value)[] fields)
+        {
+            var go = new GameObject(type.Name);
+            go.SetActive(false);
+            var c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+            foreach (var (field, value) in fields) EngineLoop.SetField(c, field, value);
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(c) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    object child = null;
+                    if (f.FieldType == typeof(GameObject)) child = new GameObject(f.Name);
+                    else if (depth > 0 && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) child = Ui(f.FieldType, depth - 1);
+                    if (child == null) continue;
+                    f.SetValue(c, child);
+                    (child as GameObject ?? ((Component)child).gameObject).transform.SetParent(go.transform);
+                }
+            FillAssets(c);
+            go.SetActive(true);
+            return c;
+        }
+
         static object Field(object target, string name)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -586,6 +612,83 @@ namespace Game.Tests
             selects[0].Click();
             Assert.Equal(TierType.Tier1, tier.Value);
             Assert.Equal(new ExpeditionChallengeInfo[] { tier1 }, challenges.List.Cast<ExpeditionChallengeInfoHolder>().Select(c => c._Info));
+        }
+
+        // ---- F10: character stat upgrade
+
+        [Fact]
+        public void StatUpgrade_SpendsTheLevelCost_AndRaisesTheStat_UntilPointsRunShort()
+        {
+            hub.Value.collectedPoints = 1500;
+            var difficulty = Asset<DifficultyLevelVariable>();
+            difficulty.Value = DifficultyLevel.Standard;
+            var popup = Ui<HUBUpgradeCharacterPopupSetter>(("hubDataVariable", hub), ("difficultyLevelVariable", difficulty));
+            EngineLoop.Step();
+            var vitality = (SelectItem)Field(popup, "vitalityButton");
+            var noPoints = (GameObject)Field(popup, "noPointsInfo");
+
+            vitality.Click();
+            popup.Upgrade();
+
+            Assert.Equal(500, hub.Value.collectedPoints);
+            Assert.Equal(1, hub.Value.vitalityLevel);
+            Assert.Equal("11", ((TMPro.TextMeshProUGUI)Field(popup, "vitalityLevelText")).text);
+            Assert.Equal("2", ((Text)Field(popup, "levelText")).text);
+            Assert.Equal("0500", ((Text)Field(popup, "pointsText")).text);
+            Assert.True(noPoints.activeSelf);
+
+            popup.Upgrade();
+            Assert.Equal((500, 1), (hub.Value.collectedPoints, hub.Value.vitalityLevel));
+        }
+
+        // ---- F11: crisis monitor
+
+        [Fact]
+        public void CrisisMonitor_ShowsRequirementProgress_AndUpgradeSpendsThem()
+        {
+            hub.Value.unlockedItems.AddRange(new[] { ItemID.Scrap, ItemID.Scrap, ItemID.Scrap });
+            hub.Value.collectedPoints = 150;
+            var difficulty = Asset<DifficultyLevelVariable>();
+            difficulty.Value = DifficultyLevel.Standard;
+            var requirements = Asset<CrisisLevelRequirementsDatabase>();
+            requirements.data = new List<CrisisLevelRequirements> { new CrisisLevelRequirements { level = 1, isAvailable = true, requirements = new List<CrisisSingleRequirement> {
+                new CrisisSingleRequirement { requirementType = CrisisSingleRequirement.RequirementType.Item, itemID = ItemID.Scrap, value = 2 },
+                new CrisisSingleRequirement { requirementType = CrisisSingleRequirement.RequirementType.Score, value = 100 },
+                new CrisisSingleRequirement { requirementType = CrisisSingleRequirement.RequirementType.KillEnemy, dinoTag = EnemyInfo.DinoTag.Velociraptor, value = 0 } } } };
+            var row = Ui<CrisisRequirementUI>();
+            var content = (RectTransform)Ui(typeof(RectTransform), 0);
+            var popup = Ui<HUBCrisisMonitorPopupSetter>(("_hubDataVariable", hub), ("_difficultyLevelVariable", difficulty),
+                ("_crisisLevelRequirementsDatabase", requirements), ("requirementUI_prefab", row), ("contentRectTransform", content));
+            EngineLoop.Step();
+
+            var progress = content.GetComponentsInChildren<CrisisRequirementUI>().Select(r => ((TMPro.TextMeshProUGUI)Field(r, "_ProgressCompletedTextMesh")).text);
+            Assert.Equal(new[] { "(2/2)", "(100/100)", "(0/0)" }, progress);
+            Assert.True(((GameObject)Field(popup, "increaseButton")).activeSelf);
+
+            popup.Upgrade();
+
+            Assert.Equal(1, hub.Value.crisisLevel);
+            Assert.Equal(50, hub.Value.collectedPoints);
+            Assert.Equal(new[] { ItemID.Scrap }, hub.Value.unlockedItems);
+            Assert.True(((GameObject)Field(popup, "fullyUpgradeLabelElement")).activeSelf);
+        }
+
+        // ---- F19: character stats page
+
+        [Fact]
+        public void StatsPage_ShowsLevelsPointsAndCrisis()
+        {
+            hub.Value.vitalityLevel = 3;
+            hub.Value.collectedPoints = 42;
+            hub.Value.crisisLevel = 2;
+            var page = Ui<InventoryCharacterStatsPopupSetter>(("hubDataVariable", hub));
+            EngineLoop.Step();
+
+            Assert.Equal("13", ((TMPro.TextMeshProUGUI)Field(page, "vitalityLevelText")).text);
+            Assert.Equal("0042", ((Text)Field(page, "pointsText")).text);
+            Assert.Equal("4", ((Text)Field(page, "levelText")).text);
+            Assert.Equal("2", ((Text)Field(page, "crisisText")).text);
+            Assert.Equal(AlgorithmsHolder.GetPlayerVitalityValue(3) + "HP", ((Text)Field(Field(page, "vitalityInfo"), "valueText")).text);
         }
     }
 }
