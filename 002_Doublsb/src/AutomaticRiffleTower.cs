@@ -132,9 +132,6 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 			// object's position instead.
 			RotateTowards(hit.collider != null ? hit.point : cachedObject.gameObject.transform.position);
 
-			// Hit delay counts down by 1 per frame here and again by DeltaTime further down, so
-			// the fire interval depends on frame rate.
-			cachedHitDelay--;
 
 
 			if (cachedHitDelay <= 0)
@@ -195,7 +192,8 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 		if (saveData != null)
 		{
 			saveData.radians = cachedRadians;
-			saveData.delayAfterKill = this.delayAfterKill;
+			saveData.delayAfterKill = cachedDelayAfterKill;
+			saveData.hitDelay = cachedHitDelay;
 		}
 	}
 

@@ -217,8 +217,8 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
             gameObject.SetActive(false);
             return;
         }
-        // A chest with TierType.None shows in every tier.
-        if (_levelTierType.Value != tierType && tierType != TierType.None)
+        // A chest with TierType.Default shows in every tier.
+        if (_levelTierType.Value != tierType && tierType != TierType.Default)
         {
             gameObject.SetActive(false);
             return;
@@ -240,7 +240,7 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
 
                 if (myRandomVal < spawnChanceRandomization && collectableToSpawn != null && collectableToSpawn.Length > 0)
                 {
-                    var rndIndex = Random.Range(0, collectableToSpawn.Length - 1);
+                    var rndIndex = Random.Range(0, collectableToSpawn.Length);
                     var collectable = collectableToSpawn[rndIndex];
                     spawnedCollectable = Instantiate(collectable, spawnPivot.gameObject.transform);
                     spawnedCollectable.GetComponent<SphereCollider>().enabled = false;
@@ -257,7 +257,7 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
                     // isSpawned is already true.
                     if (fallackCollectablesToSpawn != null && fallackCollectablesToSpawn.Length > 0 && !possibleEmpty)
                     {
-                        var rndInd = Random.Range(0, fallackCollectablesToSpawn.Length - 1);
+                        var rndInd = Random.Range(0, fallackCollectablesToSpawn.Length);
                         var collectable = fallackCollectablesToSpawn[rndInd];
                         spawnedCollectable = Instantiate(collectable, spawnPivot.gameObject.transform);
                         spawnedCollectable.GetComponent<SphereCollider>().enabled = false;

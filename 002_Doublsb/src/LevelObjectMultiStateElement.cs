@@ -92,6 +92,7 @@ public class LevelObjectMultiStateElement : MonoBehaviour, ISaveLoadObject, IObj
                             saveData = (LeaverObjectMultiStatelementSaveData)item;
                             
                             CurrentPhase = saveData.currentPhase;
+                            SetPhase();
                         }
                         return;
                     }
@@ -116,6 +117,7 @@ public class LevelObjectMultiStateElement : MonoBehaviour, ISaveLoadObject, IObj
             CurrentPhase = 0;
         }
         
+        saveData.currentPhase = CurrentPhase;
         SetPhase();
     }
 

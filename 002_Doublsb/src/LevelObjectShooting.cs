@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Popcron.Gizmos;
 using ScriptableObjectArchitecture;
 using UnityEngine;
 using System.Collections.Generic;

@@ -190,10 +190,7 @@ public class PowerCircuit : MonoBehaviour, IObjectInteractable, ISaveLoadObject
             // maxObstacleAmount must not exceed the number of free positions.
             for (int i = 0; i < maxObstacleAmount; i++)
             {
-                // The int overload of Random.Range excludes its upper bound. With Count-1 as the
-                // bound, the last remaining position is never picked, and with one position left,
-                // Range(0, 0) returns 0.
-                var next = Random.Range(0, possibleVectors.Count-1);
+                var next = Random.Range(0, possibleVectors.Count);
                 var chosen = possibleVectors[next];
                 possibleVectors.RemoveAt(next);
                 chosenPositions.Add(chosen);

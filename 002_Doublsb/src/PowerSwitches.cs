@@ -165,12 +165,9 @@ public class PowerSwitches : MonoBehaviour, IObjectInteractable, ISaveLoadObject
         }
     }
 
-    /// <summary>
-    /// Completion does not set CurrentState to Done, so a save taken after completion still records
-    /// the state that was current at that time.
-    /// </summary>
     private void Complete()
     {
+        CurrentState = PowerSwitchesState.Done;
         startPiv.SetActive(false);
         phasesPiv.SetActive(false);
         accessGrantedPiv.SetActive(true);

@@ -7,6 +7,8 @@ namespace DG.Tweening
 {
     public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
     public enum LoopType { Restart, Yoyo }
+    public enum PathType { Linear, CatmullRom, CubicBezier }
+    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
 
     public abstract class Tween
     {
@@ -105,4 +107,43 @@ namespace DG.Tweening
         }
     }
 
+    /// <summary>Moves a transform along waypoints, each part taking the same share of the time: straight lines,
+    /// or for CubicBezier groups of three (waypoint, its in control point, its out control point).</summary>
+    public class PathTween : Tween
+    {
+        readonly Transform m_Target;
+        readonly Vector3[] m_Path;
+        readonly bool m_Bezier;
+        Vector3 m_Start;
+        bool m_Started;
+
+        internal PathTween(Transform target, Vector3[] path, float duration, PathType type) : base(duration)
+        {
+            m_Target = target;
+            m_Path = path;
+            m_Bezier = type == PathType.CubicBezier;
+        }
+
+        protected override void Apply(float t)
+        {
+            if (!m_Started) { m_Start = m_Target.position; m_Started = true; }
+            int step = m_Bezier ? 3 : 1, parts = m_Path.Length / step;
+            if (parts == 0) return;
+            float f = t * parts;
+            int i = Mathf.Min((int)f, parts - 1);
+            float u = f - i;
+            Vector3 from = i == 0 ? m_Start : m_Path[i * step - step], to = m_Path[i * step];
+            if (!m_Bezier) { m_Target.position = Vector3.Lerp(from, to, u); return; }
+            Vector3 c1 = m_Path[i * step + 1], c2 = m_Path[i * step + 2];
+            float v = 1f - u;
+            m_Target.position = v * v * v * from + 3f * v * v * u * c1 + 3f * v * u * u * c2 + u * u * u * to;
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        public static PathTween DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear,
+            PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
+            => new PathTween(target, path, duration, pathType);
+    }
 }

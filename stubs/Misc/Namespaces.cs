@@ -14,3 +14,7 @@ namespace Demo._10_Kart.Scripts { }
 namespace UG.Scripts.HighlightSubsystem { }
 namespace RandomNameGenerator { }
 namespace Sounds { }
+namespace Lean.Pool { }
+namespace LeTai.Asset.TranslucentImage { }
+namespace Coffee.UIExtensions { }
+namespace DarkTonic.MasterAudio { }

@@ -11,5 +11,6 @@ namespace Popcron
 
         public static void Line(Vector3 a, Vector3 b, Color? color = null, bool dashed = false) { }
         public static void Ray(Vector3 from, Vector3 direction, Color? color = null, bool dashed = false) { }
+        public static void Cube(Vector3 position, Quaternion rotation, Vector3 size, Color? color = null, bool dashed = false) { }
     }
 }

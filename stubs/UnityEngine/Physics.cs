@@ -253,6 +253,9 @@ namespace UnityEngine
         static Rigidbody() { Physics.Init(); }
 
         public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float drag { get; set; }
+        public bool useGravity { get; set; } = true;
         public float mass { get => m_Mass; set => m_Mass = value; }
         public void AddForce(Vector3 force) => m_Force += force;
 

@@ -188,6 +188,14 @@ namespace UnityEngine
         public Rendering.ShadowCastingMode shadowCastingMode { get => m_ShadowCastingMode; set => m_ShadowCastingMode = value; }
     }
 
+    /// <summary>A line through points; keeps the points, draws nothing.</summary>
+    public class LineRenderer : Renderer
+    {
+        [SerializeField] Vector3[] m_Positions = new Vector3[2];
+        public bool useWorldSpace { get; set; } = true;
+        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
+    }
+
     public class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
@@ -343,6 +351,7 @@ namespace UnityEngine
         public float intensity { get => m_Intensity; set => m_Intensity = value; }
         public float range { get => m_Range; set => m_Range = value; }
         public LightShadows shadows { get => m_Shadows; set => m_Shadows = value; }
+        public Color color { get; set; } = Color.white;
     }
 
     /// <summary>Scene fog settings; back to the engine's defaults on EngineLoop.Reset.</summary>

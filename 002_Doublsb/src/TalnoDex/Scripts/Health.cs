@@ -47,6 +47,20 @@ namespace TalnoDex.Scripts
         }
 
         /// <summary>
+        /// Takes damage from a weapon, hazard or enemy and runs the death reaction at zero. The
+        /// source and the kind flags (poison, blackout, ...) do not change the amount taken.
+        /// </summary>
+        public void InflictDamage(float damage, Object source, Vector3 point, string sourceName, bool poison = false,
+            bool blackout = false, bool b3 = false, bool b4 = false, bool b5 = false, EnemyInfo.DinoTag dinoTag = EnemyInfo.DinoTag.None)
+        {
+            if (IsDead)
+                return;
+
+            HealthCount = Mathf.Clamp(HealthCount - damage, 0f, _MaximumHealth);
+            CheckDestroyed();
+        }
+
+        /// <summary>
         /// Runs the death reaction once when the count has reached zero.
         /// </summary>
         public void CheckDestroyed()

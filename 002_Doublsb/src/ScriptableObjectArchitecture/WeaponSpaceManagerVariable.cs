@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace ScriptableObjectArchitecture
+{
+    [CreateAssetMenu(fileName = "WeaponSpaceManagerVariable.asset", menuName = "Game Variables/Weapon Space Manager", order = 121)]
+    public class WeaponSpaceManagerVariable : BaseVariable<WeaponSpaceManager> { }
+}
