@@ -158,10 +158,11 @@ public static class AlgorithmsHolder
     }
 
     /// <summary>
-    /// Timed riddles run faster on harder difficulties, like the damage taken.
+    /// Percent of a riddle's pipe cell filled per second: two seconds a cell on Standard, faster on
+    /// harder difficulties, like the damage taken.
     /// </summary>
     public static float GetRiddleMultiplierSpeed(DifficultyLevel difficultyLevel)
     {
-        return GetDifficulityMultiplier(difficultyLevel);
+        return 50f * GetDifficulityMultiplier(difficultyLevel);
     }
 }
