@@ -15,7 +15,7 @@ namespace Game.Tests
     /// <summary>Area D: secrets, ladder, water, floors, shooting gallery, boss valve, turret, decorations, hazards, relays, conditions.</summary>
     public class LevelHazardTests
     {
-        const int ThirdPerson = 8, Laser = 9;
+        const int ThirdPerson = 9, Laser = 10;
 
         public LevelHazardTests()
         {
