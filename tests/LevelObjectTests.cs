@@ -108,6 +108,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DoorAndLever_AreUsedThroughThePlayersInteractionRay()
+        {
+            Hub();
+            var items = Asset<IntCollection>();
+            var lever = Add<LevelObjecLeaver>(("_ItemCollection", items), ("_collectionType", CollectionType.RedCard));
+            var door = MakeDoor(items);
+            door.transform.position = new Vector3(5, 0, 5);
+            var eyes = Kit.Eyes();
+            lever.SetIsInRange(true);
+            door.SetIsInRange(true);
+
+            Kit.Use(eyes, door);
+            Assert.False(door._isOpen);
+            Kit.Use(eyes, lever);
+            Kit.Use(eyes, door);
+
+            Assert.True(lever.WasInteracted);
+            Assert.True(door._isOpen);
+        }
+
+        [Fact]
         public void Door_StaysShutWithoutItsItem_AndAPassIsUsedUpOnce()
         {
             Hub(ItemID.ShootingRangePass);
