@@ -264,6 +264,25 @@ namespace Game.Tests
             Assert.Single(triggered);
         }
 
+        [Fact]
+        public void BossValve_SavedMidStream_ResumesTheStreamOnLoad()
+        {
+            var valve = Kit.Id(Add<BossBattleZawor>(("StreamTime", 10f)), 30);
+            EngineLoop.Step();
+            valve.SetIsInRange(true);
+            valve.Interact();
+            EngineLoop.Run(4.5f);
+
+            var save = Kit.Saved(valve);
+            var fresh = Kit.Id(Add<BossBattleZawor>(("StreamTime", 10f)), 30);
+            var cooldown = Kit.Log(fresh, "onCooldownStart");
+            fresh.LoadFromString(save);
+            EngineLoop.Run(4.5f);
+            Assert.Empty(cooldown);
+            EngineLoop.Run(1f);
+            Assert.Single(cooldown);
+        }
+
         // ---- D31: laser turret
 
         static (AutomaticRiffleTower tower, Health target) MakeTurret(int saveID = 31)

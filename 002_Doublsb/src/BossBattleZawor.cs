@@ -91,6 +91,9 @@ public class BossBattleZawor : MonoBehaviour, ISaveLoadObject, IObjectInteractab
 
     public BaseSaveData GetSaveData()
     {
+        saveData._streamTime = (int)_streamTime;
+        saveData._cooldownTime = (int)_cooldownTime;
+        saveData._zaworState = _zaworState;
         return saveData;
     }
 
