@@ -209,7 +209,9 @@ namespace Game.Tests
             var pistol = Asset<Weapon>();
             pistol.AmmoProperty = ammo;
             var weapons = Asset<WeaponSpaceManagerVariable>();
-            weapons.Value = new WeaponSpaceManager { Weapons = { pistol }, WeaponRuntimeHandlers = { new WeaponRuntimeHandler { IsWeaponEnabled = true, WeaponAmmoCount = 25 } } };
+            weapons.Value = Add<WeaponSpaceManager>();
+            weapons.Value.Weapons.Add(pistol);
+            weapons.Value.WeaponRuntimeHandlers.Add(new WeaponRuntimeHandler { IsWeaponEnabled = true, WeaponAmmoCount = 25 });
             var light = new GameObject("green");
             light.SetActive(false);
             var collectable = Add<Collectable>();

@@ -2,21 +2,17 @@ using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
-/// Gives the tweens on the listed objects one duration before their animation is built.
+/// Gives every tween manager on the target (this object when unset) one duration before its
+/// tweens are built.
 /// </summary>
 public class AnimationDurationSetter : MonoBehaviour
 {
-    [SerializeField] private GameObject[] targets;
+    [SerializeField] private GameObject target;
     [SerializeField] private float duration = 1f;
 
     public void Set()
     {
-        if (targets == null) return;
-        foreach (var target in targets)
-        {
-            if (target == null) continue;
-            foreach (var tween in target.GetComponents<ITweensManager>())
-                tween.SetDuration(duration);
-        }
+        foreach (var tweensManager in (target != null ? target : gameObject).GetComponents<ITweensManager>())
+            tweensManager.SetDuration(duration);
     }
 }

@@ -39,6 +39,7 @@ namespace UnityEngine
         public float nearClipPlane { get => m_Near; set => m_Near = value; }
         public float farClipPlane { get => m_Far; set => m_Far = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
+        public Vector2 lensShift { get; set; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         /// <summary>Perspective projection (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
@@ -195,6 +196,7 @@ namespace UnityEngine
         public bool useWorldSpace { get; set; } = true;
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
     }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class MeshFilter : Component
     {

@@ -1,7 +1,5 @@
-using UnityEngine;
-
 namespace ScriptableObjectArchitecture
 {
-    [CreateAssetMenu(fileName = "WeaponSpaceManagerVariable.asset", menuName = "Game Variables/Weapon Space Manager", order = 121)]
+    [UnityEngine.CreateAssetMenu(fileName = "WeaponSpaceManagerVariable.asset", menuName = "ELVARO/Variables/WeaponSpaceManager", order = 120)]
     public class WeaponSpaceManagerVariable : BaseVariable<WeaponSpaceManager> { }
 }

@@ -1,8 +1,11 @@
+using System;
+
 namespace TalnoDex.Utilities.WeaponSystems
 {
     /// <summary>
-    /// A carried weapon's state during play: whether it can be used and the rounds loaded in it.
+    /// The state of one carried weapon: whether the player has it, and the rounds loaded in it.
     /// </summary>
+    [Serializable]
     public class WeaponRuntimeHandler
     {
         public bool IsWeaponEnabled;
