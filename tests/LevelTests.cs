@@ -690,5 +690,73 @@ namespace Game.Tests
             Assert.Equal("2", ((Text)Field(page, "crisisText")).text);
             Assert.Equal(AlgorithmsHolder.GetPlayerVitalityValue(3) + "HP", ((Text)Field(Field(page, "vitalityInfo"), "valueText")).text);
         }
+
+        // ---- F16: challenge list
+
+        [Fact]
+        public void ChallengeList_ShowsEachChallengeWithProgress_AndMarksItDoneOnRefresh()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            current.Value.challengeLevelInfo = new ChallengeLevelInfo { rewards = new List<ChallengeLevelInfo.ChallengeRewardInfo>() };
+            var challenges = Asset<ExpeditionChallengeCollection>();
+            var hunt = new ExpeditionChallengeInfoHolder { _Info = Hunting(5), _Progress = 2 };
+            hunt._Info._RewardPoints = 30;
+            challenges.Add(hunt);
+            var content = (RectTransform)Ui(typeof(RectTransform), 0);
+            var list = Ui<ExpeditionUI>(("selectedLevelInfoVariable", current), ("challengeCollections", challenges), ("contentRectTransform", content));
+
+            list.Set();
+            var row = content.GetComponentInChildren<ExpeditionChallengeUI>();
+            var progress = (TMPro.TextMeshProUGUI)Field(row, "_ProgressTextMesh");
+            Assert.Equal("KILL_DINO", ((TMPro.TextMeshProUGUI)Field(row, "_TextMesh")).text);
+            Assert.Equal("2/5", progress.text);
+            Assert.Equal("30", ((Text)Field(content.GetComponentInChildren<ExpecitionChallenge_RewardUI>(), "_PointsText")).text);
+
+            hunt._Progress = 5;
+            list.Refresh();
+            Assert.True(row._IsCompleted);
+            Assert.Equal("", progress.text);
+        }
+
+        // ---- F17: pause inventory tabs
+
+        [Fact]
+        public void InventoryTabs_OpenOnTheInventoryFirst_AndTheStatsTabShowsOnlyStats()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var index = Asset<IntVariable>();
+            index.Value = -1;
+            var inventory = Ui<InventoryPopupSetter>(("CurrentLevel", current), ("selectedLevelInfoVariable", current), ("_hubDataVariable", hub),
+                ("selectedInventoryMenuIndex", index), ("allRectList", new List<InventoryPopupSetter.InvScreen>()), ("allCanvasGroupList", new List<InventoryPopupSetter.InvCanvScreen>()));
+            EngineLoop.Step();
+            var screens = new[] { "weaponScreen", "datapadsScreen", "mapScreen", "statsScreen", "inventoryScreen" }.Select(n => (GameObject)Field(inventory, n)).ToArray();
+
+            Assert.Equal((InventoryPopupSetter.InventoryScreenMode.Inventory, 5), (inventory.currentScreen, index.Value));
+            Assert.Equal(new[] { false, false, false, false, true }, screens.Select(s => s.activeSelf));
+            Assert.True(((GameObject)Field(inventory, "noChallengeData")).activeSelf);
+
+            ((SelectItem)Field(inventory, "statsButton")).Click();
+            Assert.Equal((InventoryPopupSetter.InventoryScreenMode.Stats, 4), (inventory.currentScreen, index.Value));
+            Assert.Equal(new[] { false, false, false, true, false }, screens.Select(s => s.activeSelf));
+        }
+
+        // ---- F18: keycards page
+
+        [Theory]
+        [InlineData(new[] { 3 }, true, false)]
+        [InlineData(new int[0], false, true)]
+        public void KeycardsPage_ShowsTheCardsHeld_OrTheNotAvailableText(int[] items, bool red, bool notAvailable)
+        {
+            var collection = Asset<IntCollection>();
+            foreach (var item in items) collection.Add(item);
+            var page = Ui<InventoryCardsPopupSetter>(("itemCollection", collection));
+            EngineLoop.Step();
+
+            Assert.Equal(red, ((GameObject)Field(page, "redCardIcon")).activeSelf);
+            Assert.False(((GameObject)Field(page, "blueCardIcon")).activeSelf);
+            Assert.Equal(notAvailable, ((GameObject)Field(page, "notAvailableText")).activeSelf);
+        }
     }
 }
