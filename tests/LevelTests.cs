@@ -758,5 +758,111 @@ namespace Game.Tests
             Assert.False(((GameObject)Field(page, "blueCardIcon")).activeSelf);
             Assert.Equal(notAvailable, ((GameObject)Field(page, "notAvailableText")).activeSelf);
         }
+
+        // ---- F20: gear grid
+
+        [Fact]
+        public void GearGrid_CountsHubAndLevelItemsLessUsedOnes_FillsTwentySlots_AndSelectsTheFirst()
+        {
+            var flashlight = Asset<ItemInfo>();
+            flashlight.ItemID = ItemID.Flashlight;
+            flashlight.ItemNameKey = "FLASHLIGHT";
+            var hidden = Asset<ItemInfo>();
+            hidden.ItemID = ItemID.Scrap;
+            hidden.isVisibleInInventory = false;
+            var items = Asset<UpgradeItemDatabase>();
+            items.items.AddRange(new[] { flashlight, hidden });
+            hub.Value.unlockedItems.AddRange(new[] { ItemID.Flashlight, ItemID.Flashlight, ItemID.Scrap });
+            var collected = Asset<IntCollection>();
+            collected.Add((int)ItemID.Flashlight);
+            var used = Asset<IntCollection>();
+            used.Add((int)ItemID.Flashlight);
+            var content = (RectTransform)Ui(typeof(RectTransform), 0);
+            var page = Ui<InventoryEquipmentPopupSetter>(("hubDataVariable", hub), ("upgradeItemDatabase", items), ("_LevelInventoryItemCollection", collected),
+                ("_levelInventoryItemUsed", used), ("contentRectTransform", content), ("equipementItemPrefab", Ui<GearItemUI>().gameObject));
+            EngineLoop.Step();
+
+            var tiles = content.GetComponentsInChildren<GearItemUI>();
+            Assert.Equal("2", ((Text)Field(tiles.Single(), "amountText")).text);
+            Assert.Equal(20, content.childCount);
+            Assert.Equal("FLASHLIGHT", ((Text)Field(page, "itemNameHeader")).text);
+        }
+
+        // ---- F21: level statistics page
+
+        [Fact]
+        public void StatisticsPage_CountsFoundDatapadsAndCards_AndIsNotAvailableInTheHub()
+        {
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var datapads = Asset<StringCollection>();
+            datapads.Add("a");
+            datapads.Add("b");
+            HUBController.AddKey("a", HUBController.HUBPrefType.PDA);
+            var items = Asset<IntCollection>();
+            foreach (var item in new[] { Collectable.CollectionType.RedCard, Collectable.CollectionType.YellowCard, Collectable.CollectionType.Ammo })
+                items.Add((int)item);
+            var page = Ui<InventoryStatisticPopupSetter>(("_LevelInfo", current), ("_CurrentLevelDatapadIds", datapads), ("_ItemCollection", items), ("_LevelCardsAmount", Int(4)));
+            var pads = Texts((UnityEngine.Events.UnityEvent<string>)Field(page, "onDatapadsCounterrSet"));
+            var cards = Texts((UnityEngine.Events.UnityEvent<string>)Field(page, "onCardsCounterrSet"));
+
+            EngineLoop.Step();
+            Assert.Equal("1/2", pads.Last());
+            Assert.Equal("2/4", cards.Last());
+
+            current.Value.levelType = LevelType.HUB;
+            EngineLoop.Step();
+            Assert.True(((GameObject)Field(page, "notAvailableGameObject")).activeSelf);
+            Assert.False(((GameObject)Field(page, "statisticGameObject")).activeSelf);
+        }
+
+        // ---- F22: inventory 3D previews
+
+        [Fact]
+        public void GearPreview_ShowsOnlyTheSelectedArmoursPivots_WithItsMaterial()
+        {
+            var armour = Asset<ItemInfo>();
+            armour.ItemID = ItemID.Exoskeleton;
+            armour._ItemType = ItemType.Armor;
+            var items = Asset<UpgradeItemDatabase>();
+            items.items.Add(armour);
+            hub.Value.selectedArmorID = ItemID.Exoskeleton;
+            var material = new Material(Shader.Find("Exo"));
+            var gear = new List<CharacterGearChanger.CharacterGear>
+            {
+                new CharacterGearChanger.CharacterGear { _ItemID = ItemID.Exoskeleton, _ItemType = ItemType.Armor, mainMaterial = material, pivots = new[] { new GameObject("Exo") } },
+                new CharacterGearChanger.CharacterGear { _ItemID = ItemID.DivingSuit, _ItemType = ItemType.Armor, pivots = new[] { new GameObject("Suit") } }
+            };
+            var body = Make<MeshRenderer>();
+            Add<CharacterGearChanger>(("hubDataVariable", hub), ("upgradeItemDatabase", items), ("mainRenderer", body), ("gearObject", gear));
+            EngineLoop.Step();
+
+            Assert.True(gear[0].pivots[0].activeSelf);
+            Assert.False(gear[1].pivots[0].activeSelf);
+            Assert.Equal("Exo", body.sharedMaterial.shader.name);
+        }
+
+        [Fact]
+        public void WeaponPreview_ReplacesThePivotsModelWithTheSelectedWeapon()
+        {
+            new GameObject("WeaponCam") { tag = "WeaponCam" }.AddComponent<Camera>();
+            var weapons = Asset<WeaponCollection>();
+            foreach (var name in new[] { "Pistol", "Shotgun" })
+            {
+                var weapon = Asset<Weapon>();
+                weapon.InventoryWeaponPrefab = new GameObject(name);
+                weapons.WeaponDetailsList.Add(new WeaponCollection.WeaponDetails { WeaponScriptableObject = weapon });
+            }
+            var pivot = Asset<GameObjectVariable>();
+            pivot.Value = new GameObject("Pivot");
+            new GameObject("Old").transform.SetParent(pivot.Value.transform);
+            var spawner = Add<WeaponInvSpawner>(("weaponCollection", weapons), ("pivot", pivot), ("selectedUIWeaponIndex", Int(1)));
+            EngineLoop.Step();
+
+            spawner.SpawnPrefab();
+
+            Assert.Equal(1, pivot.Value.transform.childCount);
+            Assert.Equal("Shotgun", pivot.Value.transform.GetChild(0).name);
+        }
     }
 }
