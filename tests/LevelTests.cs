@@ -43,6 +43,7 @@ namespace Game.Tests
             level.fogInfo = new FogDataInfo { fogParameters = new[] { new FogDataInfo.FogParameters { MinDist = 10, MaxDist = 40 } } };
             level.boundaryInfo = new BoundaryInfo();
             level.distSettingsToOverride = new List<LevelController.DistSettings>();
+            level.mapObjects = new List<MapObjectInfo>();
             var prefab = new GameObject("Rock");
             prefab.AddComponent<MeshRenderer>();
             var card = new GameObject("Card").AddComponent<Collectable>();
@@ -863,6 +864,56 @@ namespace Game.Tests
 
             Assert.Equal(1, pivot.Value.transform.childCount);
             Assert.Equal("Shotgun", pivot.Value.transform.GetChild(0).name);
+        }
+
+        // ---- F9: hub episode map and level select
+
+        [Fact]
+        public void EpisodeMap_UnlocksTheFirstUnfinishedLevel_AndPlayPicksItsChallenges()
+        {
+            var levels = new[] { NewLevel(LevelType.Story), NewLevel(LevelType.Story) };
+            levels[1].levelName = "L2";
+            levels[0].challengeLevelInfo = new ChallengeLevelInfo { hardcodedChallenges = new List<ExpeditionChallengeInfo> { Hunting(1) } };
+            var episode = Asset<EpisodeInfo>();
+            episode.totalEpisodes = 2;
+            episode.other = new List<EpisodeInfo.LevelInfoExtraWrapper>();
+            episode.levels = levels.Select(l => new EpisodeInfo.LevelInfoWrapper { level = l }).ToList();
+            var database = Asset<EpisodesDatabase>();
+            database.items = new List<EpisodeInfo> { episode };
+            SelectItem Item(string name)
+            {
+                var item = Ui<SelectItem>();
+                item.name = name;
+                item.gameObject.AddComponent<RectTransform>();
+                return item;
+            }
+            var line = Ui<LineBetweenObjects>();
+            line.gameObject.AddComponent<RectTransform>();
+            line.gameObject.AddComponent<Image>();
+            var content = (RectTransform)Ui(typeof(RectTransform), 0);
+            var selected = Asset<LevelInfoVariable>();
+            var moved = Asset<BoolVariable>();
+            var tier = Asset<TierTypeVariable>();
+            tier.Value = TierType.Tier2;
+            var challenges = Asset<ExpeditionChallengeCollection>();
+            var map = Ui<HUBMapLevelSelectPopupSetter>(("hubDataVariable", hub), ("episodesDatabase", database), ("contentRectTransform", content),
+                ("itemNormalUnlockedPrefab", Item("Unlocked").gameObject), ("itemLockedPrefab", Item("Locked").gameObject), ("mapLinePrefab", line.gameObject),
+                ("selectedLevelInfoVariable", selected), ("_IsMoveToNextLevel", moved), ("_TierTypeVariable", tier), ("challengeCollections", challenges),
+                ("requiredCrisis", Ui<ModdifierUI>(("_iconElements", new List<ModdifierUI_IconElement>()), ("questionMarks", new List<GameObject>()))));
+            int played = 0;
+            ((UnityEngine.Events.UnityEvent)Field(map, "onPlayButtonClick")).AddListener(() => played++);
+            EngineLoop.Step();
+
+            Assert.Equal(new[] { "Unlocked(Clone)", "Locked(Clone)" }, content.GetComponentsInChildren<SelectItem>().Select(i => i.name));
+            Assert.Same(levels[0], selected.Value);
+            Assert.True(((GameObject)Field(map, "playButton")).activeSelf);
+
+            map.ClickPlayButton();
+
+            Assert.True(moved.Value);
+            Assert.Equal(TierType.Default, tier.Value);
+            Assert.Single(challenges.List);
+            Assert.Equal(1, played);
         }
     }
 }
