@@ -19,6 +19,7 @@ namespace Game.Tests
             hub.Value = new GameData.HubSaveData();
             Add<HUBController>(("HubDataVariable", hub));
             Add<TimeScaleController>();
+            StartLevelEndCutscene.isPlaying = false;
             var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
             System.IO.Directory.CreateDirectory(folder);
             FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_level_test.sav", SaveFilePath = folder });
@@ -914,6 +915,35 @@ namespace Game.Tests
             Assert.Equal(TierType.Default, tier.Value);
             Assert.Single(challenges.List);
             Assert.Equal(1, played);
+        }
+
+        // ---- F7: level-end cutscene
+
+        [Fact]
+        public void EndCutscene_SwitchesToTheCutsceneCamera_AndStartsTheLevelsCutscene()
+        {
+            var oldCamera = Make<Camera>();
+            oldCamera.tag = "MainCamera";
+            var current = Asset<LevelInfoVariable>();
+            current.Value = NewLevel(LevelType.Story);
+            var timeline = Asset<UnityEngine.Playables.PlayableAsset>();
+            var prefab = new GameObject("Cutscene");
+            prefab.AddComponent<UnityEngine.Playables.PlayableDirector>().playableAsset = timeline;
+            prefab.SetActive(false);
+            current.Value.endLevelCutscenePrefab = prefab;
+            var cutsceneCamera = Make<Camera>();
+            var cutscene = Ui<StartLevelEndCutscene>(("cutsceneCam", cutsceneCamera), ("currentLevel", current));
+            int played = 0;
+            ((UnityEngine.Events.UnityEvent)Field(cutscene, "onCutscenePlay")).AddListener(() => played++);
+
+            cutscene.Play();
+
+            Assert.Same(cutsceneCamera, Camera.main);
+            Assert.Equal("Untagged", oldCamera.tag);
+            Assert.Contains(Object.FindObjectsOfType<UnityEngine.Playables.PlayableDirector>(), d => d.name == "Cutscene(Clone)" && d.gameObject.activeSelf);
+            Assert.True(StartLevelEndCutscene.isPlaying);
+            Assert.Equal(1, played);
+            Assert.Equal(40f, RenderSettings.fogEndDistance);
         }
     }
 }
