@@ -14,5 +14,9 @@ namespace UnityEngine
     {
         public float length { get; set; }
     }
-    public sealed class Sprite : Object { }
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture };
+    }
 }
