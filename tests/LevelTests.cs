@@ -476,6 +476,35 @@ namespace Game.Tests
             Assert.Same(hubLevel, current.Value);
         }
 
+        [Fact]
+        public void PlayLevelFromHub_CountsTheVisit_AndHandsTheCarriedWeaponsToTheNextLevel()
+        {
+            var (finished, current, episodes, _) = Finisher();
+            var hubSelected = Asset<LevelInfoVariable>();
+            hubSelected.Value = episodes[1];
+            var ammo = Asset<Ammo>();
+            ammo.name = "Shells";
+            var shotgun = Asset<Weapon>();
+            shotgun.AmmoProperty = ammo;
+            var manager = Make<WeaponSpaceManager>();
+            manager.Weapons.Add(shotgun);
+            manager.WeaponRuntimeHandlers.Add(new TalnoDex.Utilities.WeaponSystems.WeaponRuntimeHandler { IsWeaponEnabled = true, WeaponAmmoCount = 2, WeaponFireMode = 1 });
+            manager.AmmoManager.TotalAmmoCounts["Shells"] = 12;
+            var slots = Asset<WeaponSpaceManagerVariable>();
+            slots.Value = manager;
+            var saved = Asset<WeaponSaveDataCollection>();
+            saved.Add(new WeaponSaveData());
+            EngineLoop.SetField(finished, "_HUBSelectedLevel", hubSelected);
+            EngineLoop.SetField(finished, "_weaponSystems", Add<WeaponSystems>(("_WeaponSpaceManagerVariable", slots), ("_WeaponSaveDataCollection", saved)));
+
+            finished.PlayLevelFromHUB();
+
+            Assert.Same(episodes[1], current.Value);
+            Assert.Equal(1, hub.Value.hubVisitCounter);
+            var weapon = saved.Single();
+            Assert.Equal((2, 12, 1, true), (weapon.WeaponAmmoCount, weapon.TotalAmmount, weapon.WeaponFireMode, weapon.IsEnabled));
+        }
+
         (LevelFinishedController, LevelInfoVariable, List<LevelInfo>, ExpeditionChallengeCollection) Finisher()
         {
             var levels = new List<LevelInfo> { NewLevel(LevelType.Story), NewLevel(LevelType.Story) };
