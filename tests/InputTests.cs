@@ -249,6 +249,37 @@ namespace Game.Tests
             Assert.Equal("", text.text);
         }
 
+        [Fact]
+        public void InteractionRay_BelowTheRequiredLevelShowsTheRequirementAndDoesNotUse()
+        {
+            LayerMask.SetLayerName(12, "Action");
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData { vitalityLevel = 1 };
+            var shown = new List<InputBindingData>();
+            var onShow = Asset<InputBindingEvent>();
+            onShow.AddListener(shown.Add);
+            var eyes = new GameObject("eyes").AddComponent<Camera>();
+            Add<InteractAction>(("cam", eyes), ("onActionShow", onShow), ("_PlayerInputActionsVariable", actions), ("_hubDataVariable", hub),
+                ("actionText", Add<TextMeshProUGUI>(new GameObject("text"))));
+            var lever = Add<LevelObjecLeaver>(("_RequiredPlayerLevel", 5));
+            lever.gameObject.AddComponent<BoxCollider>();
+            lever.gameObject.layer = 12;
+            lever.transform.position = Vector3.forward;
+            lever.SetIsInRange(true);
+
+            EngineLoop.Step();
+            Assert.Equal((ActionID.NONE, "REQUIRED_LEVEL", 5), (shown.Last().inputAction, shown.Last().key, shown.Last().requiredLevel));
+            player.SetButton((int)ActionID.ACTION, true);
+            EngineLoop.Step();
+            Assert.False(lever.WasInteracted);
+            hub.Value.vitalityLevel = 4;
+            player.SetButton((int)ActionID.ACTION, false);
+            EngineLoop.Step();
+            player.SetButton((int)ActionID.ACTION, true);
+            EngineLoop.Step();
+            Assert.True(lever.WasInteracted);
+        }
+
         // ---- C6: tutorial hint zone
 
         [Fact]
@@ -290,6 +321,40 @@ namespace Game.Tests
             player.controllers.maps.LoadDefaultMaps(ControllerType.Keyboard);
             ReInput.ConnectJoystick(new Joystick(1, System.Guid.Empty));
             Assert.Equal(KeyCode.K, GetActionElementMapForController(player, ActionID.JUMP, keyboard).keyCode);
+        }
+
+        // ---- C8: the player's kick
+
+        [Fact]
+        public void Kick_SpendsStaminaAndHurtsWhatIsInFrontOnce()
+        {
+            var stamina = Asset<FloatVariable>();
+            stamina.Value = 100;
+            var hub = Asset<HUBDataVariable>();
+            hub.Value = new GameData.HubSaveData();
+            var foot = new GameObject("foot").AddComponent<Animator>();
+            int attacks = 0, hits = 0;
+            var kick = Add<FootController>(("_CameraRaySpawn", new GameObject("eyes")), ("_PlayerInputActionsVariable", actions), ("_hubDataVariable", hub),
+                ("footKickStamina", stamina), ("kickDamage", 25f), ("footAnimator", foot));
+            kick.onAttack.AddListener(() => attacks++);
+            kick.onHit.AddListener(() => hits++);
+            var dino = Add<TalnoDex.Scripts.Health>(new GameObject("dino"));
+            dino.gameObject.AddComponent<BoxCollider>();
+            dino.transform.position = new Vector3(0, 0, 2);
+
+            player.SetButton((int)ActionID.KICK, true);
+            EngineLoop.Step();
+            Assert.Equal((0f, 1), (stamina.Value, attacks));
+            Assert.Contains(foot.parameters, p => p.nameHash == Animator.StringToHash("FootHit"));
+            kick.Hit();
+            kick.Hit();
+            Assert.Equal((75f, 1), (dino.HealthCount, hits));
+
+            player.SetButton((int)ActionID.KICK, false);
+            EngineLoop.Step();
+            player.SetButton((int)ActionID.KICK, true);
+            EngineLoop.Step();
+            Assert.Equal(1, attacks);
         }
     }
 }
