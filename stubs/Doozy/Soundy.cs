@@ -14,6 +14,10 @@ namespace Doozy.Engine.Soundy
         /// <summary>Host side: the controllers alive now (playing, paused, or stopped and locked).</summary>
         public static IReadOnlyList<SoundyController> Controllers { get { s_Controllers.RemoveAll(c => c == null); return s_Controllers; } }
 
+        /// <summary>A 2D sound with no instance limit; null when the clip is missing.</summary>
+        public static SoundyController Play(AudioClip audioClip, AudioMixerGroup outputAudioMixerGroup, Transform followTarget, float volume, float pitch, bool loop)
+            => Play(audioClip, outputAudioMixerGroup, followTarget, volume, pitch, loop, 0f, 500f, AudioRolloffMode.Logarithmic, -1);
+
         /// <summary>Returns null when the clip is missing or maxInstances (when positive) copies of it already play.</summary>
         public static SoundyController Play(AudioClip audioClip, AudioMixerGroup outputAudioMixerGroup, Transform followTarget, float volume, float pitch, bool loop,
             float spatialBlend, float maxDistance, AudioRolloffMode rolloffMode, int maxInstances)

@@ -9,11 +9,39 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
     public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
+    public enum OpaqueSortMode { Default = 0, FrontToBack = 1, NoDistanceSort = 2 }
 }
 
 namespace UnityEngine
 {
     public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+
+    /// <summary>A render target; its size can only change while it is released, as in the engine.</summary>
+    public class RenderTexture : Texture
+    {
+        int m_Width, m_Height;
+        bool m_Created;
+        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
+        public override int width { get => m_Width; set => Resize(ref m_Width, value); }
+        public override int height { get => m_Height; set => Resize(ref m_Height, value); }
+        void Resize(ref int size, int value)
+        {
+            if (m_Created) { Debug.LogError("Setting size of already created render texture is not supported!"); return; }
+            size = value;
+        }
+        public bool Create() => m_Created = true;
+        public void Release() => m_Created = false;
+    }
+
+    /// <summary>Blits draw nothing; the host reads back the last one.</summary>
+    public static class Graphics
+    {
+        public static (RenderTexture source, RenderTexture dest, Material material) LastBlit { get; private set; }
+        public static void Blit(RenderTexture source, RenderTexture dest) => LastBlit = (source, dest, null);
+        public static void Blit(RenderTexture source, RenderTexture dest, Material mat) => LastBlit = (source, dest, mat);
+    }
 
     public class Camera : Behaviour
     {
@@ -39,6 +67,11 @@ namespace UnityEngine
         public float nearClipPlane { get => m_Near; set => m_Near = value; }
         public float farClipPlane { get => m_Far; set => m_Far = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
+        public RenderTexture targetTexture { get; set; }
+        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
+        public bool useOcclusionCulling { get; set; } = true;
+        public DepthTextureMode depthTextureMode { get; set; }
+        public Rendering.OpaqueSortMode opaqueSortMode { get; set; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         /// <summary>Perspective projection (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
@@ -100,6 +133,10 @@ namespace UnityEngine
         }
         /// <summary>Host side: a shader of that name (shaders are not loaded here).</summary>
         public static Shader Find(string name) => new Shader { name = name };
+        static readonly Dictionary<int, float> s_Globals = new Dictionary<int, float>();
+        static Shader() { EngineLoop.ResetHook += s_Globals.Clear; }
+        public static void SetGlobalFloat(int nameID, float value) => s_Globals[nameID] = value;
+        public static float GetGlobalFloat(int nameID) => s_Globals.TryGetValue(nameID, out var v) ? v : 0f;
     }
 
     public class Material : Object
@@ -125,6 +162,11 @@ namespace UnityEngine
         public bool HasProperty(int nameID) => m_Properties.ContainsKey(nameID);
         public Color GetColor(int nameID) => m_Properties.TryGetValue(nameID, out var v) && v is Color c ? c : default;
         public void SetColor(int nameID, Color value) => m_Properties[nameID] = value;
+        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
+        public void SetFloat(int nameID, float value) => m_Properties[nameID] = value;
+        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
+        public float GetFloat(string name) => m_Properties.TryGetValue(Shader.PropertyToID(name), out var v) && v is float f ? f : 0f;
+        public void SetTexture(string name, Texture value) => m_Properties[Shader.PropertyToID(name)] = value;
     }
 
     public class Renderer : Component
@@ -188,6 +230,9 @@ namespace UnityEngine
         public Rendering.ShadowCastingMode shadowCastingMode { get => m_ShadowCastingMode; set => m_ShadowCastingMode = value; }
     }
 
+    public class SkinnedMeshRenderer : Renderer { }
+    public class LineRenderer : Renderer { }
+
     public class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
@@ -232,7 +277,7 @@ namespace UnityEngine
         public Rendering.IndexFormat indexFormat { get; set; }
         public Bounds bounds { get; set; }
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public Vector3[] normals => (Vector3[])m_Normals.Clone();
+        public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector2[] uv => (Vector2[])m_UV.Clone();
         /// <summary>All submeshes' triangles in order; setting them makes a single submesh.</summary>
         public int[] triangles
@@ -354,7 +399,9 @@ namespace UnityEngine
             fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
             fogStartDistance = 0f;
             fogEndDistance = 300f;
+            fog = false;
         }
+        public static bool fog { get; set; }
         public static Color fogColor { get; set; }
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; }
