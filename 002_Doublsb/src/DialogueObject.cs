@@ -49,7 +49,7 @@ public class DialogueObject : MonoBehaviour
 	{
 		if (dialogueDelayCoroutine != null)
 		{
-			StopCoroutine(dialogueDelayCoroutine);
+			if (_dialogManagerVariable.Value != null) _dialogManagerVariable.Value.StopCoroutine(dialogueDelayCoroutine);
 			dialogueDelayCoroutine = null;
 		}
 	}

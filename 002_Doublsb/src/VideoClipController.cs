@@ -36,7 +36,7 @@ public class VideoClipController : MonoBehaviour
                     _player.Play();
             }
 
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSecondsRealtime(0.5f);
         }
     }
 
