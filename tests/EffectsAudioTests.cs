@@ -741,7 +741,7 @@ namespace Game.Tests
             var target = new GameObject("Door");
             var group = target.AddComponent<TweenGroup>();
             var manager = Add<DotweenAnimationManager>(("animationToPlay", target));
-            Add<AnimationDurationSetter>(manager.gameObject, ("target", target), ("duration", new FloatReference(0.5f)));
+            Add<AnimationDurationSetter>(manager.gameObject, ("target", target), ("duration", 0.5f));
             manager.PlayAnimation();
             EngineLoop.Run(0.6f);
             Assert.True(manager.IsCompleted());

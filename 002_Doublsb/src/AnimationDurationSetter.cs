@@ -1,19 +1,18 @@
 using DG.Tweening;
-using ScriptableObjectArchitecture;
 using UnityEngine;
 
 /// <summary>
-/// Gives every tween group on the target the configured duration before DotweenAnimationManager
-/// builds its tweens.
+/// Gives every tween manager on the target (this object when unset) one duration before its
+/// tweens are built.
 /// </summary>
 public class AnimationDurationSetter : MonoBehaviour
 {
     [SerializeField] private GameObject target;
-    [SerializeField] private FloatReference duration;
+    [SerializeField] private float duration = 1f;
 
     public void Set()
     {
-        if (target == null) return;
-        foreach (var tweens in target.GetComponents<ITweensManager>()) tweens.SetDuration(duration.Value);
+        foreach (var tweensManager in (target != null ? target : gameObject).GetComponents<ITweensManager>())
+            tweensManager.SetDuration(duration);
     }
 }

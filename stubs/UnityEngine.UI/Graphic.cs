@@ -1,13 +1,27 @@
-// Stand-in for UnityEngine.UI graphics: components keep the colour scripts set and read back; nothing is drawn.
+// Stand-in for UnityEngine.UI graphics: components keep the colour, text and sprite scripts set and read back; nothing is drawn.
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour
+    public class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
+        public RectTransform rectTransform => transform as RectTransform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public class MaskableGraphic : Graphic { }
 
-    public class Image : MaskableGraphic { }
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] Sprite m_Sprite;
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public bool preserveAspect { get; set; }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        public virtual string text { get => m_Text; set => m_Text = value; }
+        public int fontSize { get; set; } = 14;
+    }
 }

@@ -72,6 +72,7 @@ namespace UnityEngine
         public bool useOcclusionCulling { get; set; } = true;
         public DepthTextureMode depthTextureMode { get; set; }
         public Rendering.OpaqueSortMode opaqueSortMode { get; set; }
+        public Vector2 lensShift { get; set; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         /// <summary>Perspective projection (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
