@@ -207,6 +207,35 @@ namespace Game.Tests
             Assert.InRange(Shader.GetGlobalFloat(Shader.PropertyToID("UnscaledTime")), 0.45f, 0.5f);
         }
 
+        [Fact]
+        public void ShaderTime_ReachesOnlyImageMaterialsThatDeclareIt()
+        {
+            var declared = new Material((Shader)null);
+            declared.SetFloat("_UnscaledTime", 0f);
+            var withTime = new GameObject("Glitch").AddComponent<UnityEngine.UI.Image>();
+            withTime.material = declared;
+            var plain = new GameObject("Plain").AddComponent<UnityEngine.UI.Image>();
+            Add<PassUnscaledTimeToShader>(("rend", withTime));
+            Add<PassUnscaledTimeToShader>(("rend", plain));
+            Time.timeScale = 0f;
+            EngineLoop.Run(1f);
+            Assert.Equal(Time.unscaledTime - 1f / 60f, declared.GetFloat("_UnscaledTime"), 4);
+            Assert.False(plain.material.HasProperty(Shader.PropertyToID("_UnscaledTime")));
+        }
+
+        [Fact]
+        public void VhsOverlay_SendsItsSettingsAndKeepsTheJitterInRange()
+        {
+            var image = new GameObject("Overlay").AddComponent<UnityEngine.UI.Image>();
+            var overlay = Add<PostRendererImage>(("source", image), ("intensity", 0.5f));
+            overlay.SetIntensivity(2f);
+            EngineLoop.Run(3f);
+            Assert.Equal(2f, image.material.GetFloat("_Intensity"));
+            Assert.Equal((float)Screen.width, image.material.GetFloat("_OffsetDistortion"));
+            Assert.InRange(image.material.GetFloat("_OffsetPosY"), -0.5f, 0.5f);
+            Assert.InRange(image.material.GetFloat("_OffsetNoiseX"), 0f, 0.6f);
+        }
+
         // ---- H6: water ripples
 
         [Fact]
@@ -575,6 +604,40 @@ namespace Game.Tests
             Assert.True(player.isPlaying);
         }
 
+        [Fact]
+        public void VhsTape_SetShowsTheChosenTape_AndKeepsTheCurrentOneForNull()
+        {
+            VHS_Info Tape() { var t = Asset<VHS_Info>(); t.texture = new RenderTexture(320, 240, 0); t.clip = new VideoClip(); return t; }
+            var (first, second) = (Tape(), Tape());
+            var chosen = Asset<VHS_InfoVariable>();
+            var image = new GameObject("Tape").AddComponent<UnityEngine.UI.RawImage>();
+            var player = image.gameObject.AddComponent<VideoPlayer>();
+            var setter = Add<VHS_VideoTextureSetter>(("_vhsInfo", first), ("_rawImage", image), ("_videoPlayer", player), ("VHS_InfoVariable", chosen));
+            EngineLoop.Step();
+            Assert.Same(first.texture, image.texture);
+            setter.Set();
+            Assert.Same(first.clip, player.clip);
+            chosen.Value = second;
+            setter.Set();
+            Assert.Same(second.texture, image.texture);
+            Assert.Same(second.texture, player.targetTexture);
+            Assert.Same(second.clip, player.clip);
+        }
+
+        [Fact]
+        public void VhsTimer_ShowsTheTapeCount_OrRewindsItsOwnClockToZero()
+        {
+            Add<TimeScaleController>();
+            var count = new GameObject("Count").AddComponent<UnityEngine.UI.Text>();
+            Add<VHS_TimerText>(("vhsTimer", count), ("timer", Int(3661)));
+            var clock = new GameObject("Clock").AddComponent<UnityEngine.UI.Text>();
+            var rewind = Add<VHS_TimerText>(("vhsTimer", clock), ("timeNow", 1f), ("isRewind", true), ("speed", 10f));
+            EngineLoop.SetField(rewind, "timer", null);
+            EngineLoop.Run(1f);
+            Assert.Equal("TCR: 01:01:01\t CAM1", count.text);
+            Assert.Equal("TCR: 00:00:00\t CAM1", clock.text);
+        }
+
         // ---- H16: voiced dialogue
 
         static (DialogManager manager, DialogueObject trigger, List<string> triggered) Dialogue(params string[] lines)
@@ -797,6 +860,20 @@ namespace Game.Tests
         }
 
         // ---- H21: code utilities
+
+        [Fact]
+        public void ScreenPos_APointStraightAheadSitsAtTheCanvasCentre_AndOneToTheRightBeyondIt()
+        {
+            var canvasObject = new GameObject("Canvas");
+            canvasObject.AddComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
+            var canvas = canvasObject.AddComponent<Canvas>();
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            var ahead = new GameObject("Ahead").transform;
+            ahead.position = new Vector3(0f, 0f, 10f);
+            Assert.Equal(Vector2.zero, ahead.ToScreenPos(canvas, camera));
+            ahead.position = new Vector3(3f, 0f, 10f);
+            Assert.True(ahead.ToScreenPos(canvas, camera).x > 0f);
+        }
 
         [Fact]
         public void RomanNumbers()

@@ -75,6 +75,14 @@ namespace UnityEngine
         public Vector2 lensShift { get; set; }
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
+        /// <summary>0..1 across the view in x and y; z is the distance in front of the camera.</summary>
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            var view = worldToCameraMatrix.MultiplyPoint3x4(position);
+            var p = projectionMatrix;
+            return new Vector3((p.m00 * view.x / -view.z + 1f) * 0.5f, (p.m11 * view.y / -view.z + 1f) * 0.5f, -view.z);
+        }
+
         /// <summary>Perspective projection (OpenGL convention: view space looks down -z, clip z in -w..w).</summary>
         public Matrix4x4 projectionMatrix
         {
