@@ -23,8 +23,8 @@ namespace Game.Tests
 
         static IntVariable Int(int value) { var v = Asset<IntVariable>(); v.Value = value; return v; }
         static BoolVariable Bool(bool value) { var v = Asset<BoolVariable>(); v.Value = value; return v; }
-        static UnityEvent On(object target, string field)
-            => (UnityEvent)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        static UnityEvent On(object target, string field) => On<UnityEvent>(target, field);
+        static T On<T>(object target, string field) => (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 
         static Mesh Triangle()
         {
@@ -857,6 +857,33 @@ namespace Game.Tests
             Assert.False(skin.enabled);
             Assert.True(hidden != null && kept != null);
             Assert.True(destroyed == null);
+        }
+
+        [Fact]
+        public void DistanceEnabler_ReportsFarPlayers_OrNearOnesInclusivelyWhenInverted()
+        {
+            var player = Asset<GameObjectVariable>();
+            player.Value = new GameObject("Player");
+            player.Value.transform.position = new Vector3(5f, 0f, 0f);
+            var reports = new List<bool>();
+            On<UnityEvent<bool>>(Add<DistanceEnabler>(("player", player)), "onActivate").AddListener(reports.Add);
+            On<UnityEvent<bool>>(Add<DistanceEnabler>(("player", player), ("isInverted", true)), "onActivate").AddListener(reports.Add);
+            EngineLoop.Step();
+            Assert.Equal(new[] { false, true }, reports);
+        }
+
+        [Fact]
+        public void DestroyMe_CountsGameTime_SoAPauseHoldsIt()
+        {
+            Add<TimeScaleController>();
+            var doomed = Add<destroyMe>(("deathtimer", 1f));
+            EngineLoop.Step();
+            TimeScaleController.IsGamePaused = true;
+            EngineLoop.Run(2f);
+            Assert.True(doomed != null);
+            TimeScaleController.IsGamePaused = false;
+            EngineLoop.Run(1.1f);
+            Assert.True(doomed == null);
         }
 
         // ---- H21: code utilities
