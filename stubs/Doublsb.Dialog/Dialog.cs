@@ -50,12 +50,13 @@ namespace Doublsb.Dialog
         /// <summary>Host side: the lines shown so far, in order, and the text printed of the current one.</summary>
         public List<DialogData> Shown { get; } = new List<DialogData>();
         public string Printed { get; private set; } = "";
+        Coroutine m_Showing;
 
         /// <summary>Replaces whatever is showing with these lines.</summary>
         public void Show(List<DialogData> data, int option)
         {
-            StopAllCoroutines();
-            StartCoroutine(ShowLines(data));
+            if (m_Showing != null) StopCoroutine(m_Showing);
+            m_Showing = StartCoroutine(ShowLines(data));
         }
 
         IEnumerator ShowLines(List<DialogData> data)
