@@ -14,5 +14,8 @@ namespace Demo._10_Kart.Scripts { }
 namespace UG.Scripts.HighlightSubsystem { }
 namespace RandomNameGenerator { }
 namespace Sounds { }
+namespace Lean.Pool { }
+namespace LeTai.Asset.TranslucentImage { }
+namespace Coffee.UIExtensions { }
 namespace UnityEngine.Rendering.PostProcessing { }
 namespace DarkTonic.MasterAudio { }

@@ -293,6 +293,8 @@ namespace UnityEngine
         static Rigidbody() { Physics.Init(); }
 
         public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool useGravity { get; set; } = true;
         public Vector3 centerOfMass { get; set; }
         public float mass { get => m_Mass; set => m_Mass = value; }
         public float drag { get => m_Drag; set => m_Drag = value; }
