@@ -160,12 +160,21 @@ namespace Game.Tests
             Assert.Same(camera.targetTexture, Graphics.LastBlit.dest);
         }
 
+        sealed class FogProbe : MonoBehaviour
+        {
+            public bool FogDuringRender = true;
+            void OnRenderImage(RenderTexture src, RenderTexture dest) => FogDuringRender = RenderSettings.fog;
+        }
+
         [Fact]
-        public void NoFogCamera_PutsTheSceneFogBackAfterItsRender()
+        public void NoFogCamera_RendersWithoutFog_AndPutsTheSceneFogBack()
         {
             RenderSettings.fog = true;
-            new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<NoFogOnCamera>();
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            camera.gameObject.AddComponent<NoFogOnCamera>();
+            var probe = camera.gameObject.AddComponent<FogProbe>();
             EngineLoop.Step();
+            Assert.False(probe.FogDuringRender);
             Assert.True(RenderSettings.fog);
         }
 
