@@ -974,5 +974,41 @@ namespace Game.Tests
             Assert.Equal(1, played);
             Assert.Equal(40f, RenderSettings.fogEndDistance);
         }
+
+        // ---- F12: VHS tape collection
+
+        [Fact]
+        public void TapeCollection_CountsFoundTapesAndTheIntro_AndPlaysTheSelectedOne()
+        {
+            I2.Loc.LocalizationManager.AddTerm("en", "TAPES_COUNTER", "Tapes {0}/{1}");
+            I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+            var tapes = Asset<VHSCollectionDatabase>();
+            foreach (var type in new[] { VHS_Type.LastMan, VHS_Type.LostWorld, VHS_Type.Loreta_intro_complex })
+            {
+                var tape = Asset<VHS_Info>();
+                tape._VhsType = type;
+                tapes.vhs.Add(tape);
+            }
+            hub.Value.foundVHS.Add(VHS_Type.LastMan);
+            var content = (RectTransform)Ui(typeof(RectTransform), 0);
+            var selected = Asset<ScriptableObjectArchitecture.VHS_InfoVariable>();
+            var collection = Ui<HUBVHSCollectionPopupSetter>(("_vhsCollectionDatabase", tapes), ("_hubDataVariable", hub), ("contentRectTransform", content),
+                ("selectedVHSInfoVariable", selected), ("coverPrefab", Ui<VHSCoverUI>().gameObject), ("empty_coverPrefab", Ui<VHSCoverUI>().gameObject),
+                ("workInProgress_coverPrefab", Ui<VHSCoverUI>().gameObject));
+            int played = 0;
+            ((UnityEngine.Events.UnityEvent)Field(collection, "OnPlayVHS")).AddListener(() => played++);
+            EngineLoop.Step();
+
+            Assert.Equal("TAPES 2/16", ((Text)Field(collection, "tapesHeaderText")).text);
+            var covers = content.GetComponentsInChildren<VHSCoverUI>();
+            Assert.Equal(16, covers.Length);
+            Assert.Null(covers[1].GetInfo());
+
+            covers[0].Click();
+            collection.PlayVHS();
+
+            Assert.Same(tapes.vhs[0], selected.Value);
+            Assert.Equal(1, played);
+        }
     }
 }
