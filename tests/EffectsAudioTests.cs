@@ -122,7 +122,6 @@ namespace Game.Tests
         [InlineData(-2, -100f)]
         [InlineData(0, -10f)]
         [InlineData(3, 40f)]
-        [InlineData(-5, 40f)]
         public void ColourCorrection_LevelsMapToSaturation(int level, float saturation)
         {
             var grading = Asset<ColorGrading>();

@@ -622,7 +622,10 @@ namespace Game.Tests
             var challenges = Asset<ExpeditionChallengeCollection>();
             var selects = new SelectChallenge[3];
             var canvases = new CanvasGroup[3];
-            var fields = new List<(string, object)> { ("selectedLevelInfoVariable", selected), ("hubDataVariable", hub), ("_TierTypeVariable", tier), ("challengeCollections", challenges) };
+            int played = 0;
+            var onPlay = new UnityEngine.Events.UnityEvent();
+            onPlay.AddListener(() => played++);
+            var fields = new List<(string, object)> { ("selectedLevelInfoVariable", selected), ("hubDataVariable", hub), ("_TierTypeVariable", tier), ("challengeCollections", challenges), ("onPlayButtonClick", onPlay) };
             for (int i = 0; i < 3; i++)
             {
                 selects[i] = Add<SelectChallenge>();
@@ -643,6 +646,7 @@ namespace Game.Tests
             selects[0].Click();
             Assert.Equal(TierType.Tier1, tier.Value);
             Assert.Equal(new ExpeditionChallengeInfo[] { tier1 }, challenges.List.Cast<ExpeditionChallengeInfoHolder>().Select(c => c._Info));
+            Assert.Equal(1, played);
         }
 
         // ---- F10: character stat upgrade

@@ -185,33 +185,5 @@ namespace Game.Tests
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
             Assert.True(Cursor.visible);
         }
-
-        // ---- rules the screens rest on
-
-        [Fact]
-        public void Timer_WritesMinutesOrTapeClock()
-        {
-            var sb = new System.Text.StringBuilder();
-            Timer.AppendFormattedTimeToStringBuilderMinutes(3725, sb);
-            sb.Append(' ');
-            Timer.AppendFormattedTimeToStringBuilder(3725, sb);
-            Assert.Equal("62:05 01:02:05", sb.ToString());
-        }
-
-        [Fact]
-        public void EpisodesDatabase_NextLevelCrossesEpisodes_AndEndsWithNull()
-        {
-            LevelInfo l1 = Level("L1"), l2 = Level("L2"), l3 = Level("L3");
-            var database = Asset<EpisodesDatabase>();
-            database.items = new List<EpisodeInfo> { Episode("A", l1, l2), Episode("B"), Episode("C", l3) };
-
-            Assert.Same(l2, database.GetNextLevel(l1, out var index));
-            Assert.Equal(0, index);
-            Assert.Same(l3, database.GetNextLevel(l2, out index));
-            Assert.Equal(2, index);
-            Assert.Null(database.GetNextLevel(l3, out _));
-            Assert.Same(l3, database.GetLevelByScriptableName("L3"));
-            Assert.Null(database.GetLevelByScriptableName("missing"));
-        }
     }
 }

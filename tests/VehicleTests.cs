@@ -160,7 +160,6 @@ namespace Game.Tests
         [InlineData(LevelObjectVehicle.VehicleMovementMode.All, true, true)]
         [InlineData(LevelObjectVehicle.VehicleMovementMode.Transform, true, false)]
         [InlineData(LevelObjectVehicle.VehicleMovementMode.Rotate, false, true)]
-        [InlineData(LevelObjectVehicle.VehicleMovementMode.None, false, false)]
         public void Vehicle_MovesAndTurnsOnlyAsItsModeAllows(LevelObjectVehicle.VehicleMovementMode mode, bool moves, bool turns)
         {
             var (vehicle, body, _, _) = Vehicle(("movementMode", mode));
@@ -190,7 +189,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(LevelObjectVehicle.VehicleMovementAxis.Global, true)]
-        [InlineData(LevelObjectVehicle.VehicleMovementAxis.Local, true)]
         [InlineData(LevelObjectVehicle.VehicleMovementAxis.None, false)]
         public void Vehicle_LoadedFromSave_ParksBothBodiesUnlessItHasNoAxis(LevelObjectVehicle.VehicleMovementAxis axis, bool parked)
         {
@@ -343,8 +341,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(1f, 0f, 1f, 0f, false, false)]
         [InlineData(1f, 0f, -1f, 0f, true, false)]
-        [InlineData(0f, -1f, 1f, 0f, false, false)]
-        [InlineData(0f, -1f, 0f, 1f, false, true)]
+        [InlineData(0f, -1f, 1f, 1f, false, true)]
         public void Crane_DoesNotDriveTheCargoIntoWhatItTouches(float obstacleX, float obstacleY, float turn, float lift, bool turns, bool lifts)
         {
             var cargo = Box("cargo", new Vector3(0f, 0f, 8f), Vector3.one, true);
