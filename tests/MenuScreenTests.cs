@@ -576,6 +576,13 @@ namespace Game.Tests
 
             Assert.Equal(65, seconds[0]);
             Assert.Equal("01:05", text.text);
+            var until = System.DateTime.UtcNow.AddSeconds(3);
+            while (seconds.Last() == 65 && System.DateTime.UtcNow < until)
+            {
+                System.Threading.Thread.Sleep(20);
+                EngineLoop.Step();
+            }
+            Assert.Equal(66, seconds.Last());
         }
 
         // ---- B19: combo
