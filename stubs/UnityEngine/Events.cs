@@ -12,17 +12,12 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected List<Delegate> m_Calls = new List<Delegate>();
-        protected void Call(params object[] args)
-        {
-            foreach (var d in m_Calls.ToArray()) d.DynamicInvoke(args);
-        }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void Invoke() { foreach (var d in m_Calls.ToArray()) ((UnityAction)d)(); }
     }
 
@@ -30,7 +25,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (var d in m_Calls.ToArray()) ((UnityAction<T0>)d)(arg0); }
     }
 }

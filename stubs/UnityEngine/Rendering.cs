@@ -7,16 +7,16 @@ using System.Linq;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-    public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
-    public enum OpaqueSortMode { Default = 0, FrontToBack = 1, NoDistanceSort = 2 }
+    public enum ShadowCastingMode { Off = 0, On = 1 }
+    public enum IndexFormat { UInt32 = 1 }
+    public enum OpaqueSortMode { FrontToBack = 1 }
 }
 
 namespace UnityEngine
 {
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum LightShadows { None = 0 }
+    public enum RenderingPath { UsePlayerSettings = -1, DeferredShading = 3 }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
 
     /// <summary>A render target; its size can only change while it is released, as in the engine.</summary>
     public class RenderTexture : Texture
