@@ -43,13 +43,13 @@ namespace UnityEngine.AI
         static NavMeshAgent() { EngineLoop.FrameHook += Tick; }
 
         public float speed { get => m_Speed; set => m_Speed = value; }
-        public float stoppingDistance { get => m_StoppingDistance; set => m_StoppingDistance = value; }
-        public float height { get => m_Height; set => m_Height = value; }
+        public float stoppingDistance => m_StoppingDistance;
+        public float height => m_Height;
         public int avoidancePriority { get => m_AvoidancePriority; set => m_AvoidancePriority = value; }
         public ObstacleAvoidanceType obstacleAvoidanceType { get => m_ObstacleAvoidanceType; set => m_ObstacleAvoidanceType = value; }
         public Vector3 velocity { get; set; }
         public bool isOnOffMeshLink => false;
-        public Vector3 destination { get => m_HasPath ? m_Destination : transform.position; set => SetDestination(value); }
+        public Vector3 destination => m_HasPath ? m_Destination : transform.position;
         public float remainingDistance => m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f;
 
         bool Placed(string call)

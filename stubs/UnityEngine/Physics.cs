@@ -221,7 +221,7 @@ namespace UnityEngine
         [SerializeField] float m_Radius = 0.5f;
         [SerializeField] float m_Height = 2f;
         [SerializeField] int m_Direction = 1;
-        public float radius { get => m_Radius; set => m_Radius = value; }
+        public float radius => m_Radius;
         internal override PhysicsShape Shape() => CapsuleShape(m_Center, m_Radius, m_Height, m_Direction);
     }
 
@@ -231,7 +231,7 @@ namespace UnityEngine
         [SerializeField] Vector3 m_Center;
         [SerializeField] float m_Radius = 0.5f;
         [SerializeField] float m_Height = 2f;
-        public float radius { get => m_Radius; set => m_Radius = value; }
+        public float radius => m_Radius;
         public void Move(Vector3 motion) => transform.position += motion;
         internal override PhysicsShape Shape() => CapsuleShape(m_Center, m_Radius, m_Height, 1);
     }
@@ -246,7 +246,7 @@ namespace UnityEngine
         [SerializeField] float m_SuspensionDistance = 0.3f;
         [SerializeField] WheelFrictionCurve m_SidewaysFriction;
         public float radius { get => m_Radius; set => m_Radius = value; }
-        public float suspensionDistance { get => m_SuspensionDistance; set => m_SuspensionDistance = value; }
+        public float suspensionDistance => m_SuspensionDistance;
         public WheelFrictionCurve sidewaysFriction { get => m_SidewaysFriction; set => m_SidewaysFriction = value; }
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }

@@ -7,9 +7,8 @@ namespace UnityEngine.Playables
 {
     public struct PlayableBinding
     {
-        public Object sourceObject { get; set; }
-        /// <summary>Settable so the host can describe a track.</summary>
-        public Type outputTargetType { get; set; }
+        public Object sourceObject { get; }
+        public Type outputTargetType { get; }
     }
 
     /// <summary>A timeline asset; its outputs are the serialized field m_Outputs (host: EngineLoop.SetField).</summary>

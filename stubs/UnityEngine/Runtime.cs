@@ -65,7 +65,7 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int s_Level = 2;
-        public static string[] names { get; set; } = { "Low", "Medium", "High" };
+        public static string[] names { get; } = { "Low", "Medium", "High" };
         public static int vSyncCount { get; set; } = 1;
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static int GetQualityLevel() => s_Level;

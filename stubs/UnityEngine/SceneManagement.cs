@@ -7,17 +7,13 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0 }
 
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
+    public struct Scene { }
 
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static void LoadScene(string sceneName) => Load(new Scene { name = sceneName, buildIndex = -1 });
+        public static void LoadScene(string sceneName) => Load(new Scene());
 
         static void Load(Scene scene)
         {

@@ -12,10 +12,10 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        [JsonIgnore] public Vector3 center { get => m_Center; set => m_Center = value; }
-        [JsonIgnore] public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        [JsonIgnore] public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
-        [JsonIgnore] public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
+        [JsonIgnore] public Vector3 center => m_Center;
+        [JsonIgnore] public Vector3 extents => m_Extents;
+        [JsonIgnore] public Vector3 min => m_Center - m_Extents;
+        [JsonIgnore] public Vector3 max => m_Center + m_Extents;
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
@@ -49,12 +49,12 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
         public Rect(Vector2 position, Vector2 size) { m_X = position.x; m_Y = position.y; m_Width = size.x; m_Height = size.y; }
 
-        [JsonIgnore] public float x { get => m_X; set => m_X = value; }
-        [JsonIgnore] public float y { get => m_Y; set => m_Y = value; }
-        [JsonIgnore] public float width { get => m_Width; set => m_Width = value; }
-        [JsonIgnore] public float height { get => m_Height; set => m_Height = value; }
+        [JsonIgnore] public float x => m_X;
+        [JsonIgnore] public float y => m_Y;
+        [JsonIgnore] public float width => m_Width;
+        [JsonIgnore] public float height => m_Height;
 
-        [JsonIgnore] public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
+        [JsonIgnore] public Vector2 size => new Vector2(m_Width, m_Height);
     }
 
     [Serializable]
@@ -65,7 +65,7 @@ namespace UnityEngine
 
         public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
 
-        [JsonIgnore] public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        [JsonIgnore] public float distance { get => m_Distance; set => m_Distance = value; }
+        [JsonIgnore] public Vector3 normal => m_Normal;
+        [JsonIgnore] public float distance => m_Distance;
     }
 }

@@ -17,7 +17,7 @@ namespace UnityEngine
             return n;
         }
 
-        public int value { get => m_Mask; set => m_Mask = value; }
+        public int value => m_Mask;
 
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
