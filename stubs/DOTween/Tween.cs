@@ -1,14 +1,13 @@
-// Stand-in for DOTween's Tween: a tween that the frame loop really advances (scaled or unscaled time), honouring delay, ease and loops, and firing its callbacks; the builders and settings the game calls (a material colour tween, a transform path).
-using System;
+// Stand-in for DOTween's Tween: a tween that the frame loop really advances (scaled or unscaled time), honouring ease and loops; the builders and settings the game calls (a material colour tween, a bezier transform path).
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { Linear, OutQuad }
     public enum LoopType { Restart, Yoyo }
-    public enum PathType { Linear, CatmullRom, CubicBezier }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum PathType { CubicBezier }
+    public enum PathMode { Full3D }
 
     public abstract class Tween
     {
@@ -20,15 +19,14 @@ namespace DG.Tweening
             EngineLoop.ResetHook += s_Active.Clear;
         }
 
-        // Settings that builders and Set*/On* extensions fill in.
-        internal float m_Duration, m_Delay;
+        // Settings that builders and Set* extensions fill in.
+        internal float m_Duration;
         internal int m_Loops = 1;          // -1: infinite
         internal LoopType m_LoopType;
         internal Ease m_Ease = Ease.OutQuad; // DOTween's default ease
-        internal bool m_IndependentUpdate, m_AutoKill = true;
-        internal Action m_OnComplete, m_OnStepComplete, m_OnKill, m_OnUpdate;
+        internal bool m_IndependentUpdate;
 
-        float m_Elapsed;                   // time since start, delay included
+        float m_Elapsed;                   // time since start
         int m_LoopsDone;
         bool m_Playing = true, m_Complete, m_Killed;
 
@@ -45,7 +43,7 @@ namespace DG.Tweening
         public void Pause() => m_Playing = false;
         public bool IsComplete() => m_Complete;
 
-        public void Complete()
+        void Complete()
         {
             if (m_Killed || m_Complete) return;
             m_LoopsDone = m_Loops < 0 ? 0 : m_Loops - 1;
@@ -60,7 +58,6 @@ namespace DG.Tweening
             m_Killed = true;
             m_Playing = false;
             s_Active.Remove(this);
-            m_OnKill?.Invoke();
         }
 
         static void UpdateAll()
@@ -71,16 +68,12 @@ namespace DG.Tweening
 
         void Advance(float dt)
         {
-            m_Elapsed += dt;
-            if (m_Elapsed < m_Delay) return;
-            float t = m_Elapsed - m_Delay;
+            float t = m_Elapsed += dt;
             if (m_Duration <= 0f) { if (m_Loops < 0) Apply(Evaluate(1f)); else Complete(); return; }
             int loop = (int)(t / m_Duration);
             if (m_Loops >= 0 && loop >= m_Loops) { Complete(); return; }
-            for (; m_LoopsDone < loop; m_LoopsDone++) m_OnStepComplete?.Invoke();
             float p = (t - loop * m_Duration) / m_Duration;
             Apply(Evaluate(m_LoopType == LoopType.Yoyo && loop % 2 == 1 ? 1f - p : p));
-            m_OnUpdate?.Invoke();
         }
 
         void Finish()
@@ -88,10 +81,7 @@ namespace DG.Tweening
             Apply(Evaluate(m_LoopType == LoopType.Yoyo && m_LoopsDone % 2 == 1 ? 0f : 1f));
             m_Complete = true;
             m_Playing = false;
-            m_OnUpdate?.Invoke();
-            m_OnStepComplete?.Invoke();
-            m_OnComplete?.Invoke();
-            if (m_AutoKill) Kill();
+            Kill();
         }
 
         float Evaluate(float p)
@@ -100,9 +90,7 @@ namespace DG.Tweening
             switch (m_Ease)
             {
                 case Ease.Linear: return p;
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2f * p * p : 1f - 2f * (1f - p) * (1f - p);
-                default: return 1f - (1f - p) * (1f - p); // OutQuad and Unset
+                default: return 1f - (1f - p) * (1f - p); // OutQuad
             }
         }
     }
@@ -124,33 +112,30 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>Moves a transform along waypoints, each part taking the same share of the time: straight lines,
-    /// or for CubicBezier groups of three (waypoint, its in control point, its out control point).</summary>
+    /// <summary>Moves a transform along cubic bezier parts, each taking the same share of the time, given as groups of three
+    /// (waypoint, its in control point, its out control point).</summary>
     public class PathTween : Tween
     {
         readonly Transform m_Target;
         readonly Vector3[] m_Path;
-        readonly bool m_Bezier;
         Vector3 m_Start;
         bool m_Started;
 
-        internal PathTween(Transform target, Vector3[] path, float duration, PathType type) : base(duration)
+        internal PathTween(Transform target, Vector3[] path, float duration) : base(duration)
         {
             m_Target = target;
             m_Path = path;
-            m_Bezier = type == PathType.CubicBezier;
         }
 
         protected override void Apply(float t)
         {
             if (!m_Started) { m_Start = m_Target.position; m_Started = true; }
-            int step = m_Bezier ? 3 : 1, parts = m_Path.Length / step;
+            int step = 3, parts = m_Path.Length / step;
             if (parts == 0) return;
             float f = t * parts;
             int i = Mathf.Min((int)f, parts - 1);
             float u = f - i;
             Vector3 from = i == 0 ? m_Start : m_Path[i * step - step], to = m_Path[i * step];
-            if (!m_Bezier) { m_Target.position = Vector3.Lerp(from, to, u); return; }
             Vector3 c1 = m_Path[i * step + 1], c2 = m_Path[i * step + 2];
             float v = 1f - u;
             m_Target.position = v * v * v * from + 3f * v * v * u * c1 + 3f * v * u * u * c2 + u * u * u * to;
@@ -160,9 +145,8 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static ColorTween DOColor(this Material target, Color endValue, float duration) => new ColorTween(target, endValue, duration);
-        public static PathTween DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear,
-            PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
-            => new PathTween(target, path, duration, pathType);
+        public static PathTween DOPath(this Transform target, Vector3[] path, float duration, PathType pathType, PathMode pathMode, int resolution)
+            => new PathTween(target, path, duration);
     }
 
     public static class TweenSettingsExtensions

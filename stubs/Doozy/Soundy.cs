@@ -66,9 +66,6 @@ namespace Doozy.Engine.Soundy
             controller.m_Custom = custom;
             controller.Pitch = pitch;
             controller.Loop = loop;
-            controller.SpatialBlend = spatialBlend;
-            controller.MaxDistance = maxDistance;
-            controller.RolloffMode = rolloffMode;
             s_Controllers.Add(controller);
             source.Play();
             return controller;
@@ -89,12 +86,9 @@ namespace Doozy.Engine.Soundy
         float m_PlayedTime;
 
         public AudioSource AudioSource => m_Source;
-        // Host side: the settings it was played with (the AudioSource keeps clip, volume and group).
+        // The pitch and loop it was played with (the AudioSource keeps clip, volume and group).
         public float Pitch { get; internal set; } = 1f;
         public bool Loop { get; internal set; }
-        public float SpatialBlend { get; internal set; }
-        public float MaxDistance { get; internal set; }
-        public AudioRolloffMode RolloffMode { get; internal set; }
         public bool IsLocked { get; private set; }
 
         /// <summary>A locked controller is not recycled when its clip ends or on StopAllSounds.</summary>

@@ -22,7 +22,6 @@ namespace Doublsb.Dialog
         public readonly List<DialogCommand> Commands = new List<DialogCommand>();
         public readonly UnityAction Callback;
         public readonly float StartDelay, PrintSpeed;
-        public readonly AudioClip Voice;
 
         public DialogData(string text, string character) : this(text, character, null, false, 0f, 0.05f, null, "", "") { }
 
@@ -32,7 +31,6 @@ namespace Doublsb.Dialog
             Callback = callback;
             StartDelay = startDelay;
             PrintSpeed = printSpeed;
-            Voice = voice;
             var line = prefix + text + suffix;
             int at = 0;
             foreach (Match m in s_Command.Matches(line))

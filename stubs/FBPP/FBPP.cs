@@ -49,7 +49,7 @@ public static class FBPP
     static void AutoSave() { if (s_Config.AutoSaveData) Save(); }
 
     // JsonSerializer.Create ignores JsonConvert.DefaultSettings, so the file stays a plain map whatever the game configures.
-    public static void Save()
+    static void Save()
     {
         var writer = new StringWriter();
         JsonSerializer.Create(new JsonSerializerSettings { Formatting = Formatting.Indented }).Serialize(writer, Data);

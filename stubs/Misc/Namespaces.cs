@@ -21,5 +21,4 @@ namespace Sounds { }
 namespace Lean.Pool { }
 namespace LeTai.Asset.TranslucentImage { }
 namespace Coffee.UIExtensions { }
-namespace UnityEngine.Rendering.PostProcessing { }
 namespace DarkTonic.MasterAudio { }

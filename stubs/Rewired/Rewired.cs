@@ -83,7 +83,6 @@ namespace Rewired
             internal readonly List<Joystick> m_Joysticks = new List<Joystick>();
             public Keyboard Keyboard { get; } = new Keyboard();
             public Mouse Mouse { get; } = new Mouse();
-            public IList<Joystick> Joysticks => m_Joysticks;
 
             internal Controller Find(ControllerType type, int id) => type == ControllerType.Keyboard ? Keyboard
                 : type == ControllerType.Mouse ? (Controller)Mouse : m_Joysticks.FirstOrDefault(j => j.id == id);
@@ -139,8 +138,7 @@ namespace Rewired
         public sealed class ControllerHelper
         {
             internal readonly List<Joystick> m_Joysticks = new List<Joystick>();
-                        public Keyboard Keyboard => ReInput.controllers.Keyboard;
-            public Mouse Mouse => ReInput.controllers.Mouse;
+            public Keyboard Keyboard => ReInput.controllers.Keyboard;
             public IList<Joystick> Joysticks => m_Joysticks;
             public MapHelper maps { get; } = new MapHelper();
         }

@@ -5,19 +5,13 @@ using UnityEngine;
 
 namespace ScriptableObjectArchitecture
 {
-    public abstract class BaseCollection : ScriptableObject, IEnumerable
-    {
-        public abstract IList List { get; }
-        public int Count => List.Count;
-        IEnumerator IEnumerable.GetEnumerator() => List.GetEnumerator();
-    }
-
-    public class Collection<T> : BaseCollection, IEnumerable<T>
+    public class Collection<T> : ScriptableObject, IEnumerable<T>
     {
         [SerializeField] List<T> _list = new List<T>();
 
-        public override IList List => _list;
-        public T this[int index] { get => _list[index]; set => _list[index] = value; }
+        public IList List => _list;
+        public int Count => _list.Count;
+        public T this[int index] => _list[index];
 
         public void Add(T item) => Add(item, false);
         public void Add(T item, bool allowDuplicates) { if (allowDuplicates || !_list.Contains(item)) _list.Add(item); }

@@ -12,7 +12,6 @@ namespace ScriptableObjectArchitecture
 
         public void Raise() { foreach (var action in _actions.ToArray()) action(); }
         public void AddListener(Action listener) { if (listener != null) _actions.Add(listener); }
-        public void RemoveListener(Action listener) => _actions.Remove(listener);
     }
 
     public interface IGameEventListener<T> { void OnEventRaised(T value); }

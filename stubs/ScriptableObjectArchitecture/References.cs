@@ -24,7 +24,6 @@ namespace ScriptableObjectArchitecture
         public void AddListener(Action listener) { if (!UseConstant && Variable != null) Variable.AddListener(listener); }
         public void RemoveListener(Action listener) { if (!ReferenceEquals(Variable, null)) Variable.RemoveListener(listener); }
 
-        public static implicit operator TBase(BaseReference<TBase, TVariable> reference) => ReferenceEquals(reference, null) ? default : reference.Value;
         public override string ToString() => Value?.ToString() ?? "";
     }
 

@@ -10,16 +10,12 @@ namespace Unity.Services.Core
 
     public static class UnityServices
     {
-        static UnityServices() { EngineLoop.ResetHook += () => { State = ServicesInitializationState.Uninitialized; InitializationError = null; }; }
+        static UnityServices() { EngineLoop.ResetHook += () => State = ServicesInitializationState.Uninitialized; }
 
         public static ServicesInitializationState State { get; private set; }
 
-        /// <summary>Host side: when set, InitializeAsync fails with this exception and the state stays Uninitialized.</summary>
-        public static Exception InitializationError { get; set; }
-
         public static Task InitializeAsync()
         {
-            if (InitializationError != null) return Task.FromException(InitializationError);
             State = ServicesInitializationState.Initialized;
             return Task.CompletedTask;
         }
@@ -67,7 +63,6 @@ namespace Unity.Services.Analytics
         public void RecordEvent(Event e)
         {
             RequireServices();
-            if (e == null) throw new ArgumentNullException(nameof(e));
             if (!m_Collecting) return;
             m_Recorded.Add(e);
         }
