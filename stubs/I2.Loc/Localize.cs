@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's Localize component: sets the text of its object's Text or TMP text from its term.
+// Stand-in for I2 Localization's Localize component: sets the text of its object's Text or TMP text from its term, when it starts and whenever the term is set.
 using UnityEngine;
 
 namespace I2.Loc
@@ -6,7 +6,7 @@ namespace I2.Loc
     public class Localize : MonoBehaviour
     {
         [SerializeField] string mTerm;
-        public string Term { get => mTerm; set => mTerm = value; }
+        public string Term { get => mTerm; set { mTerm = value; OnLocalize(true); } }
 
         private void Start() => OnLocalize(true);
 
