@@ -24,15 +24,7 @@ namespace Game.Tests
         {
             NewScene();
             Steamworks.SteamApps.ClientLanguage = "english";
-            StartPrefs();
-        }
-
-        // What PlayerPrefsController.Start does first; here for tests that use the settings store directly.
-        static void StartPrefs()
-        {
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            System.IO.Directory.CreateDirectory(folder);
-            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+            StartSettingsStore();
         }
 
         // ---- A1: settings loaded and applied at start

@@ -747,9 +747,7 @@ namespace Game.Tests
         // What the boot scene and the hub give the kill record: the settings store and the hub data.
         static HUBDataVariable StartHub()
         {
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            System.IO.Directory.CreateDirectory(folder);
-            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+            StartSettingsStore();
             var hub = Asset<HUBDataVariable>();
             hub.Value = new GameData.HubSaveData();
             Add<HUBController>(("HubDataVariable", hub));

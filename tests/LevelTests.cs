@@ -20,9 +20,7 @@ namespace Game.Tests
             Add<HUBController>(("HubDataVariable", hub));
             Add<TimeScaleController>();
             StartLevelEndCutscene.isPlaying = false;
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            System.IO.Directory.CreateDirectory(folder);
-            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_level_test.sav", SaveFilePath = folder });
+            StartSettingsStore("dino_trauma_level_test.sav");
         }
 
         static List<string> Texts(UnityEngine.Events.UnityEvent<string> e)

@@ -17,9 +17,7 @@ namespace Game.Tests
         public MenuScreenTests()
         {
             NewScene();
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            System.IO.Directory.CreateDirectory(folder);
-            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+            StartSettingsStore();
             LocalizationManager.CurrentLanguageCode = "en";
         }
 

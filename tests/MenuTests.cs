@@ -16,9 +16,7 @@ namespace Game.Tests
         public MenuTests()
         {
             NewScene();
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            System.IO.Directory.CreateDirectory(folder);
-            FBPP.Start(new FBPPConfig { SaveFileName = "dino_trauma_default_save.sav", SaveFilePath = folder });
+            StartSettingsStore();
         }
 
         static UIPopup RegisterPopup(string name, bool queued = true, bool duplicates = false)

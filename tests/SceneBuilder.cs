@@ -47,6 +47,14 @@ namespace Game.Tests
                 }
         }
 
+        /// <summary>What PlayerPrefsController.Start does first: opens the settings store in the game's folder.</summary>
+        public static void StartSettingsStore(string fileName = "dino_trauma_default_save.sav")
+        {
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
+            Directory.CreateDirectory(folder);
+            FBPP.Start(new FBPPConfig { SaveFileName = fileName, SaveFilePath = folder });
+        }
+
         /// <summary>Starts every test from an empty scene and an empty settings file.</summary>
         public static void NewScene()
         {
