@@ -63,12 +63,7 @@ public static class InputHelper
     {
         if (controller == null) return GameControllerType.None;
         if (controller.type != ControllerType.Joystick) return GameControllerType.KeyboardAndMouse;
-        var guid = controller.hardwareTypeGuid;
-        if (IsDualShockGuid(guid)) return GameControllerType.DualShock4;
-        if (IsDualSenseGuid(guid)) return GameControllerType.DualSense;
-        if (IsXbox360Guid(guid)) return GameControllerType.Xbox360;
-        if (IsXboxOneGuid(guid)) return GameControllerType.XboxOne;
-        return GameControllerType.None;
+        return GetGameControllerType(controller.hardwareTypeGuid);
     }
 
     /// <summary>The element bound to the action on this controller (keyboard and mouse count as one device).</summary>
