@@ -35,7 +35,8 @@ public static class Program
         player.controllers.maps.AddMap(keyboardMap);
 
         // Boot scene: settings and saved input bindings first, then the saver.
-        Add<PlayerPrefsRewired>();
+        var playerInput = Asset<PlayerInputActionsVariable>();
+        Add<PlayerPrefsRewired>(("_PlayerInputActionsVariable", playerInput));
         var settings = Add<PlayerPrefsController>(("languageTag", language), ("fovValue", fov), ("mainVolumeLevel", volume));
         var saver = Add<Saver>(("playerSaveData", playerSaveData), ("m_OnSaveRequest", saveRequest),
             ("m_HUBDataVariable", hubData), ("m_CurrentLevel", currentLevel), ("m_PlayerHealth", health), ("itemCollection", items));
@@ -45,7 +46,7 @@ public static class Program
                           ", main volume " + volume + ", " + Screen.fullScreenMode + ", " + Application.targetFrameRate +
                           " fps cap, vSyncCount " + QualitySettings.vSyncCount + ", shadows " + QualitySettings.shadows);
 
-        Console.WriteLine("Input bindings loaded: JUMP on " + InputHelper.GetActionElementMapForController(player, InputHelper.ActionID.JUMP,
+        Console.WriteLine("Input bindings loaded: JUMP on " + InputHelper.GetActionElementMapForController(playerInput.Value, InputHelper.ActionID.JUMP,
             Rewired.ReInput.controllers.Keyboard).elementIdentifierName);
 
         // Progress made in a level, then the pause menu asks for a save to slot 2.

@@ -20,7 +20,7 @@ namespace Game.Tests
         readonly Player player;
         readonly Keyboard keyboard;
         readonly ControllerMap keyboardMap, mouseMap;
-        readonly PlayerInputActionsVariable actions = Asset<PlayerInputActionsVariable>();
+        readonly PlayerInputActionsVariable actions;
         readonly ControllerVariable controller = Asset<ControllerVariable>();
 
         // The input manager's data: the default keyboard and mouse maps of player 0.
@@ -37,8 +37,11 @@ namespace Game.Tests
             mouseMap.CreateElementMap((int)ActionID.FIRE, Pole.Positive, 0);
             player.controllers.maps.AddMap(keyboardMap);
             player.controllers.maps.AddMap(mouseMap);
-            actions.Value = player;
-            controller.Value = keyboard;
+            // The boot object hands the player over, and the keyboard once the player has used it.
+            actions = BootInput(controller);
+            keyboard.SetKey(KeyCode.Q, true);
+            EngineLoop.Step();
+            keyboard.SetKey(KeyCode.Q, false);
         }
 
         static SaveItem Row(string name) => Add<SaveItem>(new GameObject(name),
@@ -221,7 +224,9 @@ namespace Game.Tests
 
             var sprite = new Sprite();
             glyphs.tables.Add(new GlyphTable { glyphDevice = GlyphType.Keyboard, glyphs = new List<SingleGlyph> { new SingleGlyph { elementID = (int)KeyCode.E, poles = new List<PoleGlyph>(), sprite = sprite } } });
-            controller.Value = ReInput.controllers.Mouse;
+            ReInput.controllers.Mouse.SetButton(1, true);
+            EngineLoop.Step();
+            Assert.Same(ReInput.controllers.Mouse, controller.Value);
             EngineLoop.Step();
             Assert.Equal("", text.text);
             Assert.Same(sprite, glyph.sprite);

@@ -33,6 +33,15 @@ namespace Game.Tests
 
         public static T Asset<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
+        /// <summary>The boot scene's PlayerPrefsRewired after its first frame: it has handed Rewired player 0 to the variable it returns.</summary>
+        public static ScriptableObjectArchitecture.PlayerInputActionsVariable BootInput(ScriptableObjectArchitecture.ControllerVariable controller = null)
+        {
+            var actions = Asset<ScriptableObjectArchitecture.PlayerInputActionsVariable>();
+            Add<PlayerPrefsRewired>(("_PlayerInputActionsVariable", actions), ("_ControllerVariable", controller));
+            EngineLoop.Step();
+            return actions;
+        }
+
         public static void FillAssets(object target)
         {
             for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)

@@ -22,7 +22,7 @@ namespace Game.Tests
     public class VehicleTests
     {
         readonly Player input;
-        readonly PlayerInputActionsVariable actions = Asset<PlayerInputActionsVariable>();
+        readonly PlayerInputActionsVariable actions;
         readonly GameObjectVariable playerTarget = Asset<GameObjectVariable>();
         readonly IntVariable fov = Asset<IntVariable>();
         readonly GameObject player;
@@ -31,7 +31,7 @@ namespace Game.Tests
         {
             NewScene();
             input = ReInput.players.GetPlayer(0);
-            actions.Value = input;
+            actions = BootInput();
             player = new GameObject("Player");
             player.transform.position = new Vector3(10f, 0f, 10f);
             player.AddComponent<CharacterController>();

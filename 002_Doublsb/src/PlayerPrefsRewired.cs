@@ -1,18 +1,23 @@
 using System;
 using Rewired;
 using Rewired.Integration.UnityUI;
+using ScriptableObjectArchitecture;
 using UnityEngine;
 
 /// <summary>
 /// Loads saved controller bindings for player 0 once Rewired is ready, and loads them again
-/// whenever a controller connects.
+/// whenever a controller connects. It hands player 0 and the controller it used last to the shared
+/// variables that the game's input scripts read.
 /// </summary>
 public class PlayerPrefsRewired : MonoBehaviour
 {
     public InputManager inputManager;
     public RewiredStandaloneInputModule inputModule;
+    [SerializeField] private PlayerInputActionsVariable _PlayerInputActionsVariable;
+    [SerializeField] private ControllerVariable _ControllerVariable;
 
     private bool isPrefsLoaded;
+    private Controller lastActiveController;
 
     void Awake()
     {
@@ -34,6 +39,13 @@ public class PlayerPrefsRewired : MonoBehaviour
     {
         if (!isPrefsLoaded && ReInput.isReady)
             LoadPlayerData();
+
+        // Only a change is handed over, so a controller set elsewhere (a pad that just connected)
+        // stays until the player uses another one.
+        var player = _PlayerInputActionsVariable.Value;
+        var controller = player?.controllers.GetLastActiveController();
+        if (controller != null && controller != lastActiveController)
+            _ControllerVariable.Value = lastActiveController = controller;
     }
 
     private void LoadPlayerData()
@@ -43,6 +55,7 @@ public class PlayerPrefsRewired : MonoBehaviour
             var player = ReInput.players.GetPlayer(0);
             if (player != null)
             {
+                _PlayerInputActionsVariable.Value = player;
                 InputHelper.LoadPlayerDataNow(player);
                 isPrefsLoaded = true;
             }

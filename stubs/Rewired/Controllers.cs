@@ -19,7 +19,7 @@ namespace Rewired
         public void SetButton(int elementIdentifierId, bool pressed)
         {
             if (pressed == m_DownAt.ContainsKey(elementIdentifierId)) return;
-            if (pressed) m_DownAt[elementIdentifierId] = Time.frameCount;
+            if (pressed) { m_DownAt[elementIdentifierId] = Time.frameCount; ReInput.controllers.m_LastActive = this; }
             else { m_DownAt.Remove(elementIdentifierId); m_UpAt[elementIdentifierId] = Time.frameCount; }
         }
 

@@ -81,6 +81,7 @@ namespace Rewired
         public sealed class ControllerHelper
         {
             internal readonly List<Joystick> m_Joysticks = new List<Joystick>();
+            internal Controller m_LastActive;
             public Keyboard Keyboard { get; } = new Keyboard();
             public Mouse Mouse { get; } = new Mouse();
 
@@ -140,6 +141,8 @@ namespace Rewired
             internal readonly List<Joystick> m_Joysticks = new List<Joystick>();
             public Keyboard Keyboard => ReInput.controllers.Keyboard;
             public IList<Joystick> Joysticks => m_Joysticks;
+            /// <summary>The controller whose element was pressed last, or null before any press.</summary>
+            public Controller GetLastActiveController() => ReInput.controllers.m_LastActive;
             public MapHelper maps { get; } = new MapHelper();
         }
 
