@@ -16,6 +16,8 @@ namespace Game.Tests
         readonly GameObject player;
         readonly GameObjectVariable playerVar = Asset<GameObjectVariable>();
         readonly PlayerDeathVariable playerDeath = Asset<PlayerDeathVariable>();
+        readonly CapsuleColliderVariable playerCapsule = Asset<CapsuleColliderVariable>();
+        readonly BoolVariable snared = Asset<BoolVariable>();
         readonly ScentCollection scents = Asset<ScentCollection>();
 
         float agentSpeed = 3.5f;
@@ -27,7 +29,10 @@ namespace Game.Tests
             Add<TimeScaleController>();
             player = new GameObject("Player") { tag = "Player" };
             player.transform.position = new Vector3(0, 0, 8);
-            playerDeath.Value = player.AddComponent<Health>();
+            player.AddComponent<Health>();
+            player.AddComponent<CapsuleCollider>();
+            player.AddComponent<Rigidbody>();
+            Add<TalnoDex.Scripts.Player.PlayerController>(player, ("_PlayerDeathVariable", playerDeath), ("_CapsuleColliderVariable", playerCapsule), ("_IsSnared", snared));
             playerVar.Value = player;
         }
 
@@ -40,14 +45,15 @@ namespace Game.Tests
             go.AddComponent<NavMeshAgent>().speed = agentSpeed;
             var contactGo = new GameObject("Contact");
             contactGo.transform.SetParent(go.transform);
-            contactGo.AddComponent<SphereCollider>().radius = 1f;
+            var contact = contactGo.AddComponent<SphereCollider>();
+            (contact.radius, contact.isTrigger) = (1f, true);
             var all = new Dictionary<string, object>
             {
                 ["_CharacterPlayerContactDetection"] = contactGo.AddComponent<ContactDetectionWithPlayer>(),
                 ["AnimatorProperty"] = go.AddComponent<Animator>(),
                 ["_MovementMode"] = NonPlayerController.MovementMode.Normal,
                 ["_MovementModeSkins"] = new List<NonPlayerController.MovementModeSkin>(),
-                ["playerTarget"] = playerVar, ["playerScents"] = scents, ["_TargetPlayerDeath"] = playerDeath,
+                ["playerTarget"] = playerVar, ["playerScents"] = scents, ["_TargetPlayerDeath"] = playerDeath, ["playerCapsuleCollider"] = playerCapsule,
                 ["_InitAIState"] = init, ["_SetOnAwake"] = true, ["BoxEdges"] = new Transform[0],
                 ["_TranstormAIStateInfo"] = new List<AIStateTransformData>
                 {
@@ -106,6 +112,16 @@ namespace Game.Tests
             Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
             Assert.True(enemy.transform.position.z > 1f);
             Assert.True(AnimBool(enemy, "IsWalking"));
+        }
+
+        [Fact]
+        public void Enemy_HeadingThroughThePlayer_StopsAtThePlayersCapsule()
+        {
+            Scent(new Vector3(0, 0, 7));
+            Scent(new Vector3(0, 0, 6));
+            var enemy = Enemy(AIState.Waiting);
+            EngineLoop.Run(5f);
+            Assert.InRange(enemy.transform.position.z, 6f, 6.6f);
         }
 
         [Fact]
@@ -377,8 +393,6 @@ namespace Game.Tests
         {
             LayerMask.SetLayerName(9, "ThirdPerson");
             Add<CoroutineHandler>();
-            var snared = Asset<BoolVariable>();
-            var playerController = Add<TalnoDex.Scripts.Player.PlayerController>(player, ("_IsSnared", snared));
             player.AddComponent<BoxCollider>();
             player.layer = 9;
             player.transform.position = new Vector3(0, 0, 4);

@@ -95,16 +95,16 @@ namespace Game.Tests
         {
             var air = Asset<FloatVariable>();
             air.Value = 5;
-            var health = Add<Health>();
             var target = Asset<HealthVariable>();
-            target.Value = health;
             var water = Add<LevelObjectWater>(Zone(Vector3.one * 4), ("_Air", air), ("_TargetPlayerHealth", target));
             var enabled = Kit.Log(water, "OnWaterEnabled");
             var player = new GameObject("player") { tag = "Player" };
             var body = player.AddComponent<Rigidbody>();
+            var health = player.AddComponent<Health>();
             var feet = new GameObject("feet");
             feet.AddComponent<CapsuleCollider>();
             feet.transform.SetParent(player.transform, false);
+            Add<TalnoDex.Scripts.Player.PlayerController>(player, ("_HealthVariable", target));
 
             EngineLoop.Step();
             Assert.Equal(5f, body.drag);
@@ -374,8 +374,7 @@ namespace Game.Tests
             var player = Body("player", Vector3.zero);
             var health = Add<Health>(player);
             var (capsule, target) = (Asset<CapsuleColliderVariable>(), Asset<HealthVariable>());
-            capsule.Value = player.GetComponent<CapsuleCollider>();
-            target.Value = health;
+            Add<TalnoDex.Scripts.Player.PlayerController>(player, ("_HealthVariable", target), ("_CapsuleColliderVariable", capsule));
             var hazard = Add<LevelDamageObject>(Zone(Vector3.one * 2), ("_TargetPlayerEnvironmentCollider", capsule), ("_TargetPlayerHealth", target));
             var entered = Kit.Log(hazard, "onCollisionEnter");
 

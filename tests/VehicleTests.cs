@@ -35,7 +35,7 @@ namespace Game.Tests
             player = new GameObject("Player");
             player.transform.position = new Vector3(10f, 0f, 10f);
             player.AddComponent<CharacterController>();
-            player.AddComponent<PlayerController>();
+            Add<PlayerController>(player);
             playerTarget.Value = player;
             fov.Value = 65;
             new GameObject("time").AddComponent<TimeScaleController>();

@@ -8,15 +8,25 @@ namespace TalnoDex.Scripts.Player
     /// <summary>
     /// The player. Here: vehicles and snares. A mounted player rides as a child of the vehicle's
     /// mount pivot. Every enemy that snares the player holds it for its duration (or until it lets
-    /// go); while any holds, the snared flag is set.
+    /// go); while any holds, the snared flag is set. It hands its Health and capsule to the shared
+    /// variables that hazards and enemies read.
     /// </summary>
     public class PlayerController : MonoBehaviour
     {
         [SerializeField] private BoolVariable _IsSnared;
+        [SerializeField] private HealthVariable _HealthVariable;
+        [SerializeField] private PlayerDeathVariable _PlayerDeathVariable;
+        [SerializeField] private CapsuleColliderVariable _CapsuleColliderVariable;
 
         // Snarer → seconds of scaled time left.
         private readonly Dictionary<GameObject, float> snarers = new Dictionary<GameObject, float>();
         private Transform parentOnFoot;
+
+        private void Awake()
+        {
+            _HealthVariable.Value = _PlayerDeathVariable.Value = GetComponent<Health>();
+            _CapsuleColliderVariable.Value = GetComponentInChildren<CapsuleCollider>();
+        }
 
         /// <summary>
         /// Seats the player at the pivot; its own character controller is off while it rides, so it
