@@ -679,9 +679,8 @@ namespace Game.Tests
             var weapon = Asset<Weapon>();
             weapon.AmmoProperty = Asset<Ammo>();
             weapon.AmmoProperty.name = "Shells";
-            var space = Add<WeaponSpaceManager>();
             var spaceVar = Asset<WeaponSpaceManagerVariable>();
-            spaceVar.Value = space;
+            var space = Add<WeaponSpaceManager>(("_WeaponSpaceManagerVariable", spaceVar));
             var items = Items(Collectable.CollectionType.Ammo, null);
             items.weapon = weapon;
             var director = Director(Mob(1), ("_WeaponSpaceManagerVariable", spaceVar));

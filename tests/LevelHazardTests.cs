@@ -209,7 +209,7 @@ namespace Game.Tests
             var pistol = Asset<Weapon>();
             pistol.AmmoProperty = ammo;
             var weapons = Asset<WeaponSpaceManagerVariable>();
-            weapons.Value = Add<WeaponSpaceManager>();
+            Add<WeaponSpaceManager>(("_WeaponSpaceManagerVariable", weapons));
             weapons.Value.Weapons.Add(pistol);
             weapons.Value.WeaponRuntimeHandlers.Add(new WeaponRuntimeHandler { IsWeaponEnabled = true, WeaponAmmoCount = 25 });
             var light = new GameObject("green");

@@ -484,12 +484,11 @@ namespace Game.Tests
             ammo.name = "Shells";
             var shotgun = Asset<Weapon>();
             shotgun.AmmoProperty = ammo;
-            var manager = Make<WeaponSpaceManager>();
+            var slots = Asset<WeaponSpaceManagerVariable>();
+            var manager = Add<WeaponSpaceManager>(("_WeaponSpaceManagerVariable", slots));
             manager.Weapons.Add(shotgun);
             manager.WeaponRuntimeHandlers.Add(new TalnoDex.Utilities.WeaponSystems.WeaponRuntimeHandler { IsWeaponEnabled = true, WeaponAmmoCount = 2, WeaponFireMode = 1 });
             manager.AmmoManager.TotalAmmoCounts["Shells"] = 12;
-            var slots = Asset<WeaponSpaceManagerVariable>();
-            slots.Value = manager;
             var saved = Asset<WeaponSaveDataCollection>();
             saved.Add(new WeaponSaveData());
             EngineLoop.SetField(finished, "_HUBSelectedLevel", hubSelected);
