@@ -653,7 +653,7 @@ namespace Game.Tests
             LayerMask.SetLayerName(9, "ThirdPerson");
             var manager = Add<DialogManager>();
             var variable = Asset<DialogManagerVariable>();
-            variable.Value = manager;
+            Add<DialogManagerVariableSetter>(manager.gameObject, ("_dialogManagerVariable", variable), ("_dialogManager", manager));
             var info = Asset<DialogueInfo>();
             info._Character = DialogueInfo.DialogueCharacter.Asia;
             info._Datas = lines.Select(l => new DialogueInfo.DialogueData { _Line = l }).ToList();
