@@ -753,48 +753,32 @@ namespace Game.Tests
 
         // ---- H18: tween group playback
 
-        sealed class Probe : Tween
-        {
-            public float Progress;
-            public Probe(float duration) : base(duration) { }
-            protected override void Apply(float t) => Progress = t;
-        }
-
-        sealed class TweenGroup : MonoBehaviour, ITweensManager
-        {
-            public float Duration = 1f;
-            public List<Tween> Tweens = new List<Tween>();
-            public Tween Tween { get; set; }
-            public void CreateTween()
-            {
-                Tweens = new List<Tween> { new Probe(Duration), new Probe(Duration) };
-                foreach (var t in Tweens) t.Pause();
-                Tween = Tweens[0];
-            }
-            public List<Tween> GetTweens() => Tweens;
-            public void SetDuration(float duration) => Duration = duration;
-        }
+        static DOTweenAnimation Move(GameObject target, float z) => Add<DOTweenAnimation>(target, ("endValueV3", new Vector3(0f, 0f, z)));
 
         [Fact]
         public void TweenGroup_PlaysEveryTweenWithTheGivenDuration()
         {
             var target = new GameObject("Door");
-            var group = target.AddComponent<TweenGroup>();
+            var move = Move(target, 10f);
+            var grow = Add<DOTweenAnimation>(target, ("animationType", DOTweenAnimation.AnimationType.Scale), ("endValueV3", Vector3.one * 3f));
             var manager = Add<DotweenAnimationManager>(("animationToPlay", target));
             manager.PlayAnimation(2f);
-            Assert.Equal(2f, group.Duration);
+            Assert.Equal((2f, 2f), (move.duration, grow.duration));
             EngineLoop.Run(1f);
-            Assert.All(group.Tweens, t => Assert.InRange(((Probe)t).Progress, 0.3f, 0.99f));
+            Assert.InRange(target.transform.position.z, 3f, 9.9f);
+            Assert.InRange(target.transform.localScale.x, 1.6f, 2.9f);
             Assert.False(manager.IsCompleted());
         }
 
         [Fact]
         public void TweenGroup_KillsListedAnimationsFirst_AndDoesNothingWhenDisabled()
         {
-            var old = new GameObject("Old").AddComponent<TweenGroup>();
+            var old = Move(new GameObject("Old"), 10f);
             old.CreateTween();
             old.Tween.Play();
-            var target = new GameObject("New").AddComponent<TweenGroup>();
+            EngineLoop.Step();
+            var stoppedAt = old.transform.position;
+            var target = Move(new GameObject("New"), 10f);
             var manager = Add<DotweenAnimationManager>(("animationToPlay", target.gameObject), ("animationsToBeKilledBefore", new[] { old.gameObject }));
             manager.SetEnableState(false);
             manager.PlayAnimation();
@@ -802,21 +786,21 @@ namespace Game.Tests
             manager.SetEnableState(true);
             manager.PlayAnimation();
             EngineLoop.Run(0.5f);
-            Assert.Equal(0f, ((Probe)old.Tween).Progress);
-            Assert.True(((Probe)target.Tween).Progress > 0f);
+            Assert.Equal(stoppedAt, old.transform.position);
+            Assert.True(target.transform.position.z > 0f);
         }
 
         [Fact]
         public void DurationSetter_SetsTheGroupDurationBeforeTweensAreBuilt()
         {
             var target = new GameObject("Door");
-            var group = target.AddComponent<TweenGroup>();
+            Move(target, 10f);
             var manager = Add<DotweenAnimationManager>(("animationToPlay", target));
             Add<AnimationDurationSetter>(manager.gameObject, ("target", target), ("duration", 0.5f));
             manager.PlayAnimation();
             EngineLoop.Run(0.6f);
             Assert.True(manager.IsCompleted());
-            Assert.Equal(0.5f, group.Duration);
+            Assert.Equal(10f, target.transform.position.z);
         }
 
         // ---- H19: recoil

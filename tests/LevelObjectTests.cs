@@ -12,16 +12,6 @@ using CollectionType = TalnoDex.Scripts.Collectable.CollectionType;
 
 namespace Game.Tests
 {
-    /// <summary>A tween group on a phase object: records the durations it is given before its tween is built.</summary>
-    public class RecordingTweens : MonoBehaviour, ITweensManager
-    {
-        public readonly List<float> Durations = new List<float>();
-        public Tween Tween { get; set; }
-        public void CreateTween() { }
-        public List<Tween> GetTweens() => new List<Tween>();
-        public void SetDuration(float duration) => Durations.Add(duration);
-    }
-
     public class LevelObjectTests
     {
         public LevelObjectTests()
@@ -337,13 +327,14 @@ namespace Game.Tests
 
         // ---- D19: multi-state element
 
-        static LevelObjectMultiStateElement MakeMultiState(int phase, out RecordingTweens[] tweens)
+        // Phase i moves its own object to (i + 1, i + 1, i + 1).
+        static LevelObjectMultiStateElement MakeMultiState(int phase, out DOTweenAnimation[] tweens)
         {
-            tweens = new RecordingTweens[3];
+            tweens = new DOTweenAnimation[3];
             var phases = new DotweenAnimationManager[3];
             for (int i = 0; i < 3; i++)
             {
-                tweens[i] = Add<RecordingTweens>();
+                tweens[i] = Add<DOTweenAnimation>(("endValueV3", Vector3.one * (i + 1)));
                 phases[i] = Add<DotweenAnimationManager>(("animationToPlay", tweens[i].gameObject));
             }
             var element = Kit.Id(Add<LevelObjectMultiStateElement>(("_Phases", phases), ("_CurrentPhase", phase)), 19);
@@ -355,19 +346,22 @@ namespace Game.Tests
         public void MultiState_NextPhaseWrapsAndPlays_AndTheSaveShowsThePhase()
         {
             var element = MakeMultiState(2, out var tweens);
-            Assert.Equal(new[] { 0.001f }, tweens[2].Durations);
+            Assert.Equal(Vector3.one * 3, tweens[2].transform.position);
 
             element.SetNextPhase();
+            EngineLoop.Step();
 
             Assert.Equal(0, element.CurrentPhase);
-            Assert.Equal(new[] { 0.001f }, tweens[0].Durations);
+            Assert.Equal(Vector3.one, tweens[0].transform.position);
+            Assert.Equal(Vector3.zero, tweens[1].transform.position);
 
             element.SetNextPhase();
             var save = Kit.Saved(element);
             var fresh = MakeMultiState(0, out var freshTweens);
             fresh.LoadFromString(save);
+            EngineLoop.Step();
             Assert.Equal(1, fresh.CurrentPhase);
-            Assert.Single(freshTweens[1].Durations);
+            Assert.Equal(Vector3.one * 2, freshTweens[1].transform.position);
         }
 
         // ---- D20: simple button with cooldown

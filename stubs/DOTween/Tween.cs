@@ -1,4 +1,5 @@
-// Stand-in for DOTween's Tween: a tween that the frame loop really advances (scaled or unscaled time), honouring ease and loops; the builders and settings the game calls (a material colour tween, a bezier transform path).
+// Stand-in for DOTween's Tween: a tween that the frame loop really advances (scaled or unscaled time), honouring delay, ease and loops; the builders and settings the game calls (a material colour tween, a bezier transform path).
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +26,7 @@ namespace DG.Tweening
         internal LoopType m_LoopType;
         internal Ease m_Ease = Ease.OutQuad; // DOTween's default ease
         internal bool m_IndependentUpdate;
+        internal float m_Delay;            // seconds before the first update applies
 
         float m_Elapsed;                   // time since start
         int m_LoopsDone;
@@ -68,7 +70,8 @@ namespace DG.Tweening
 
         void Advance(float dt)
         {
-            float t = m_Elapsed += dt;
+            float t = (m_Elapsed += dt) - m_Delay;
+            if (t < 0f) return;
             if (m_Duration <= 0f) { if (m_Loops < 0) Apply(Evaluate(1f)); else Complete(); return; }
             int loop = (int)(t / m_Duration);
             if (m_Loops >= 0 && loop >= m_Loops) { Complete(); return; }
@@ -95,20 +98,25 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>Fades a material's colour from its colour at the first update to the end colour.</summary>
-    public class ColorTween : Tween
+    /// <summary>Takes a value from what the getter gives at the first update to the end value.</summary>
+    public class ValueTween<T> : Tween
     {
-        readonly Material m_Target;
-        readonly Color m_End;
-        Color m_Start;
+        readonly Func<T> m_Get;
+        readonly Action<T> m_Set;
+        readonly Func<T, T, float, T> m_Lerp;
+        readonly T m_End;
+        T m_Start;
         bool m_Started;
 
-        internal ColorTween(Material target, Color end, float duration) : base(duration) { m_Target = target; m_End = end; }
+        internal ValueTween(Func<T> get, Action<T> set, T end, Func<T, T, float, T> lerp, float duration) : base(duration)
+        {
+            (m_Get, m_Set, m_End, m_Lerp) = (get, set, end, lerp);
+        }
 
         protected override void Apply(float t)
         {
-            if (!m_Started) { m_Start = m_Target.color; m_Started = true; }
-            m_Target.color = Color.Lerp(m_Start, m_End, t);
+            if (!m_Started) { m_Start = m_Get(); m_Started = true; }
+            m_Set(m_Lerp(m_Start, m_End, t));
         }
     }
 
@@ -144,7 +152,8 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static ColorTween DOColor(this Material target, Color endValue, float duration) => new ColorTween(target, endValue, duration);
+        public static ValueTween<Color> DOColor(this Material target, Color endValue, float duration)
+            => new ValueTween<Color>(() => target.color, c => target.color = c, endValue, Color.Lerp, duration);
         public static PathTween DOPath(this Transform target, Vector3[] path, float duration, PathType pathType, PathMode pathMode, int resolution)
             => new PathTween(target, path, duration);
     }
