@@ -659,8 +659,11 @@ namespace Game.Tests
             EngineLoop.Step();
             var vitality = (SelectItem)Field(popup, "vitalityButton");
             var noPoints = (GameObject)Field(popup, "noPointsInfo");
+            var row = (Text)Field(Field(popup, "vitalityInfo"), "valueText");
+            Assert.Equal("100HP", row.text);
 
             vitality.Click();
+            Assert.Equal("110HP", row.text);
             popup.Upgrade();
 
             Assert.Equal(500, hub.Value.collectedPoints);
@@ -669,6 +672,7 @@ namespace Game.Tests
             Assert.Equal("2", ((Text)Field(popup, "levelText")).text);
             Assert.Equal("0500", ((Text)Field(popup, "pointsText")).text);
             Assert.True(noPoints.activeSelf);
+            Assert.Equal("120HP", row.text);
 
             popup.Upgrade();
             Assert.Equal((500, 1), (hub.Value.collectedPoints, hub.Value.vitalityLevel));

@@ -12,21 +12,25 @@ public class StatInfo : MonoBehaviour
 
     private string currentValue;
     private string nextValue;
+    private bool showNext;
 
     public void Set(string label, string currentValue, string nextValue)
     {
         labelText.text = label;
         this.currentValue = currentValue;
         this.nextValue = nextValue;
+        valueText.text = showNext ? nextValue : currentValue;
     }
 
     public void ShowOldValue()
     {
+        showNext = false;
         valueText.text = currentValue;
     }
 
     public void ShowNewValue()
     {
+        showNext = true;
         valueText.text = nextValue;
     }
 }
