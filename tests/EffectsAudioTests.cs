@@ -445,6 +445,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SoundProxy_StopPlayingAllSounds_FadesItsLoopAfterDeactivation_OrStopsAtOnce()
+        {
+            Add<TimeScaleController>();
+            var clip = new AudioClip { name = "Run", length = 10f };
+            var run = Add<SoundyProxy>(("soundToPlay", new[] { clip }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
+            var idle = Add<SoundyProxy>(("soundToPlay", new[] { clip }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
+            run.ForcePlay();
+            idle.ForcePlay();
+            var (runSource, idleSource) = (run.GetPlayingAudioSource(), idle.GetPlayingAudioSource());
+            run.gameObject.SetActive(false);
+            run.StopPlayingAllSounds(1);
+            idle.StopPlayingAllSounds(0);
+            Assert.False(idleSource.isPlaying);
+            EngineLoop.Run(0.5f);
+            Assert.InRange(runSource.volume, 0.4f, 0.6f);
+            EngineLoop.Run(0.6f);
+            Assert.Equal(0f, runSource.volume);
+        }
+
+        [Fact]
         public void SoundPlayer_PlaysOnlyWithSoundEnabled()
         {
             int plays = 0;

@@ -302,9 +302,15 @@ public class SoundyProxy : MonoBehaviour
 
     public void StopPlayingAllSounds(float volumeFadeOutDuration = 0)
     {
-        
-
-
+        foreach (var controller in activeControllers)
+        {
+            if (controller == null || controller.AudioSource == null || !controller.AudioSource.isPlaying)
+                continue;
+            if (volumeFadeOutDuration <= 0)
+                controller.AudioSource.Stop();
+            else
+                Doozy.Engine.Coroutiner.Instance.StartCoroutine(FadeSoundVolume(controller.AudioSource, volumeFadeOutDuration));
+        }
     }
 
     public void SetSoundToPlay(AudioClip clip)
