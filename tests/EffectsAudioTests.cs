@@ -448,12 +448,10 @@ namespace Game.Tests
         public void SoundProxy_StopPlayingAllSounds_FadesItsLoopAfterDeactivation_OrStopsAtOnce()
         {
             Add<TimeScaleController>();
-            var clip = new AudioClip { name = "Run", length = 10f };
-            var run = Add<SoundyProxy>(("soundToPlay", new[] { clip }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
-            var idle = Add<SoundyProxy>(("soundToPlay", new[] { clip }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
-            run.ForcePlay();
-            idle.ForcePlay();
-            var (runSource, idleSource) = (run.GetPlayingAudioSource(), idle.GetPlayingAudioSource());
+            AudioSource Loop(SoundyProxy proxy) { proxy.ForcePlay(); return proxy.GetPlayingAudioSource(); }
+            var run = Add<SoundyProxy>(("soundToPlay", new[] { new AudioClip { length = 10f } }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
+            var idle = Object.Instantiate(run);
+            var (runSource, idleSource) = (Loop(run), Loop(idle));
             run.gameObject.SetActive(false);
             run.StopPlayingAllSounds(1);
             idle.StopPlayingAllSounds(0);
