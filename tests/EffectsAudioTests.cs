@@ -493,16 +493,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Music_FadeOutOutlivesTheProxy()
+        public void Music_FadeOutHoldsWhileTheProxyStays_AndOutlivesTheProxy()
         {
             Add<TimeScaleController>();
-            var music = Music(new AudioClip { name = "Theme", length = 60f }, 10, 1f);
-            var source = SoundyManager.Controllers.Single().AudioSource;
-            music.StopPlayingAllSounds(0.5f);
-            Object.Destroy(music.gameObject);
+            var kept = Music(new AudioClip { name = "Theme", length = 60f }, 10, 1f);
+            var gone = Music(new AudioClip { name = "Theme", length = 60f }, 10, 1f);
+            var sources = SoundyManager.Controllers.Select(c => c.AudioSource).ToArray();
+            kept.StopPlayingAllSounds(0.5f);
+            gone.StopPlayingAllSounds(0.5f);
+            Object.Destroy(gone.gameObject);
             EngineLoop.Run(1f);
-            Assert.Equal(0f, source.volume);
-            Assert.True(source.isPlaying);
+            Assert.All(sources, s => Assert.Equal((0f, true), (s.volume, s.isPlaying)));
         }
 
         [Fact]

@@ -25,6 +25,7 @@ public class MusicProxy : MonoBehaviour
     [SerializeField] public bool IsEnabled = true;
 
     SoundyController activeController;
+    bool fadingOut;
 
     public void Awake()
     {
@@ -36,6 +37,7 @@ public class MusicProxy : MonoBehaviour
         if (musicToPlay == null || musicToPlay.Value == null)
             return;
 
+        fadingOut = false;
         // Volume is the setting divided by 10 times the multiplier: a setting of 7 with a
         // multiplier of 0.5 gives 0.35. Only the latest controller is kept for stop, pause and
         // fade.
@@ -55,6 +57,7 @@ public class MusicProxy : MonoBehaviour
             return;
         }
 
+        fadingOut = true;
         Coroutiner.Instance.StartCoroutine(FadeSoundVolume(activeController.AudioSource, volumeFadeOutDuration));
     }
 
@@ -92,10 +95,11 @@ public class MusicProxy : MonoBehaviour
         if (activeController == null)
             return;
 
-        if (activeController.AudioSource == null)
+        if (activeController.AudioSource == null || fadingOut)
             return;
 
-        // Reapplied every frame so a changed setting takes effect while the music is playing.
+        // Reapplied every frame so a changed setting takes effect while the music is playing and
+        // not fading out.
         activeController.AudioSource.volume = ((musicVolumeSetting.Value / 10f)) * musicMultiplier;
     }
 
