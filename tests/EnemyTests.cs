@@ -207,14 +207,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WaitingForPlayerInRange_MovesOnOnlyForScentWithinRange()
+        public void WaitingForPlayerInRange_MovesOnOnlyForAScentFoundWithinRange()
         {
             Scent(new Vector3(20, 0, 10));
             Scent(new Vector3(20, 0, 11));
             var enemy = Enemy(AIState.WaitingForPlayerInRange, ("_HasWaitingForPlayerDelay", false));
             enemy.transform.position = new Vector3(20, 0, 0);
+            var atOrigin = Enemy(AIState.WaitingForPlayerInRange, ("_HasWaitingForPlayerDelay", false));
             EngineLoop.Run(1f);
-            Assert.Equal(AIState.WaitingForPlayerInRange, enemy.currentAIState);
+            Assert.Equal((AIState.WaitingForPlayerInRange, AIState.WaitingForPlayerInRange), (enemy.currentAIState, atOrigin.currentAIState));
 
             scents[0].transform.position = new Vector3(20, 0, 5);
             EngineLoop.Run(1f);

@@ -54,9 +54,7 @@ public class NPC_WaitingForPlayerInRange : IState
         bool canCalcPath;
         Vector3 res = GetScentPlayerPos(out canCalcPath);
 
-        // A failed lookup returns Vector3.zero, so an enemy standing near the world origin can
-        // pass this range check.
-        if (IsAttackPossible(res))
+        if (canCalcPath && IsAttackPossible(res))
         {
             if (!_controller._HasWaitingForPlayerDelay)
             {
