@@ -494,6 +494,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WaveSavedDuringItsCountdown_SpawnsAfterLoad_WhenTheSavedCountRunsOut()
+        {
+            var prefab = WaveEnemyPrefab();
+            var waves = Waves(prefab, new GameObject("Root").transform, 2);
+            waves.gameObject.AddComponent<SaveIDComponent>().saveID = 5;
+            waves.Set();
+            EngineLoop.Run(2f);
+            waves.gameObject.SetActive(false);
+
+            var root = new GameObject("Root2").transform;
+            var loaded = Waves(prefab, root, 2);
+            loaded.gameObject.AddComponent<SaveIDComponent>().saveID = 5;
+            loaded.LoadFromString(new GameData { levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { waves.GetSaveData() } } });
+            EngineLoop.Run(2.9f);
+            Assert.Equal(0, root.childCount);
+            EngineLoop.Run(0.3f);
+            Assert.Equal(2, root.childCount);
+        }
+
+        [Fact]
         public void WaveLoad_BelowRequiredPlayerLevel_HidesTheWaves()
         {
             var hub = Asset<HUBDataVariable>();

@@ -170,11 +170,11 @@ namespace TalnoDex.Scripts.NonPlayer
                                 }
                             }
 
-                            if (this.saveData.AutoRespawnHasEnded)
+                            if (this.saveData.AutoRespawnHasEnded || this.saveData.AutoRespawnCurrentCount > 0)
                             {
                                 AutoRespawnCountDown.Start(this.saveData.AutoRespawnCurrentCount);
                             }
-                            if (this.saveData.AutoRespawnInfoHasEnded)
+                            if (this.saveData.AutoRespawnInfoHasEnded || this.saveData.AutoRespawnInfoCurrentCount > 0)
                             {
                                 AutoRespawnInfo.Start(this.saveData.AutoRespawnInfoCurrentCount);
                             }
