@@ -891,6 +891,21 @@ namespace Game.Tests
             Assert.All(manager.transform.Cast<Transform>(), t => Assert.Equal(new Vector3(10, 0.05f, -1.5f), t.position));
         }
 
+        // ---- E15/E16: trails spawn once per spawnInterval, though their managers tick less often than frames
+
+        [Fact]
+        public void Trails_SpawnOncePerSpawnInterval_BetweenTheirManagersTicks()
+        {
+            var poison = Add<PoisonTrailManager>();
+            var burrowing = Add<BurrowingTrailManager>();
+            var dino = new GameObject("Dino").transform;
+            Add<PoisonTrailSpawner>(("dino", dino), ("poisonPrefab", new GameObject("Puddle")));
+            Add<BurrowingTrailSpawner>(("dino", dino), ("trailPrefab", new GameObject("Piece")), ("_DigSound", Add<SoundyProxy>()));
+            EngineLoop.Run(1.3f);
+            int Laid(Component manager) => manager.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
+            Assert.Equal((2, 2), (Laid(poison), Laid(burrowing)));
+        }
+
         // ---- E17: hit flinch
 
         [Fact]

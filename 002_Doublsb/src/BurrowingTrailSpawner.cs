@@ -30,9 +30,11 @@ public class BurrowingTrailSpawner : MonoBehaviour
     private List<GameObject> pool;
     private int currentIndex = 0;
     private float timer = 0f;
+    private float lastTickTime;
 
     private void OnEnable()
     {
+        lastTickTime = Time.time;
         BurrowingTrailManager.Instance?.RegisterSpawner(this);
     }
 
@@ -68,10 +70,13 @@ public class BurrowingTrailSpawner : MonoBehaviour
 
     public void TickUpdate()
     {
+        float elapsed = Time.time - lastTickTime;
+        lastTickTime = Time.time;
         if (!spawnTrails || dino == null) return;
 
-        // Time.deltaTime follows Unity's timeScale, so spawning stops while timeScale is zero.
-        timer += Time.deltaTime;
+        // The manager ticks every updateInterval, so the time since the last tick is counted. It is
+        // scaled time, so spawning stops while timeScale is zero.
+        timer += elapsed;
         if (timer >= spawnInterval)
         {
             // Resetting to zero drops the overshoot, so the real interval can run slightly longer

@@ -34,10 +34,12 @@ public class PoisonTrailSpawner : MonoBehaviour
     private List<GameObject> pool;
     private int currentIndex = 0;
     private float timer = 0f;
+    private float lastTickTime;
     private readonly Dictionary<GameObject, Coroutine> activeCoroutines = new Dictionary<GameObject, Coroutine>();
 
     private void OnEnable()
     {
+        lastTickTime = Time.time;
         PoisonTrailManager.Instance?.RegisterSpawner(this);
     }
 
@@ -71,9 +73,11 @@ public class PoisonTrailSpawner : MonoBehaviour
 
     public void TickUpdate()
     {
+        float elapsed = Time.time - lastTickTime;
+        lastTickTime = Time.time;
         if (!spawnTrails || dino == null) return;
 
-        timer += TimeScaleController.DeltaTime;
+        timer += elapsed;
         if (timer >= spawnInterval)
         {
             timer = 0f;
