@@ -233,9 +233,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LootChest_OpensWithACrest_WhichIsUsedUp()
+        public void LootChest_OpensOncePerCrestHeld()
         {
-            var hub = Hub(ItemID.MoonCrest);
+            var hub = Hub(ItemID.MoonCrest, ItemID.MoonCrest);
             var used = Asset<IntCollection>();
             var consumed = Asset<StringGameEvent>();
             var names = Kit.Raised(consumed);
@@ -255,11 +255,15 @@ namespace Game.Tests
             Assert.Equal(new[] { 500 }, used.List.Cast<int>());
             Assert.Equal(new[] { "MOON" }, names);
 
-            var second = MakeChest(hub, ("_hasInventoryCheck", true), ("_gearID", ItemID.MoonCrest), ("_LevelInventoryItemUsed", used));
-            var secondOpened = Kit.Log(second, "onChestTrigger");
-            second.SetIsInRange(true);
-            second.Interact();
-            Assert.Empty(secondOpened);
+            int Opens()
+            {
+                var next = MakeChest(hub, ("_hasInventoryCheck", true), ("_gearID", ItemID.MoonCrest), ("_LevelInventoryItemUsed", used));
+                var nextOpened = Kit.Log(next, "onChestTrigger");
+                next.SetIsInRange(true);
+                next.Interact();
+                return nextOpened.Count;
+            }
+            Assert.Equal((1, 0), (Opens(), Opens()));
         }
 
         [Fact]

@@ -115,7 +115,7 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
                 // copies are held.
                 if (_gearID == ItemID.MoonCrest || _gearID == ItemID.SunCrest || _gearID == ItemID.StarCrest)
                 {
-                    _LevelInventoryItemUsed.Add((int)_gearID);
+                    _LevelInventoryItemUsed.Add((int)_gearID, true);
                     craftConsumedItemId = _gearID;
                 }
             }
