@@ -308,6 +308,27 @@ namespace Game.Tests
             Assert.Equal(0, ((LevelObjectLootChest.LootChestObjectSaveData)fallback.GetSaveData()).fallbackRandomizedIndex);
         }
 
+        // ---- D16/D17: a restored lever or chest replays its opening on load only
+
+        [Fact]
+        public void RestoredLeverAndChest_ReplayTheirOpeningOnLoadOnly()
+        {
+            LevelObjecLeaver Lever() => Kit.Id(Add<LevelObjecLeaver>(("_ItemCollection", Asset<IntCollection>())), 16);
+            var (lever, chest) = (Lever(), MakeChest(new GameData.HubSaveData()));
+            lever.SetIsInRange(true);
+            chest.SetIsInRange(true);
+            lever.Interact();
+            chest.Interact();
+            var save = Kit.Saved(lever, chest);
+            var (freshLever, freshChest) = (Lever(), MakeChest(new GameData.HubSaveData()));
+            freshLever.LoadFromString(save);
+            freshChest.LoadFromString(save);
+            var (pulled, opened) = (Kit.Log(freshLever, "onLeaverTrigger"), Kit.Log(freshChest, "onChestTrigger"));
+            freshLever.Interact();
+            freshChest.Interact();
+            Assert.Equal((0, 0), (pulled.Count, opened.Count));
+        }
+
         // ---- D18: elevator call button
 
         [Fact]

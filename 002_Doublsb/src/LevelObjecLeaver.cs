@@ -139,6 +139,7 @@ public class LevelObjecLeaver : MonoBehaviour, ISaveLoadObject, IObjectInteracta
                                 // reload from counting the challenge action a second time.
                                 isChallengeEventTriggered = true;
                                 Interact();
+                                fromSave = false;
                                 WasInteracted = saveData.wasInteracted;
                                 onFoundInSave?.Invoke();
                             }                          

@@ -295,6 +295,7 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
                                     fromSave = true;
                                     isChallengeEventTriggered = true;
                                     Interact();
+                                    fromSave = false;
                                     // Keeps the saved interacted state even if the replayed checks
                                     // return early.
                                     WasInteracted = saveData.wasInteracted;
