@@ -201,7 +201,7 @@ public class LevelObjecLeaver : MonoBehaviour, ISaveLoadObject, IObjectInteracta
 
     public void TriggerChallengeEvent()
     {
-        // Fires at most once per lever and never for the Default action type.
+        // Fires at most once per lever and never for the None action type.
         if (WasInteracted && !isChallengeEventTriggered)
         {
             if(_challengeActionType != ChallengeActionType.None)
