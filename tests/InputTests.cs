@@ -138,6 +138,17 @@ namespace Game.Tests
             Assert.Empty(player.controllers.maps.GetAllMaps(ControllerType.Joystick));
         }
 
+        [Fact]
+        public void KeyBindingsPopup_ARowOfAPadTypeNotConnectedRestoresTheRows()
+        {
+            var (_, rows, _, _, _) = KeyBindingsPopup();
+            rows["inputDevice_left"].Click();
+            rows["jumpButton"].Click();
+            Assert.Equal("...", RowText(rows["jumpButton"]));
+            EngineLoop.Run(0.2f);
+            Assert.Equal("", RowText(rows["jumpButton"]));
+        }
+
         // ---- C2: press any key
 
         [Fact]

@@ -273,8 +273,8 @@ public class KeyBindingsPopupSetter : BasicPopupSetter
         var cachedMap = actionElementMap;
         var cachedAxisRange = axisRange;
         // A binding exists but the database has no sprite for it. The element's name is shown as
-        // text instead. With a null map the slot shows nothing but still starts a rebind when
-        // clicked.
+        // text instead. With a null map the slot shows nothing; clicking it for a pad type that
+        // isn't connected reports that and restores the rows.
         if (inputActionGlyph == null && cachedMap != null)
         {
             Debug.LogWarning("Not found glyph for : [" + cachedMap.elementIdentifierName + "]" + cachedMap.elementIdentifierId);
@@ -636,12 +636,12 @@ public class KeyBindingsPopupSetter : BasicPopupSetter
         ControllerMap targetMap;
         // Records which map currently holds the binding being replaced, so OnInputMapped can
         // delete it if the new input lands on a different map. An element map found in neither
-        // keyboard nor mouse gives null.
-        if (keyboardMap.ContainsElementMap(map.id))
+        // keyboard nor mouse, or no element map, gives null.
+        if (map != null && keyboardMap.ContainsElementMap(map.id))
         {
             targetMap = keyboardMap;
         }
-        else if (mouseMap.ContainsElementMap(map.id))
+        else if (map != null && mouseMap.ContainsElementMap(map.id))
         {
             targetMap = mouseMap;
         }
@@ -652,7 +652,7 @@ public class KeyBindingsPopupSetter : BasicPopupSetter
 
         _replaceTargetMapping = new TargetMapping()
         {
-            actionElementMapId = map.id,
+            actionElementMapId = map?.id ?? -1,
             controllerMap = targetMap
         };
 
