@@ -20,7 +20,7 @@ namespace Game.Tests
             Add<HUBController>(("HubDataVariable", hub));
             Add<TimeScaleController>();
             StartLevelEndCutscene.isPlaying = false;
-            StartSettingsStore("dino_trauma_level_test.sav");
+            StartSettingsStore();
         }
 
         static List<string> Texts(UnityEngine.Events.UnityEvent<string> e)

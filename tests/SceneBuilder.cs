@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -47,21 +46,21 @@ namespace Game.Tests
                 }
         }
 
-        /// <summary>What PlayerPrefsController.Start does first: opens the settings store in the game's folder.</summary>
-        public static void StartSettingsStore(string fileName = "dino_trauma_default_save.sav")
+        /// <summary>
+        /// Opens the settings store where PlayerPrefsController.Start opens it (the game's folder and file name),
+        /// wipes it as Saver.DeletePrefs does, and starts again from the empty file, as a first boot does.
+        /// </summary>
+        public static void StartSettingsStore()
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            Directory.CreateDirectory(folder);
-            FBPP.Start(new FBPPConfig { SaveFileName = fileName, SaveFilePath = folder });
+            var boot = new GameObject("Settings");
+            boot.SetActive(false);
+            var settings = Add<PlayerPrefsController>(boot);
+            settings.Start();
+            Saver.DeletePrefs();
+            settings.Start();
         }
 
-        /// <summary>Starts every test from an empty scene and an empty settings file.</summary>
-        public static void NewScene()
-        {
-            EngineLoop.Reset();
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/DinoTrauma";
-            if (Directory.Exists(folder))
-                foreach (var file in Directory.GetFiles(folder, "dino_trauma_*")) File.Delete(file);
-        }
+        /// <summary>Starts every test from an empty scene.</summary>
+        public static void NewScene() => EngineLoop.Reset();
     }
 }
