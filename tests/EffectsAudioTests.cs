@@ -445,6 +445,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SoundProxy_StopPlayingAllSounds_FadesItsLoopAfterDeactivation_OrStopsAtOnce()
+        {
+            Add<TimeScaleController>();
+            AudioSource Loop(SoundyProxy proxy) { proxy.ForcePlay(); return proxy.GetPlayingAudioSource(); }
+            var run = Add<SoundyProxy>(("soundToPlay", new[] { new AudioClip { length = 10f } }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
+            var idle = Object.Instantiate(run);
+            var (runSource, idleSource) = (Loop(run), Loop(idle));
+            run.gameObject.SetActive(false);
+            run.StopPlayingAllSounds(1);
+            idle.StopPlayingAllSounds(0);
+            Assert.False(idleSource.isPlaying);
+            EngineLoop.Run(0.5f);
+            Assert.InRange(runSource.volume, 0.4f, 0.6f);
+            EngineLoop.Run(0.6f);
+            Assert.Equal(0f, runSource.volume);
+        }
+
+        [Fact]
         public void SoundPlayer_PlaysOnlyWithSoundEnabled()
         {
             int plays = 0;
@@ -475,16 +493,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Music_FadeOutOutlivesTheProxy()
+        public void Music_FadeOutHoldsWhileTheProxyStays_AndOutlivesTheProxy()
         {
             Add<TimeScaleController>();
-            var music = Music(new AudioClip { name = "Theme", length = 60f }, 10, 1f);
-            var source = SoundyManager.Controllers.Single().AudioSource;
-            music.StopPlayingAllSounds(0.5f);
-            Object.Destroy(music.gameObject);
+            var kept = Music(new AudioClip { name = "Theme", length = 60f }, 10, 1f);
+            var gone = Music(new AudioClip { name = "Theme", length = 60f }, 10, 1f);
+            var sources = SoundyManager.Controllers.Select(c => c.AudioSource).ToArray();
+            kept.StopPlayingAllSounds(0.5f);
+            gone.StopPlayingAllSounds(0.5f);
+            Object.Destroy(gone.gameObject);
             EngineLoop.Run(1f);
-            Assert.Equal(0f, source.volume);
-            Assert.True(source.isPlaying);
+            Assert.All(sources, s => Assert.Equal((0f, true), (s.volume, s.isPlaying)));
         }
 
         [Fact]

@@ -223,14 +223,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WaitingForPlayerInRange_MovesOnOnlyForScentWithinRange()
+        public void WaitingForPlayerInRange_MovesOnOnlyForAScentFoundWithinRange()
         {
             Scent(new Vector3(20, 0, 10));
             Scent(new Vector3(20, 0, 11));
             var enemy = Enemy(AIState.WaitingForPlayerInRange, ("_HasWaitingForPlayerDelay", false));
             enemy.transform.position = new Vector3(20, 0, 0);
+            var atOrigin = Enemy(AIState.WaitingForPlayerInRange, ("_HasWaitingForPlayerDelay", false));
             EngineLoop.Run(1f);
-            Assert.Equal(AIState.WaitingForPlayerInRange, enemy.currentAIState);
+            Assert.Equal((AIState.WaitingForPlayerInRange, AIState.WaitingForPlayerInRange), (enemy.currentAIState, atOrigin.currentAIState));
 
             scents[0].transform.position = new Vector3(20, 0, 5);
             EngineLoop.Run(1f);
@@ -504,6 +505,26 @@ namespace Game.Tests
             loaded.LoadFromString(new GameData { levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { record } } });
 
             Assert.Equal(new[] { true, false }, root.Cast<Transform>().Select(t => t.GetComponent<Health>().IsDead));
+        }
+
+        [Fact]
+        public void WaveSavedDuringItsCountdown_SpawnsAfterLoad_WhenTheSavedCountRunsOut()
+        {
+            var prefab = WaveEnemyPrefab();
+            var waves = Waves(prefab, new GameObject("Root").transform, 2);
+            waves.gameObject.AddComponent<SaveIDComponent>().saveID = 5;
+            waves.Set();
+            EngineLoop.Run(2f);
+            waves.gameObject.SetActive(false);
+
+            var root = new GameObject("Root2").transform;
+            var loaded = Waves(prefab, root, 2);
+            loaded.gameObject.AddComponent<SaveIDComponent>().saveID = 5;
+            loaded.LoadFromString(new GameData { levelSaveData = new GameData.LevelSaveData { levelObjects = new List<BaseSaveData> { waves.GetSaveData() } } });
+            EngineLoop.Run(2.9f);
+            Assert.Equal(0, root.childCount);
+            EngineLoop.Run(0.3f);
+            Assert.Equal(2, root.childCount);
         }
 
         [Fact]
@@ -881,6 +902,21 @@ namespace Game.Tests
             EngineLoop.Run(1.5f);
             Assert.Equal(10, manager.transform.childCount);
             Assert.All(manager.transform.Cast<Transform>(), t => Assert.Equal(new Vector3(10, 0.05f, -1.5f), t.position));
+        }
+
+        // ---- E15/E16: trails spawn once per spawnInterval, though their managers tick less often than frames
+
+        [Fact]
+        public void Trails_SpawnOncePerSpawnInterval_BetweenTheirManagersTicks()
+        {
+            var poison = Add<PoisonTrailManager>();
+            var burrowing = Add<BurrowingTrailManager>();
+            var dino = new GameObject("Dino").transform;
+            Add<PoisonTrailSpawner>(("dino", dino), ("poisonPrefab", new GameObject("Puddle")));
+            Add<BurrowingTrailSpawner>(("dino", dino), ("trailPrefab", new GameObject("Piece")), ("_DigSound", Add<SoundyProxy>()));
+            EngineLoop.Run(1.3f);
+            int Laid(Component manager) => manager.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
+            Assert.Equal((2, 2), (Laid(poison), Laid(burrowing)));
         }
 
         // ---- E17: hit flinch

@@ -223,9 +223,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LootChest_OpensWithACrest_WhichIsUsedUp()
+        public void LootChest_OpensOncePerCrestHeld()
         {
-            var hub = Hub(ItemID.MoonCrest);
+            var hub = Hub(ItemID.MoonCrest, ItemID.MoonCrest);
             var used = Asset<IntCollection>();
             var consumed = Asset<StringGameEvent>();
             var names = Kit.Raised(consumed);
@@ -245,11 +245,15 @@ namespace Game.Tests
             Assert.Equal(new[] { 500 }, used.List.Cast<int>());
             Assert.Equal(new[] { "MOON" }, names);
 
-            var second = MakeChest(hub, ("_hasInventoryCheck", true), ("_gearID", ItemID.MoonCrest), ("_LevelInventoryItemUsed", used));
-            var secondOpened = Kit.Log(second, "onChestTrigger");
-            second.SetIsInRange(true);
-            second.Interact();
-            Assert.Empty(secondOpened);
+            int Opens()
+            {
+                var next = MakeChest(hub, ("_hasInventoryCheck", true), ("_gearID", ItemID.MoonCrest), ("_LevelInventoryItemUsed", used));
+                var nextOpened = Kit.Log(next, "onChestTrigger");
+                next.SetIsInRange(true);
+                next.Interact();
+                return nextOpened.Count;
+            }
+            Assert.Equal((1, 0), (Opens(), Opens()));
         }
 
         [Fact]
@@ -292,6 +296,27 @@ namespace Game.Tests
             var fallback = MakeChest(new GameData.HubSaveData(), ("fallackCollectablesToSpawn", new[] { Loot("f") }));
             fallback.LoadFromString(new GameData());
             Assert.Equal(0, ((LevelObjectLootChest.LootChestObjectSaveData)fallback.GetSaveData()).fallbackRandomizedIndex);
+        }
+
+        // ---- D16/D17: a restored lever or chest replays its opening on load only
+
+        [Fact]
+        public void RestoredLeverAndChest_ReplayTheirOpeningOnLoadOnly()
+        {
+            LevelObjecLeaver Lever() => Kit.Id(Add<LevelObjecLeaver>(("_ItemCollection", Asset<IntCollection>())), 16);
+            var (lever, chest) = (Lever(), MakeChest(new GameData.HubSaveData()));
+            lever.SetIsInRange(true);
+            chest.SetIsInRange(true);
+            lever.Interact();
+            chest.Interact();
+            var save = Kit.Saved(lever, chest);
+            var (freshLever, freshChest) = (Lever(), MakeChest(new GameData.HubSaveData()));
+            freshLever.LoadFromString(save);
+            freshChest.LoadFromString(save);
+            var (pulled, opened) = (Kit.Log(freshLever, "onLeaverTrigger"), Kit.Log(freshChest, "onChestTrigger"));
+            freshLever.Interact();
+            freshChest.Interact();
+            Assert.Equal((0, 0), (pulled.Count, opened.Count));
         }
 
         // ---- D18: elevator call button

@@ -139,6 +139,7 @@ public class LevelObjecLeaver : MonoBehaviour, ISaveLoadObject, IObjectInteracta
                                 // reload from counting the challenge action a second time.
                                 isChallengeEventTriggered = true;
                                 Interact();
+                                fromSave = false;
                                 WasInteracted = saveData.wasInteracted;
                                 onFoundInSave?.Invoke();
                             }                          
@@ -200,7 +201,7 @@ public class LevelObjecLeaver : MonoBehaviour, ISaveLoadObject, IObjectInteracta
 
     public void TriggerChallengeEvent()
     {
-        // Fires at most once per lever and never for the Default action type.
+        // Fires at most once per lever and never for the None action type.
         if (WasInteracted && !isChallengeEventTriggered)
         {
             if(_challengeActionType != ChallengeActionType.None)
