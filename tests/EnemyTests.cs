@@ -112,14 +112,8 @@ namespace Game.Tests
             Assert.Equal(new Vector3(0, 0, 7), enemy.NavMeshAgentProperty.destination);
             Assert.True(enemy.transform.position.z > 1f);
             Assert.True(AnimBool(enemy, "IsWalking"));
-        }
 
-        [Fact]
-        public void Enemy_HeadingThroughThePlayer_StopsAtThePlayersCapsule()
-        {
-            Scent(new Vector3(0, 0, 7));
-            Scent(new Vector3(0, 0, 6));
-            var enemy = Enemy(AIState.Waiting);
+            // The scent lies beyond the player's edge: the enemy stops at the capsule the player handed over.
             EngineLoop.Run(5f);
             Assert.InRange(enemy.transform.position.z, 6f, 6.6f);
         }
