@@ -25,7 +25,6 @@ public class AICalcHelper
 
 	private static bool CeckPoints(Vector3 pos)
 	{
-		RaycastHit raycastHit;
-		return !Physics.SphereCast(pos, 0.1f, Vector3.zero, out raycastHit, float.PositiveInfinity, 131072);
+		return !Physics.CheckSphere(pos, 0.1f, 131072);
 	}
 }

@@ -422,6 +422,8 @@ namespace UnityEngine
             return Colliders(layerMask).Where(c => PhysicsShape.Overlap(probe, c.Shape())).ToArray();
         }
 
+        public static bool CheckSphere(Vector3 position, float radius, int layerMask = -1) => OverlapSphere(position, radius, layerMask).Length > 0;
+
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = -1)
         {
             var probe = PhysicsShape.Box(center, orientation, new Vector3(Mathf.Abs(halfExtents.x), Mathf.Abs(halfExtents.y), Mathf.Abs(halfExtents.z)));
