@@ -13,7 +13,7 @@ public class ColiiderResetController : MonoBehaviour
 
     private void OnCollisionEnter(Collision collision)
     {
-        if (collision.gameObject.layer == mask)
+        if ((mask.value & (1 << collision.gameObject.layer)) != 0)
             if (col != null)
             {
             }
