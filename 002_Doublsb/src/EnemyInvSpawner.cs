@@ -102,6 +102,7 @@ public class EnemyInvSpawner : MonoBehaviour
 			SetFov(list[k].cameraFov);
 			cachedIndex = selectedUIEnemyIndex.Value;
 			cachedEnemy = component;
+			cachedEnemy.OverrideSkin(movementModeSkin);
 			delayCoroutine = StartCoroutine(Delay(delegate
 			{
 				for (int j2 = 0; j2 < renderes.Length; j2++)
