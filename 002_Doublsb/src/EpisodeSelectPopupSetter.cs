@@ -54,7 +54,7 @@ public class EpisodeSelectPopupSetter : MonoBehaviour
                     // A localization key, when present, replaces the raw episode name.
                     if (!string.IsNullOrEmpty(episode.episodeNameKey))
                     {
-                        episodeName = LocalizationManager.GetTranslation(episode.episodeNameKey).ToUpper();
+                        episodeName = LocalizationManager.GetTranslation(episode.episodeNameKey)?.ToUpper() ?? episodeName;
                     }
 
                     selectItem.Set(episodeName, () =>
