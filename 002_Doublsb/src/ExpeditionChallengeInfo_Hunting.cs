@@ -15,7 +15,7 @@ public class ExpeditionChallengeInfo_Hunting : ExpeditionChallengeInfo
             var dinoTag = _DinoTag.ToString();
             // The dinosaur name is looked up under "Dinosaurs/" plus the tag name and passed to
             // the format as {1}, after the amount.
-            var dinoTranslation = LocalizationManager.GetTranslation("Dinosaurs/" + dinoTag).ToUpper();
+            var dinoTranslation = LocalizationManager.GetTranslation("Dinosaurs/" + dinoTag)?.ToUpper();
             return String.Format(translation, _Amount, dinoTranslation) + base.GetDesc(progress);
         }
 
