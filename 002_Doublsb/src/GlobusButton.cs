@@ -92,7 +92,10 @@ public class GlobusButton : MonoBehaviour, IArcadeCard
         }
 
         IsLocked = isLocked;
-        selected.gameObject.SetActive(IsLocked);
+        if (selected != null)
+        {
+            selected.gameObject.SetActive(IsLocked);
+        }
         if (selectedLight != null)
         {
             selectedLight.gameObject.SetActive(!IsLocked);
