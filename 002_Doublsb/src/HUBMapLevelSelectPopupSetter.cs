@@ -624,8 +624,8 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                             onLevelSelected?.Invoke();
 
                             // Work-in-progress "other" levels can still be selected. They show the
-                            // info panel instead of a play button, and the choose button keeps
-                            // whatever state it had before.
+                            // info panel instead of a play button, and the choose button is
+                            // hidden.
                             if (!cachedLevel.isWorkInProgress)
                             {
                                 levelWorkInProgressInfo.SetActive(false);
@@ -657,6 +657,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                             {
                                 levelWorkInProgressInfo.SetActive(true);
                                 playButton.SetActive(false);
+                                chooseButton.SetActive(false);
                                 requiredCrisis.gameObject.SetActive(false);
                             }
                         
