@@ -675,6 +675,11 @@ namespace Game.Tests
 
             popup.Upgrade();
             Assert.Equal((500, 1), (hub.Value.collectedPoints, hub.Value.vitalityLevel));
+
+            // Spending every last point shows a total of zero.
+            hub.Value.collectedPoints = (int)Field(popup, "cachedCost");
+            popup.Upgrade();
+            Assert.Equal("0000", ((Text)Field(popup, "pointsText")).text);
         }
 
         // ---- F11: crisis monitor

@@ -130,9 +130,8 @@ public class HUBUpgradeCharacterPopupSetter : MonoBehaviour
         // as 1.
         levelText.text = (hubDataVariable.Value.GetPlayerLevel() + 1).ToString();
         
-        // When the player has no points the text is left untouched, so it keeps whatever it showed
-        // before or its value from the scene.
-        if (hubDataVariable.Value?.collectedPoints > 0)
+        // The text is refreshed whenever hub data is present, so a total of zero is shown as well.
+        if (hubDataVariable.Value?.collectedPoints >= 0)
         {
             // This uses the same four-digit padding as the cost, for example 42 points show as
             // "0042".
