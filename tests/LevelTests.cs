@@ -1002,9 +1002,10 @@ namespace Game.Tests
             hub.Value.foundVHS.Add(VHS_Type.LastMan);
             var content = (RectTransform)Ui(typeof(RectTransform), 0);
             var selected = Asset<ScriptableObjectArchitecture.VHS_InfoVariable>();
-            var collection = Ui<HUBVHSCollectionPopupSetter>(("_vhsCollectionDatabase", tapes), ("_hubDataVariable", hub), ("contentRectTransform", content),
+            var fields = new (string, object)[] { ("_vhsCollectionDatabase", tapes), ("_hubDataVariable", hub), ("contentRectTransform", content),
                 ("selectedVHSInfoVariable", selected), ("coverPrefab", Ui<VHSCoverUI>().gameObject), ("empty_coverPrefab", Ui<VHSCoverUI>().gameObject),
-                ("workInProgress_coverPrefab", Ui<VHSCoverUI>().gameObject));
+                ("workInProgress_coverPrefab", Ui<VHSCoverUI>().gameObject) };
+            var collection = Ui<HUBVHSCollectionPopupSetter>(fields);
             int played = 0;
             ((UnityEngine.Events.UnityEvent)Field(collection, "OnPlayVHS")).AddListener(() => played++);
             EngineLoop.Step();
@@ -1019,6 +1020,12 @@ namespace Game.Tests
 
             Assert.Same(tapes.vhs[0], selected.Value);
             Assert.Equal(1, played);
+
+            // Reopened with that tape highlighted, play keeps it without a click.
+            var reopened = Ui<HUBVHSCollectionPopupSetter>(fields);
+            EngineLoop.Step();
+            reopened.PlayVHS();
+            Assert.Same(tapes.vhs[0], selected.Value);
         }
     }
 }

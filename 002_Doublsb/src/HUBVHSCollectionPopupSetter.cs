@@ -160,6 +160,7 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
             // shared variable.
             if (tmp!=null && tmp==selectedVHSInfoVariable.Value)
             {
+                cachedSelected = tmp;
                 item.OnSelect();
                 OnItemSelected?.Invoke();
             }
