@@ -769,8 +769,9 @@ namespace Game.Tests
             current.Value = NewLevel(LevelType.Story);
             var index = Asset<IntVariable>();
             index.Value = -1;
-            var inventory = Ui<InventoryPopupSetter>(("CurrentLevel", current), ("selectedLevelInfoVariable", current), ("_hubDataVariable", hub),
-                ("selectedInventoryMenuIndex", index), ("allRectList", new List<InventoryPopupSetter.InvScreen>()), ("allCanvasGroupList", new List<InventoryPopupSetter.InvCanvScreen>()));
+            var fields = new (string, object)[] { ("CurrentLevel", current), ("selectedLevelInfoVariable", current), ("_hubDataVariable", hub),
+                ("selectedInventoryMenuIndex", index), ("allRectList", new List<InventoryPopupSetter.InvScreen>()), ("allCanvasGroupList", new List<InventoryPopupSetter.InvCanvScreen>()) };
+            var inventory = Ui<InventoryPopupSetter>(fields);
             EngineLoop.Step();
             var screens = new[] { "weaponScreen", "datapadsScreen", "mapScreen", "statsScreen", "inventoryScreen" }.Select(n => (GameObject)Field(inventory, n)).ToArray();
 
@@ -781,6 +782,12 @@ namespace Game.Tests
             ((SelectItem)Field(inventory, "statsButton")).Click();
             Assert.Equal((InventoryPopupSetter.InventoryScreenMode.Stats, 4), (inventory.currentScreen, index.Value));
             Assert.Equal(new[] { false, false, false, true, false }, screens.Select(s => s.activeSelf));
+
+            // The map tab, stored on a level that had a map, opens the datapads on one without.
+            index.Value = (int)InventoryPopupSetter.InventoryScreenMode.Map;
+            var reopened = Ui<InventoryPopupSetter>(fields);
+            EngineLoop.Step();
+            Assert.Equal((InventoryPopupSetter.InventoryScreenMode.Datapads, 1), (reopened.currentScreen, index.Value));
         }
 
         // ---- F18: keycards page

@@ -213,9 +213,11 @@ public class InventoryPopupSetter : MonoBehaviour
         }
         else
         {
-            // An index that is not a defined mode falls back to Map when the level has a map, and
-            // to Datapads otherwise.
-            if (Enum.IsDefined(typeof(InventoryScreenMode), selectedInventoryMenuIndex.Value))
+            // An index that is not a defined mode, or Map on a level without a map, falls back to
+            // Map when the level has a map, and to Datapads otherwise.
+            if (Enum.IsDefined(typeof(InventoryScreenMode), selectedInventoryMenuIndex.Value) &&
+                !(selectedInventoryMenuIndex.Value == (int)InventoryScreenMode.Map &&
+                  CurrentLevel.Value.levelMapPrefab == null))
             {
                 currentScreen = (InventoryScreenMode)selectedInventoryMenuIndex.Value;
             }
