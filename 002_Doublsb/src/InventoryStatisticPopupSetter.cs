@@ -36,7 +36,7 @@ public class InventoryStatisticPopupSetter : MonoBehaviour
     {
         // HUB has no level statistics: the "not available" object replaces the stats panel, yet
         // the timer, secrets and name events still fire.
-        if (_LevelInfo.Value.levelType == LevelType.HUB)
+        if (_LevelInfo.Value?.levelType == LevelType.HUB)
         {
             notAvailableGameObject.SetActive(true);
             statisticGameObject.SetActive(false);
@@ -74,7 +74,7 @@ public class InventoryStatisticPopupSetter : MonoBehaviour
         {
             // Expeditions show the expedition countdown; every other level type shows the level
             // timer.
-            if (_LevelInfo.Value.levelType == LevelType.Expedition)
+            if (_LevelInfo.Value?.levelType == LevelType.Expedition)
             {
                 StringBuilder timerString = new StringBuilder();
                 Timer.AppendFormattedTimeToStringBuilderMinutes(_ExpeditionTimer.Value, timerString);
