@@ -313,6 +313,7 @@ namespace Game.Tests
         public void AmmoBalance_RemovesPickupsTheCarriedAmmoCovers_AndKeepsTheFirstShopAmount()
         {
             var (controller, pickups, _) = AmmoLevel(false);
+            hub.Value.collectedWeapons.Add(new WeaponSaveData { IsEnabled = true, TotalAmmount = 5 }); // a weapon the level's list lacks
 
             controller.Set();
             controller.AddItemAmount(ItemID.Flashlight, 3);

@@ -74,7 +74,7 @@ public class LevelAmmoController : MonoBehaviour
                             ammoTracker = 0;
                     }
 
-                    var weaponCollectableToWork = GetCollectableForWeapon(ammo);
+                    var weaponCollectableToWork = ammo != null ? GetCollectableForWeapon(ammo) : null;
                     if (weaponCollectableToWork != null)
                     {
                         // A non-negative difference means the player already carries at least what
