@@ -83,7 +83,12 @@ namespace Game.Tests
             var cards = Asset<IntVariable>();
             var controller = NewLevelController(current, tier);
             EngineLoop.SetField(controller, "levelCardsAmount", cards);
-            Resources.Register("LevelConfig_3", NewLevel(LevelType.Expedition));
+            // A static element (no LOD cube) ahead of the decoration leaves the culling running.
+            var level = NewLevel(LevelType.Expedition);
+            var wall = new GameObject("Wall");
+            wall.AddComponent<MeshRenderer>();
+            level.elements.Insert(0, new LevelObjectInfo { Tag = "Wall", Prefab = wall, Scale = Vector3.one, IsStatic = true });
+            Resources.Register("LevelConfig_3", level);
 
             controller.InitLevel(3);
             EngineLoop.Step();

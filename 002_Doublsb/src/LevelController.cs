@@ -743,10 +743,10 @@ public class LevelController : MonoBehaviour
             // not during load. The check flags keep the GetComponent calls out of later ticks.
             if (!modelData.renderersComponentCheck)
             {
-                // Renderer caches are filled only for models without a RuntimeMeshOptimizer. For
-                // those models renderers stays null, and the whole visibility section below is
-                // skipped for them.
-                if (modelData.renderers == null && modelData.model.GetComponent<RuntimeMeshOptimizer>() == null)
+                // Renderer caches are filled only for non-static models (those with a LOD cube)
+                // without a RuntimeMeshOptimizer. For other models renderers stays null, and the
+                // whole visibility section below is skipped for them.
+                if (modelData.renderers == null && modelData.model_LOD != null && modelData.model.GetComponent<RuntimeMeshOptimizer>() == null)
                 {
                     modelData.renderers = modelData.model.GetComponentsInChildren<MeshRenderer>();
                     modelData.materials = new Material[modelData.renderers.Length];
