@@ -255,6 +255,10 @@ namespace Game.Tests
             var picked = level.GetRandomizedChallenges(hub, TierType.Tier1).Select(c => c._Info).ToList();
             Assert.Equal(new ExpeditionChallengeInfo[] { tier1, any }, picked);
 
+            // Three drawn from four hardcoded challenges fill the expedition's three slots.
+            level.challengeLevelInfo = new ChallengeLevelInfo { randomizedHardcodedAmount = 3, hardcodedChallenges = new List<ExpeditionChallengeInfo> { Hunting(1), Hunting(2), Hunting(3), Hunting(4) } };
+            Assert.Equal(3, level.GetRandomizedChallenges(hub, TierType.Default).Select(c => c._Info).Distinct().Count());
+
             level.challengesCrisisRequirement = 1;
             Assert.Empty(level.GetRandomizedChallenges(hub, TierType.Tier1));
         }

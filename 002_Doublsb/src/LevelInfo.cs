@@ -99,7 +99,7 @@ public class LevelInfo : ScriptableObject
                     int c = 0;
                     // Picks up to randomizedHardcodedAmount distinct entries; removing each pick
                     // prevents duplicates.
-                    for (int i = 0; i < challengeLevelInfo.randomizedHardcodedAmount && i < hardCodedChals.Count; i++)
+                    for (int i = 0; i < challengeLevelInfo.randomizedHardcodedAmount && hardCodedChals.Count > 0; i++)
                     {
                         if (i < maxChallenges)
                         {
