@@ -83,6 +83,7 @@ public class LevelObject : MonoBehaviour,ISaveLoadObject
         InitSaveID();
         if (data != null)
         {
+            saveData.isFullfiled = data.isFullfiled;
             if (data.isFullfiled)
             {
                 onFoundInSave?.Invoke();
