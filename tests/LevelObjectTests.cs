@@ -142,6 +142,7 @@ namespace Game.Tests
                 ("_LevelInventoryItemUsed", used), ("upgradeItemDatabase", database), ("onItemConsumed", consumed));
             door.SetIsInRange(true);
             door.TriggerDoor();
+            door.TriggerDoor();
             Assert.True(door._isOpen);
             Assert.Equal(new[] { (int)ItemID.ShootingRangePass }, used.List.Cast<int>());
             Assert.Equal(new[] { "PASS" }, names);

@@ -191,6 +191,7 @@ public class LevelObjectDoor : MonoBehaviour, ISaveLoadObject
         if (!isInRange) return;
         
         ItemID itemID = ItemID.None;
+        bool openedByGear = false;
 
         // Checks run in this order, and the first that passes opens the door.
         if (HasItem())
@@ -201,6 +202,7 @@ public class LevelObjectDoor : MonoBehaviour, ISaveLoadObject
         }
         else if (HasGear())
         {
+            openedByGear = true;
             OpenDoor();
             this._isOpen = true;
             saveData.isOpen = true;
@@ -212,9 +214,9 @@ public class LevelObjectDoor : MonoBehaviour, ISaveLoadObject
             saveData.isOpen = true;
         }
 
-        // Each in-range trigger with a pass configured records one more use, even if the door was
-        // already open. HasGear compares this count against owned passes.
-        if (_ItemTrigger.Value == ItemID.ShootingRangePass)
+        // A pass use is recorded only when a pass opened the door on this trigger. HasGear
+        // compares this count against owned passes.
+        if (openedByGear && _ItemTrigger.Value == ItemID.ShootingRangePass)
         {
             _LevelInventoryItemUsed.Add((int)_ItemTrigger.Value, true);
             itemID = _ItemTrigger.Value;
