@@ -326,7 +326,7 @@ namespace Game.Tests
         public void ElevatorButton_SwitchesTheElevatorOnce_UntilReset()
         {
             var items = Asset<IntCollection>();
-            var elevator = Add<LevelObjectElevator>(("_collectionType", CollectionType.BlackCard));
+            var elevator = Kit.Id(Add<LevelObjectElevator>(("_collectionType", CollectionType.BlackCard)), 18);
             var button = Add<LevelObjectElevatorButton>(("_ItemCollection", items), ("_collectionType", CollectionType.BlackCard), ("elevator", elevator));
             Kit.Get<CollectionTypeUnityEvent>(button, "_OnCollectionTypeToAdd").AddListener(elevator.CheckOn);
             Kit.Get<CollectionTypeUnityEvent>(button, "_OnCollectionTypeToRemove").AddListener(elevator.CheckOff);
@@ -340,6 +340,7 @@ namespace Game.Tests
             Assert.True(elevator._isOn);
             Assert.Single(on);
             Assert.Equal(new[] { (int)CollectionType.BlackCard }, items.List.Cast<int>());
+            var save = Kit.Saved(elevator);
 
             button.ResetInteractWithType(CollectionType.RedCard);
             button.Interact();
@@ -349,6 +350,12 @@ namespace Game.Tests
             Assert.False(elevator._isOn);
             Assert.Single(off);
             Assert.Empty(items.List);
+
+            var loaded = Kit.Id(Add<LevelObjectElevator>(("_collectionType", CollectionType.BlackCard)), 18);
+            var loadedOn = Kit.Log(loaded, "onElevatorTrigger_ON");
+            loaded.LoadFromString(save);
+            Assert.True(loaded._isOn);
+            Assert.Single(loadedOn);
         }
 
         // ---- D19: multi-state element

@@ -62,6 +62,7 @@ public class LevelObjectElevator : MonoBehaviour, ISaveLoadObject
 
     public BaseSaveData GetSaveData()
     {
+        this.saveData.wasInteracted = _isOn;
         return this.saveData;
     }
 
@@ -83,6 +84,11 @@ public class LevelObjectElevator : MonoBehaviour, ISaveLoadObject
                     if (savedData.saveID == saveData.saveID)
                     {
                         this.saveData = (LevelObjectElevatorSaveData)savedData;
+                        _isOn = this.saveData.wasInteracted;
+                        if (_isOn)
+                        {
+                            onElevatorTrigger_ON?.Invoke();
+                        }
                         return;
                     }
                 }
