@@ -438,7 +438,9 @@ public class LevelObjectVehicle_PortCrane : MonoBehaviour, ISaveLoadObject, IObj
         }
 
         // Настроим Rigidbody хука
-        hookRb = hook.GetComponent<Rigidbody>() ?? hook.gameObject.AddComponent<Rigidbody>();
+        hookRb = hook.GetComponent<Rigidbody>();
+        if (hookRb == null)
+            hookRb = hook.gameObject.AddComponent<Rigidbody>();
 
         // Сразу делаем хук дочерним для LevelObject
         hook.transform.SetParent(transform);
