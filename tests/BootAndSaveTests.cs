@@ -191,7 +191,8 @@ namespace Game.Tests
         [Fact]
         public void Save_RestoresItemsAndRaisesTheLoadedData()
         {
-            var save = new GameData { saveVersion = 5, hubSaveData = new GameData.HubSaveData(), levelSaveData = new GameData.LevelSaveData { levelName = "FACILITY", itemCollected = new List<int> { 4, 900 }, stamina = 42 } };
+            var save = new GameData { saveVersion = 5, hubSaveData = new GameData.HubSaveData(), levelSaveData = new GameData.LevelSaveData { levelName = "FACILITY", itemCollected = new List<int> { 4, 900 }, stamina = 42,
+                levelObjects = new List<BaseSaveData> { new LevelObjectSaveData { saveID = 7, isFullfiled = true } } } };
             var (_, _, loaded, hub, items, stamina) = MakeLoader(JsonConvert.SerializeObject(save, SaveSettings));
             GameData raised = null;
             loaded.AddListener(d => raised = d);
@@ -201,6 +202,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 4, 900 }, items.List.Cast<int>());
             Assert.Equal(42f, stamina.Value);
             Assert.Equal("FACILITY", raised.levelSaveData.levelName);
+            Assert.True(Assert.IsType<LevelObjectSaveData>(Assert.Single(raised.levelSaveData.levelObjects)).isFullfiled);
             Assert.Same(raised.hubSaveData, hub.Value);
         }
 

@@ -71,6 +71,7 @@ public class Loader : MonoBehaviour
 
             JsonSerializerSettings serSetting = new JsonSerializerSettings() {
                 TypeNameHandling = TypeNameHandling.All,
+                SerializationBinder = new SaveDataSerializationBinder(),
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore
             };
 
