@@ -520,9 +520,11 @@ public class PowerCircuit : MonoBehaviour, IObjectInteractable, ISaveLoadObject
             yield return null;
         }
 
-        // Success checks only the exit cell. That cell can fill only through a connected path from
-        // the start.
-        if (array[(int)size.x - 1, endPosindex].IsDone)
+        // Success requires that the flow ended on the exit cell after filling it and left it
+        // rightward toward the end node.
+        PowerSingleCircuit exitCell = array[(int)size.x - 1, endPosindex];
+        if (exitCell.IsDone && last == exitCell &&
+            GetNextNodeDirection(exitCell.previousDirection, (PowerSingleCircuit.CircuitMode)exitCell.mode) == Vector2.right)
         {
             for (int i = 0; i < circuits.Count; i++)
             {
