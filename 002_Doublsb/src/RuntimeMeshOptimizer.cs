@@ -113,6 +113,7 @@ public class RuntimeMeshOptimizer : MonoBehaviour
 
                 var mr = mf.GetComponent<MeshRenderer>();
                 if (mr == null || mr.sharedMaterial == null) continue;
+                if (!mf.gameObject.activeInHierarchy || !mr.enabled) continue;
 
                 string matName = mr.sharedMaterial.name;
                 if (!materialInstances.ContainsKey(matName))
@@ -236,6 +237,7 @@ public class RuntimeMeshOptimizer : MonoBehaviour
                     continue;
                 MeshRenderer mr = mf.GetComponent<MeshRenderer>();
                 if (mr == null || mr.sharedMaterial == null) continue;
+                if (!mf.gameObject.activeInHierarchy || !mr.enabled) continue;
                 Material mat = mr.sharedMaterial;
 
                 // Here the grouping key is the material reference itself, unlike the Global mode,
@@ -315,8 +317,7 @@ public class RuntimeMeshOptimizer : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError($"[RuntimeMeshCombine] Exception: {e}");
-            // On failure, every collected object is reactivated, including any that were already
-            // hidden before this ran.
+            // On failure, every collected object is reactivated.
             foreach (var go in originalObjects)
             {
                 if (go != null)
