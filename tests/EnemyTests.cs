@@ -931,6 +931,14 @@ namespace Game.Tests
             EngineLoop.Run(2f);
             Assert.Equal(Quaternion.identity, model.localRotation);
             Assert.Equal(Vector3.zero, model.localPosition);
+
+            // Switched off mid-flinch, the enemy comes back at rest and flinches again.
+            enemy.Notify((int)NPC_AI.StateNotifications.HIT, Vector3.right);
+            nextEnemy.SetActive(false);
+            nextEnemy.SetActive(true);
+            Assert.Equal(Quaternion.identity, model.localRotation);
+            enemy.Notify((int)NPC_AI.StateNotifications.HIT, Vector3.right);
+            Assert.Equal(12f, Quaternion.Angle(model.localRotation, Quaternion.identity), 1);
         }
 
         // ---- E18: animation events

@@ -85,6 +85,17 @@ public class SkinnedMeshFlinch : MonoBehaviour
         isFlinching = false;
     }
 
+    private void OnDisable()
+    {
+        if (!isFlinching) return;
+
+        // Disabling stops the coroutine, so the rest pose is restored here.
+        flinchCoroutine = null;
+        modelTransform.localRotation = originalRotation;
+        modelTransform.localPosition = originalPosition;
+        isFlinching = false;
+    }
+
     private void OnDestroy()
     {
         if (flinchCoroutine != null)
