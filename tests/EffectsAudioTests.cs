@@ -452,6 +452,7 @@ namespace Game.Tests
             var run = Add<SoundyProxy>(("soundToPlay", new[] { new AudioClip { length = 10f } }), ("volume", new FloatReference(1f)), ("loop", new BoolReference(true)));
             var idle = Object.Instantiate(run);
             var (runSource, idleSource) = (Loop(run), Loop(idle));
+            Loop(idle); // a second play of a loop still leaves the first one in reach
             run.gameObject.SetActive(false);
             run.StopPlayingAllSounds(1);
             idle.StopPlayingAllSounds(0);

@@ -113,9 +113,8 @@ public class SoundyProxy : MonoBehaviour
 
         Transform targetObject = followTargetObject.Value == null ? null : followTargetObject.Value.transform;
         
-        // Only the controllers from this call are tracked, so sounds started earlier can no longer
-        // be reached by Stop, Pause or UnPause.
-        activeControllers.Clear();
+        // Earlier looping controllers stay tracked so Stop, Pause and UnPause can still reach them.
+        activeControllers.RemoveAll(c => c == null || c.AudioSource == null || !c.AudioSource.loop);
 
         for (int i = 0; i < soundToPlay.Length; i++)
         {
@@ -157,7 +156,7 @@ public class SoundyProxy : MonoBehaviour
         Transform targetObject = followTargetObject.Value == null ? null : followTargetObject.Value.transform;
  
 
-        activeControllers.Clear();
+        activeControllers.RemoveAll(c => c == null || c.AudioSource == null || !c.AudioSource.loop);
 
         // The integer Random.Range excludes its maximum, so the index stays within 0..Length-1.
         var controller = SoundyManager.Play(soundToPlay[UnityEngine.Random.Range(0, soundToPlay.Length)], mixerGroup,

@@ -65,7 +65,7 @@ namespace Doozy.Engine.Soundy
             controller.m_FollowTarget = followTarget;
             controller.m_Custom = custom;
             controller.Pitch = pitch;
-            controller.Loop = loop;
+            source.loop = loop;
             s_Controllers.Add(controller);
             source.Play();
             return controller;
@@ -86,9 +86,8 @@ namespace Doozy.Engine.Soundy
         float m_PlayedTime;
 
         public AudioSource AudioSource => m_Source;
-        // The pitch and loop it was played with (the AudioSource keeps clip, volume and group).
+        // The pitch it was played with (the AudioSource keeps clip, volume, group and loop).
         public float Pitch { get; internal set; } = 1f;
-        public bool Loop { get; internal set; }
         public bool IsLocked { get; private set; }
 
         /// <summary>A locked controller is not recycled when its clip ends or on StopAllSounds.</summary>
@@ -108,7 +107,7 @@ namespace Doozy.Engine.Soundy
             if (m_Source == null || !m_Source.isPlaying) return;
             m_PlayedTime += Time.unscaledDeltaTime * Mathf.Abs(Pitch);
             var clip = m_Source.clip;
-            if (Loop || clip == null || clip.length <= 0f || m_PlayedTime < clip.length) return;
+            if (m_Source.loop || clip == null || clip.length <= 0f || m_PlayedTime < clip.length) return;
             m_PlayedTime = 0f;
             m_Source.Stop();
             if (!IsLocked && !m_Custom) SoundyManager.Recycle(this);

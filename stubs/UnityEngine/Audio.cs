@@ -17,6 +17,7 @@ namespace UnityEngine
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public bool mute { get => m_Mute; set => m_Mute = value; }
+        public bool loop { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get => m_OutputAudioMixerGroup; set => m_OutputAudioMixerGroup = value; }
         /// <summary>True from Play (with a clip) until Stop or Pause.</summary>
         public bool isPlaying => m_Playing;
