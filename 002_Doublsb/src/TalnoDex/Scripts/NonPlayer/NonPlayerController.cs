@@ -906,8 +906,10 @@ namespace TalnoDex.Scripts.NonPlayer
                 // fifth, for example 1.0 becomes 0.2.
                 if (CalcDist() < 10f)
                 {
-                    Physics.Linecast(transform.position, playerTarget.Value.transform.position, out var hit,
-                        ~_SoundMask);
+                    RaycastHit hit = default;
+                    if (playerTarget.Value != null)
+                        Physics.Linecast(transform.position, playerTarget.Value.transform.position, out hit,
+                            ~_SoundMask);
                     if (hit.collider != null && hit.collider.CompareTag("Player"))
                     {
                         _MoveSound?.OverrideVolume(_cachedMoveSoundVolume);
