@@ -18,6 +18,7 @@ public class PlayerSaveDataNextLevelSetter : MonoBehaviour
             var settings = new JsonSerializerSettings()
             {
                 TypeNameHandling = TypeNameHandling.All,
+                SerializationBinder = new SaveDataSerializationBinder(),
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore
             };
 
@@ -56,6 +57,7 @@ public class PlayerSaveDataNextLevelSetter : MonoBehaviour
                 var settings = new JsonSerializerSettings()
                 {
                     TypeNameHandling = TypeNameHandling.All,
+                    SerializationBinder = new SaveDataSerializationBinder(),
                     ReferenceLoopHandling = ReferenceLoopHandling.Ignore
                 };
 

@@ -8,6 +8,7 @@ public class UpgradeUseCase_4 : BaseUpgradeUseCase, IUpgradeUseCase
     JsonSerializerSettings settings = new JsonSerializerSettings()
     {
       TypeNameHandling = TypeNameHandling.All,
+      SerializationBinder = new SaveDataSerializationBinder(),
       ReferenceLoopHandling = ReferenceLoopHandling.Ignore
     };
     GameData gameData = JsonConvert.DeserializeObject<GameData>(save, settings);
