@@ -323,7 +323,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                                 .GetComponent<SelectItem>();
                         }
                         
-                        var levelNameKey = LocalizationManager.GetTranslation(episodeInfo.levels[i].level.levelNameKey).ToUpper();
+                        var levelNameKey = LocalizationManager.GetTranslation(episodeInfo.levels[i].level.levelNameKey)?.ToUpper();
                         var levelName = episodeInfo.levels[i].level.levelName;
                         if (episodeInfo.levels[i].levelUINumber.HasValue)
                         {
@@ -608,7 +608,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                     }
                     
                     
-                    var levelNameKey = LocalizationManager.GetTranslation(episodeInf.other[i].level.levelNameKey).ToUpper();
+                    var levelNameKey = LocalizationManager.GetTranslation(episodeInf.other[i].level.levelNameKey)?.ToUpper();
                     var levelName = episodeInf.other[i].level.levelName;
 
                     Vector2 sourceResolution = new Vector2(1652, 918); // uvek velicina 1652x918

@@ -163,7 +163,7 @@ public class LevelEndInfoPopupSetter : MonoBehaviour
 
         if (_LevelInfo.Value != null)
         {
-            string LevelName = LocalizationManager.GetTranslation(_LevelInfo.Value.levelNameKey).ToUpper();
+            string LevelName = LocalizationManager.GetTranslation(_LevelInfo.Value.levelNameKey)?.ToUpper();
             if (onLevelNameSet != null)
             {
                 onLevelNameSet.Invoke(LevelName);

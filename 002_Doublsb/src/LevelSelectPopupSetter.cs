@@ -76,7 +76,7 @@ public class LevelSelectPopupSetter : MonoBehaviour
                         if (hasKey)
                         {
                             item = Instantiate(itemUnlockedPrefab, contentRectTransform.gameObject.transform).GetComponent<SelectItem>();
-                            string levelName = LocalizationManager.GetTranslation(episode.levels[i].level.levelNameKey).ToUpper();
+                            string levelName = LocalizationManager.GetTranslation(episode.levels[i].level.levelNameKey)?.ToUpper();
                             string levelNameKey = episode.levels[i].level.levelName;
 
                             // Set gets three callbacks: choose the level, show its best scores,

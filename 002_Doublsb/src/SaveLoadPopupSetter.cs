@@ -97,13 +97,13 @@ public class SaveLoadPopupSetter : BasicPopupSetter
             {
                 if (!isModified)
                 {
-                    levelshowned = I2.Loc.LocalizationManager.GetTranslation(level.levelNameKey).ToUpper();
+                    levelshowned = I2.Loc.LocalizationManager.GetTranslation(level.levelNameKey)?.ToUpper();
                 }
                 else
                 {
                     // Upgraded saves show the app version they were written with in yellow after
                     // the level name.
-                    levelshowned = I2.Loc.LocalizationManager.GetTranslation(level.levelNameKey).ToUpper() + "<color=\"yellow\"> (" + data.appVersion + ")</color>";
+                    levelshowned = I2.Loc.LocalizationManager.GetTranslation(level.levelNameKey)?.ToUpper() + "<color=\"yellow\"> (" + data.appVersion + ")</color>";
                 }
             }
             else

@@ -100,7 +100,7 @@ public class SelectionScaler : MonoBehaviour
     public void EnemyLifeUpdateText()
     {
 	    var bestiaryName = _DinoTag.ToString();
-	    var finalname = LocalizationManager.GetTranslation("Dinosaurs/" + bestiaryName).ToUpper();
+	    var finalname = LocalizationManager.GetTranslation("Dinosaurs/" + bestiaryName)?.ToUpper();
         OnEnemyLifeUpdateText?.Raise(finalname);
     }
 }
