@@ -27,7 +27,7 @@ namespace Game.Tests
             StartSettingsStore();
         }
 
-        // ---- A1: settings loaded and applied at start
+        // ---- settings loaded and applied at start
 
         [Fact]
         public void Settings_AreLoadedAndAppliedAtStart()
@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.Equal("de", PlayerPrefsController.GetLanguage());
         }
 
-        // ---- A2: save the game to a slot
+        // ---- save the game to a slot
 
         static (Saver saver, StringVariable data, IntGameEvent request, SaveLoadObjectCollection objects, GameEvent saved) MakeSaver(bool savingEnabled = true)
         {
@@ -158,7 +158,7 @@ namespace Game.Tests
             Assert.False(FBPP.HasKey("SaveFile3"));
         }
 
-        // ---- A3: load a save at scene start
+        // ---- load a save at scene start
 
         static (Loader loader, StringVariable data, GameDataEvent loaded, HUBDataVariable hub, IntCollection items, FloatVariable stamina) MakeLoader(string save, params (string, object)[] more)
         {
@@ -232,7 +232,7 @@ namespace Game.Tests
             }
         }
 
-        // ---- A4: upgrade an old save
+        // ---- upgrade an old save
 
         [Fact]
         public void VersionManager_UpgradesAVersion3SaveThroughVersions4And5()
@@ -298,7 +298,7 @@ namespace Game.Tests
             Assert.Throws<VersionManagerException>(() => new GameObject().AddComponent<UpgradeUseCase_3>().Upgrade(flat));
         }
 
-        // ---- A5: keep hub progress for the next level
+        // ---- keep hub progress for the next level
 
         [Fact]
         public void NextLevel_KeepsHubProgressAndDropsLevelState()
@@ -321,7 +321,7 @@ namespace Game.Tests
             Assert.Equal("", data.Value);
         }
 
-        // ---- A6: restore a level object from a save by its saveID
+        // ---- restore a level object from a save by its saveID
 
         [Fact]
         public void LevelObject_RestoresItsStateBySaveID()
@@ -346,7 +346,7 @@ namespace Game.Tests
             Assert.Equal(new[] { other.gameObject }, hints.List.Cast<GameObject>());
         }
 
-        // ---- A7: pause and global delta time
+        // ---- pause and global delta time
 
         [Fact]
         public void Pause_StopsTimeAndFreesTheCursor()
@@ -367,7 +367,7 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // ---- A8: scene singletons and coroutine host
+        // ---- scene singletons and coroutine host
 
         [Fact]
         public void CoroutineHandler_KeepsTheFirstAcrossScenes()

@@ -33,7 +33,7 @@ namespace Game.Tests
             return mesh;
         }
 
-        // ---- H1: camera render texture from the resolution scale
+        // ---- camera render texture from the resolution scale
 
         static CameraRenderTextureSetter TextureSetter(RenderTexture texture, int level, bool mainMenu, int retroMode = 0)
         {
@@ -84,7 +84,7 @@ namespace Game.Tests
             Assert.True(camera.useOcclusionCulling);
         }
 
-        // ---- H2: post-processing from the settings
+        // ---- post-processing from the settings
 
         static PostProcessProfile Profile(params PostProcessEffectSettings[] settings)
         {
@@ -130,7 +130,7 @@ namespace Game.Tests
             Assert.Equal(saturation, grading.saturation.value);
         }
 
-        // ---- H3: camera image effects
+        // ---- camera image effects
 
         [Fact]
         public void FogFade_BlitsThroughItsMaterialWhenItHasAShader()
@@ -177,7 +177,7 @@ namespace Game.Tests
             Assert.True(RenderSettings.fog);
         }
 
-        // ---- H4: underwater look
+        // ---- underwater look
 
         [Fact]
         public void WaterEffect_SetsFogDistancesAndColour()
@@ -201,7 +201,7 @@ namespace Game.Tests
             Assert.Equal(3f, Graphics.LastBlit.material.GetFloat("Wave Frequency"));
         }
 
-        // ---- H5: shader time
+        // ---- shader time
 
         [Fact]
         public void UnscaledTime_CountsFromTheLastSceneLoad()
@@ -244,7 +244,7 @@ namespace Game.Tests
             Assert.InRange(image.material.GetFloat("_OffsetNoiseX"), 0f, 0.6f);
         }
 
-        // ---- H6: water ripples
+        // ---- water ripples
 
         [Fact]
         public void Ripple_SpawnsOncePerMove_ScaledByTheRadius()
@@ -287,7 +287,7 @@ namespace Game.Tests
             Assert.Equal(0, manager.transform.childCount);
         }
 
-        // ---- H7: grass bending
+        // ---- grass bending
 
         static (GameObject player, LevelObjectBendGrass grass, BoolVariable ended) GrassScene()
         {
@@ -359,7 +359,7 @@ namespace Game.Tests
             Assert.Equal(0f, Bend(grass));
         }
 
-        // ---- H8: runtime mesh combining
+        // ---- runtime mesh combining
 
         [Fact]
         public void MeshOptimizer_Local_CombinesChildrenByMaterial()
@@ -388,7 +388,7 @@ namespace Game.Tests
             Assert.True(parts[2].activeSelf);
         }
 
-        // ---- H9: render odds and ends
+        // ---- render odds and ends
 
         [Fact]
         public void ResolutionResizer_TakesThreeQuartersOfTheLargestResolution()
@@ -414,7 +414,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 1, 0 }, mesh.triangles);
         }
 
-        // ---- H10: sound effects
+        // ---- sound effects
 
         [Fact]
         public void SoundProxy_SkipsCallsWithinTheCooldown()
@@ -476,7 +476,7 @@ namespace Game.Tests
             Assert.Equal(1, plays);
         }
 
-        // ---- H11: music
+        // ---- music
 
         static MusicProxy Music(AudioClip clip, int setting, float multiplier)
         {
@@ -520,7 +520,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "play", "stop" }, log);
         }
 
-        // ---- H12: volume levels to the mixer
+        // ---- volume levels to the mixer
 
         static AudioMixerGroup Group(AudioMixer mixer)
         {
@@ -554,7 +554,7 @@ namespace Game.Tests
             Assert.Equal(-20.7f, Db(mixer, "soundVoiceVolume"), 4);
         }
 
-        // ---- H13: mute all but one mixer group
+        // ---- mute all but one mixer group
 
         [Fact]
         public void GroupMuter_RestoresEachSourcesOwnMuteState()
@@ -577,7 +577,7 @@ namespace Game.Tests
             Assert.False(target.mute);
         }
 
-        // ---- H14: ambient sound indoors
+        // ---- ambient sound indoors
 
         static AudioSource Ambient(GameObject player)
         {
@@ -612,7 +612,7 @@ namespace Game.Tests
             Assert.Equal(1f, source.volume, 3);
         }
 
-        // ---- H15: video players
+        // ---- video players
 
         [Fact]
         public void Video_StopsWhilePaused_AndPlaysAgainAfter()
@@ -666,7 +666,7 @@ namespace Game.Tests
             Assert.Equal("TCR: 00:00:00\t CAM1", clock.text);
         }
 
-        // ---- H16: voiced dialogue
+        // ---- voiced dialogue
 
         static (DialogManager manager, DialogueObject trigger, List<string> triggered) Dialogue(params string[] lines)
         {
@@ -756,7 +756,7 @@ namespace Game.Tests
             Assert.Equal("Secure DR. WYSK and intercept him swiftly.", manager.Printed);
         }
 
-        // ---- H17: command terminal types
+        // ---- command terminal types
 
         [RegisterCommand("god")]
         static void God(CommandArg[] args) { }
@@ -771,7 +771,7 @@ namespace Game.Tests
             Assert.Equal(0, attribute.MinArgCount);
         }
 
-        // ---- H18: tween group playback
+        // ---- tween group playback
 
         static DOTweenAnimation Move(GameObject target, float z) => Add<DOTweenAnimation>(target, ("endValueV3", new Vector3(0f, 0f, z)));
 
@@ -823,7 +823,7 @@ namespace Game.Tests
             Assert.Equal(10f, target.transform.position.z);
         }
 
-        // ---- H19: recoil
+        // ---- recoil
 
         [Fact]
         public void Recoil_GrowsWithTheCrosshairSpread()
@@ -840,7 +840,7 @@ namespace Game.Tests
             Assert.Equal(2, recoils);
         }
 
-        // ---- H20: level-scripting utilities
+        // ---- level-scripting utilities
 
         [Fact]
         public void DelayedAction_RunsAfterItsDelay()
@@ -898,7 +898,7 @@ namespace Game.Tests
             Assert.True(doomed == null);
         }
 
-        // ---- H21: code utilities
+        // ---- code utilities
 
         [Fact]
         public void ScreenPos_APointStraightAheadSitsAtTheCanvasCentre_AndOneToTheRightBeyondIt()

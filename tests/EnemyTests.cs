@@ -94,7 +94,7 @@ namespace Game.Tests
         static IState State(NonPlayerController c) =>
             ((NPC_AI)typeof(NonPlayerController).GetField("enemyAI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c)).GetState();
 
-        // ---- E1/E3/E4/E6: waiting → wandering → attacking, heading for the player's scent
+        // ---- waiting → wandering → attacking, heading for the player's scent
 
         [Fact]
         public void Enemy_WithPlayerScentInRange_GoesFromWaitingToAttackAndHeadsForThePlayer()
@@ -141,7 +141,7 @@ namespace Game.Tests
             Assert.Single(log);
         }
 
-        // ---- E2: save record restores an enemy dead or alive
+        // ---- save record restores an enemy dead or alive
 
         [Fact]
         public void SavedEnemy_LoadedIntoFreshEnemy_RestoresDeadOrAlive()
@@ -201,7 +201,7 @@ namespace Game.Tests
             Assert.Equal(AIState.Wandering, State(overridden).GetState());
         }
 
-        // ---- E3: idle states
+        // ---- idle states
 
         [Fact]
         public void WaitingForTrigger_TakesNextWaitingPriority_AndLeavesWhenTriggered()
@@ -232,7 +232,7 @@ namespace Game.Tests
             Assert.Equal(AIState.Attack, State(enemy).GetState());
         }
 
-        // ---- E4: wandering
+        // ---- wandering
 
         [Fact]
         public void Wandering_SetDestNotification_SendsTheAgentThere()
@@ -307,7 +307,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(10, 0, 6), enemy.NavMeshAgentProperty.destination);
         }
 
-        // ---- E5: burrowing wander
+        // ---- burrowing wander
 
         [Fact]
         public void UndergroundWander_DigsInWhenPlayerBeyondFocusDistance()
@@ -335,7 +335,7 @@ namespace Game.Tests
             Assert.True(attackSound.IsEnabled);
         }
 
-        // ---- E6: chase and attack
+        // ---- chase and attack
 
         [Fact]
         public void Attack_WithoutReachableScent_StopsAndGoesBackToWandering()
@@ -381,7 +381,7 @@ namespace Game.Tests
             Assert.True(enemy.transform.position.z > 1f);
         }
 
-        // ---- E7: vine snare
+        // ---- vine snare
 
         [Fact]
         public void VineSnare_HoldsPlayerInRadiusWithLineOfSight_AndLetsGoWhenOutOfReach()
@@ -408,7 +408,7 @@ namespace Game.Tests
             Assert.Equal(10f, enemy._SnareTimer, 1);
         }
 
-        // ---- E8: projectile
+        // ---- projectile
 
         [Fact]
         public void Bullet_FliesForwardUntilItOverlapsTheMask()
@@ -427,7 +427,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "hit" }, log);
         }
 
-        // ---- E9: waves
+        // ---- waves
 
         WaveController Waves(GameObject prefab, Transform root, int perWave, params (string, object)[] fields)
         {
@@ -531,7 +531,7 @@ namespace Game.Tests
             Assert.False(waves.gameObject.activeSelf);
         }
 
-        // ---- E10: the director's enemy groups
+        // ---- the director's enemy groups
 
         AI.AIDirector Director(EnemyDirectorSpawnSettings mob, params (string, object)[] fields)
         {
@@ -656,7 +656,7 @@ namespace Game.Tests
             Assert.All(enemies, e => Assert.Equal(new Vector3(0, 0, -17), e.controller.transform.position));
         }
 
-        // ---- E11: the director's resupply pickups
+        // ---- the director's resupply pickups
 
         ItemDirectorSpawnSettings Items(Collectable.CollectionType type, GameObject prefab) => new ItemDirectorSpawnSettings
         {
@@ -709,7 +709,7 @@ namespace Game.Tests
             Assert.False(items.IsPossibleToSpawn(director));
         }
 
-        // ---- E12: bestiary and inventory previews
+        // ---- bestiary and inventory previews
 
         EnemyDatabase Database(params (EnemyInfo.DinoTag tag, GameObject prefab)[] enemies)
         {
@@ -770,7 +770,7 @@ namespace Game.Tests
             Assert.Equal(48f, camera.fieldOfView, 0);
         }
 
-        // ---- E13: kill record
+        // ---- kill record
 
         // What the boot scene and the hub give the kill record: the settings store and the hub data.
         static HUBDataVariable StartHub()
@@ -846,7 +846,7 @@ namespace Game.Tests
             Assert.Equal(0.0125f, Stress(EnemyInfo.DinoTag.Velociraptor, 4), 4);
         }
 
-        // ---- E14: scent markers
+        // ---- scent markers
 
         [Fact]
         public void Scent_CanBeRecalculatedOnlyFiveSecondsAfterItsUpdate()
@@ -860,7 +860,7 @@ namespace Game.Tests
             Assert.True(scent.IsPossibleToRecalculate());
         }
 
-        // ---- E15: poison trail
+        // ---- poison trail
 
         [Fact]
         public void PoisonPuddle_GrowsBehindTheDino_StaysAndShrinksAway()
@@ -881,7 +881,7 @@ namespace Game.Tests
             Assert.False(puddle.gameObject.activeSelf);
         }
 
-        // ---- E16: burrowing trail
+        // ---- burrowing trail
 
         [Fact]
         public void BurrowingTrail_LaysPiecesBehindTheDino_ReusingTheOldest()
@@ -898,7 +898,7 @@ namespace Game.Tests
             Assert.All(manager.transform.Cast<Transform>(), t => Assert.Equal(new Vector3(10, 0.05f, -1.5f), t.position));
         }
 
-        // ---- E15/E16: trails spawn once per spawnInterval, though their managers tick less often than frames
+        // ---- trails spawn once per spawnInterval, though their managers tick less often than frames
 
         [Fact]
         public void Trails_SpawnOncePerSpawnInterval_BetweenTheirManagersTicks()
@@ -913,7 +913,7 @@ namespace Game.Tests
             Assert.Equal((2, 2), (Laid(poison), Laid(burrowing)));
         }
 
-        // ---- E17: hit flinch
+        // ---- hit flinch
 
         [Fact]
         public void Hit_FlinchesTheModelOnce_AndEasesItBack()
@@ -941,7 +941,7 @@ namespace Game.Tests
             Assert.Equal(12f, Quaternion.Angle(model.localRotation, Quaternion.identity), 1);
         }
 
-        // ---- E18: animation events
+        // ---- animation events
 
         [Fact]
         public void QuakeAnimationEvent_PassesFlatDistance_AndShakesOnlyWithinRange()
@@ -975,7 +975,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "hit", "extra" }, log);
         }
 
-        // ---- E19: player stress
+        // ---- player stress
 
         [Fact]
         public void StressIncrease_AddsScaledIntensity_AndInhibitsForTwentyToFortySeconds()

@@ -66,7 +66,7 @@ namespace Game.Tests
             return (popup, rows, device, index, shown);
         }
 
-        // ---- C1: rebind a key
+        // ---- rebind a key
 
         [Fact]
         public void KeyBindingsPopup_RebindsJumpToTheNextKeyAndSavesIt()
@@ -152,7 +152,7 @@ namespace Game.Tests
             Assert.Equal("", RowText(rows["jumpButton"]));
         }
 
-        // ---- C2: press any key
+        // ---- press any key
 
         [Fact]
         public void AnyKey_FiresOnceAndNotWhenABlockingButtonIsDown()
@@ -183,7 +183,7 @@ namespace Game.Tests
             Assert.Equal(1, taps);
         }
 
-        // ---- C3: virtual pointer over UI
+        // ---- virtual pointer over UI
 
         [Fact]
         public void PointerOverButton_EntersOnceAndClicksOnTheSelectAction()
@@ -219,7 +219,7 @@ namespace Game.Tests
             Assert.Equal(1, clicks);
         }
 
-        // ---- C4: glyph or key label
+        // ---- glyph or key label
 
         [Fact]
         public void BindingText_ShowsTheKeyNameWithoutAGlyphAndTheGlyphWhenThereIsOne()
@@ -244,7 +244,7 @@ namespace Game.Tests
             Assert.True(glyph.gameObject.activeSelf);
         }
 
-        // ---- C5: interaction prompt text
+        // ---- interaction prompt text
 
         [Fact]
         public void HintText_FillsTheLevelRequirementAndTheKeyName()
@@ -296,7 +296,7 @@ namespace Game.Tests
             Assert.True(lever.WasInteracted);
         }
 
-        // ---- C6: tutorial hint zone
+        // ---- tutorial hint zone
 
         [Fact]
         public void TutorialZone_RaisesItsHintForThePlayerLayerOnly()
@@ -317,7 +317,7 @@ namespace Game.Tests
             Assert.Equal(("Tutorial/JUMP", ActionID.JUMP), (hints.Single().LocKey, hints.Single().ActionID));
         }
 
-        // ---- C7: saved bindings
+        // ---- saved bindings
 
         [Fact]
         public void SavedBindings_LoadWhenReadyAndAgainWhenAPadConnects()
@@ -339,7 +339,7 @@ namespace Game.Tests
             Assert.Equal(KeyCode.K, GetActionElementMapForController(player, ActionID.JUMP, keyboard).keyCode);
         }
 
-        // ---- C8: the player's kick
+        // ---- the player's kick
 
         [Fact]
         public void Kick_SpendsStaminaAndHurtsWhatIsInFrontOnce()

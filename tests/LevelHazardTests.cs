@@ -42,7 +42,7 @@ namespace Game.Tests
             return body;
         }
 
-        // ---- D25: secrets
+        // ---- secrets
 
         [Fact]
         public void Secret_AnnouncesItsKey_AndASavedOneIsRestored()
@@ -64,7 +64,7 @@ namespace Game.Tests
             Assert.Single(loaded);
         }
 
-        // ---- D26: ladder
+        // ---- ladder
 
         [Fact]
         public void Ladder_SwitchesMovementWhileTheCharacterIsOnIt()
@@ -88,7 +88,7 @@ namespace Game.Tests
             Assert.False(ladder.Value);
         }
 
-        // ---- D27: water
+        // ---- water
 
         [Fact]
         public void Water_FloatsThePlayer_AndDrownsOnlyWithoutAir()
@@ -123,7 +123,7 @@ namespace Game.Tests
             Assert.True(body.useGravity);
         }
 
-        // ---- D28: footstep surface
+        // ---- footstep surface
 
         [Fact]
         public void Floor_TakesOnlyDefinedSurfaces()
@@ -134,7 +134,7 @@ namespace Game.Tests
             Assert.Equal(TalnoDex.Scripts.Player.FootstepSound.FootStepType.Metal, floor.floorType);
         }
 
-        // ---- D29: shooting gallery
+        // ---- shooting gallery
 
         [Fact]
         public void ShootingScores_CountHits_AndABetterRoundSetsTheRecordAndUnlocksTheReward()
@@ -234,7 +234,7 @@ namespace Game.Tests
             Assert.Equal(2, swipes.Count);
         }
 
-        // ---- D30: boss-fight valve and boss trigger
+        // ---- boss-fight valve and boss trigger
 
         [Fact]
         public void BossValve_StreamsThenCoolsDown_AndTheBossTriggersOnce()
@@ -285,7 +285,7 @@ namespace Game.Tests
             Assert.Single(cooldown);
         }
 
-        // ---- D31: laser turret
+        // ---- laser turret
 
         static (AutomaticRiffleTower tower, Health target) MakeTurret(int saveID = 31)
         {
@@ -337,7 +337,7 @@ namespace Game.Tests
             Assert.Equal(90f, target.HealthCount);
         }
 
-        // ---- D32: breakable decoration
+        // ---- breakable decoration
 
         [Fact]
         public void Decoration_BreaksAfterItsCount_AndCountsForTheChallengeOnce()
@@ -366,7 +366,7 @@ namespace Game.Tests
             Assert.Equal((1, (int)DecorationID.CameraCCTV), (record.Amount, record.Tag));
         }
 
-        // ---- D33: damage hazard
+        // ---- damage hazard
 
         [Fact]
         public void Hazard_DamagesThePlayerOnlyWhileInside()
@@ -391,7 +391,7 @@ namespace Game.Tests
             Assert.Equal(90f, health.HealthCount);
         }
 
-        // ---- D34: trigger/collision relay
+        // ---- trigger/collision relay
 
         [Fact]
         public void Relay_ReportsTheCharacter_UntilSwitchedOff()
@@ -413,7 +413,7 @@ namespace Game.Tests
             Assert.True(relay.IsCharacterInTrigger);
         }
 
-        // ---- D35: conditional actions on variables
+        // ---- conditional actions on variables
 
         [Fact]
         public void IntCondition_EvaluatesOnItsCallback_AndModuloOfZeroIsFalse()

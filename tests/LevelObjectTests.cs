@@ -30,7 +30,7 @@ namespace Game.Tests
             return hub;
         }
 
-        // ---- D14: pool ball
+        // ---- pool ball
 
         [Fact]
         public void Poolball_AHitPushesIt_AndTouchingAnotherBallIsReported()
@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.Single(other);
         }
 
-        // ---- D15: doors
+        // ---- doors
 
         static LevelObjectDoor MakeDoor(IntCollection items, params (string, object)[] extra)
         {
@@ -149,7 +149,7 @@ namespace Game.Tests
             Assert.False(door.HasGear());
         }
 
-        // ---- D16: levers
+        // ---- levers
 
         [Fact]
         public void Lever_InRangeTriggersOnce_AndTheSaveReplaysIt()
@@ -201,7 +201,7 @@ namespace Game.Tests
             Assert.All(levels, l => Assert.True(l.activeSelf));
         }
 
-        // ---- D17: loot chest
+        // ---- loot chest
 
         static GameObject Loot(string name)
         {
@@ -299,7 +299,7 @@ namespace Game.Tests
             Assert.Equal(0, ((LevelObjectLootChest.LootChestObjectSaveData)fallback.GetSaveData()).fallbackRandomizedIndex);
         }
 
-        // ---- D16/D17: a restored lever or chest replays its opening on load only
+        // ---- a restored lever or chest replays its opening on load only
 
         [Fact]
         public void RestoredLeverAndChest_ReplayTheirOpeningOnLoadOnly()
@@ -320,7 +320,7 @@ namespace Game.Tests
             Assert.Equal((0, 0), (pulled.Count, opened.Count));
         }
 
-        // ---- D18: elevator call button
+        // ---- elevator call button
 
         [Fact]
         public void ElevatorButton_SwitchesTheElevatorOnce_UntilReset()
@@ -358,7 +358,7 @@ namespace Game.Tests
             Assert.Single(loadedOn);
         }
 
-        // ---- D19: multi-state element
+        // ---- multi-state element
 
         // Phase i moves its own object to (i + 1, i + 1, i + 1).
         static LevelObjectMultiStateElement MakeMultiState(int phase, out DOTweenAnimation[] tweens)
@@ -397,7 +397,7 @@ namespace Game.Tests
             Assert.Equal(Vector3.one * 2, freshTweens[1].transform.position);
         }
 
-        // ---- D20: simple button with cooldown
+        // ---- simple button with cooldown
 
         [Fact]
         public void SimpleButton_CoolsDownBetweenPresses_AndRunsOutAfterItsUses()
@@ -422,7 +422,7 @@ namespace Game.Tests
             Assert.Single(disabled);
         }
 
-        // ---- D21: proximity emitter after a key item
+        // ---- proximity emitter after a key item
 
         [Fact]
         public void Emitter_AfterItsItem_ReportsTheScaledDistanceWhileClose()
@@ -446,7 +446,7 @@ namespace Game.Tests
             Assert.Equal(3f, (float)Assert.Single(values), 4);
         }
 
-        // ---- D22: one-shot scripted encounter
+        // ---- one-shot scripted encounter
 
         [Fact]
         public void Encounter_TriggersOnce_AndASavedOneIsReported()
@@ -466,7 +466,7 @@ namespace Game.Tests
             Assert.Single(found);
         }
 
-        // ---- D23: datapad and memo
+        // ---- datapad and memo
 
         [Fact]
         public void Datapad_OpensItsMemoAndUnlocksItOnce_ButNotWhilePaused()
@@ -496,7 +496,7 @@ namespace Game.Tests
             Assert.True(MemoSetter.isMemoActive);
         }
 
-        // ---- D24: VHS tape pickup
+        // ---- VHS tape pickup
 
         [Fact]
         public void Tape_IsAddedToTheHubAndAnnounced_AndAFoundOneIsReportedOnLoad()

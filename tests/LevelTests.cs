@@ -73,7 +73,7 @@ namespace Game.Tests
                 ("CutsceneCamera", camera), ("mapParent", new GameObject().transform), ("mapPrefabParent", new GameObject().transform));
         }
 
-        // ---- F1: a level built from its LevelInfo and culled by distance
+        // ---- a level built from its LevelInfo and culled by distance
 
         [Fact]
         public void InitLevel_BuildsTheConfiguredLevel_SetsItsTierAndFog_AndHidesFarDecoration()
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.False(rock.enabled);
         }
 
-        // ---- F2: a LOD area overrides the draw distances of one object type
+        // ---- a LOD area overrides the draw distances of one object type
 
         [Fact]
         public void LodArea_WidensDecorationDistance_AndLeavingRestoresTheLevelsSettings()
@@ -125,7 +125,7 @@ namespace Game.Tests
             Assert.False(rock.enabled);
         }
 
-        // ---- F3: finishing a level records it in the hub
+        // ---- finishing a level records it in the hub
 
         [Fact]
         public void LevelEnd_RecordsTheRun_AddsPointsAndKnownItems()
@@ -194,7 +194,7 @@ namespace Game.Tests
             return hunt;
         }
 
-        // ---- F8: hub progression store
+        // ---- hub progression store
 
         [Fact]
         public void Hub_CountsBestiaryKills_AndGivesDnaProgressInPercent()
@@ -224,7 +224,7 @@ namespace Game.Tests
             Assert.False(HUBController.HasItemActive(ItemID.None));
         }
 
-        // ---- F14: challenge text and random pick
+        // ---- challenge text and random pick
 
         [Fact]
         public void HuntingChallenge_DescribesItselfWithTheTranslatedDino_AndClampsProgress()
@@ -263,7 +263,7 @@ namespace Game.Tests
             Assert.Empty(level.GetRandomizedChallenges(hub, TierType.Tier1));
         }
 
-        // ---- F15: challenge progress and the expedition countdown
+        // ---- challenge progress and the expedition countdown
 
         [Fact]
         public void UpdateChallenge_AddsKillsButKeepsTheBestCombo()
@@ -316,7 +316,7 @@ namespace Game.Tests
             Assert.True(player.IsDead);
         }
 
-        // ---- F23: level ammo balanced against what the player carries
+        // ---- level ammo balanced against what the player carries
 
         [Fact]
         public void AmmoBalance_RemovesPickupsTheCarriedAmmoCovers_AndKeepsTheFirstShopAmount()
@@ -369,7 +369,7 @@ namespace Game.Tests
             return (controller, pickups, weapon);
         }
 
-        // ---- F24: kill points and combos
+        // ---- kill points and combos
 
         [Fact]
         public void DinoPoints_SameKillsWithinFiveSecondsBuildACombo_ThenItResets()
@@ -403,7 +403,7 @@ namespace Game.Tests
             Assert.Equal(310, total.Value);
         }
 
-        // ---- F25: floor map and room discovery
+        // ---- floor map and room discovery
 
         [Fact]
         public void EnteringARoom_RecordsIt_AndTheFloorMapShowsOnlyDiscoveredRooms()
@@ -444,7 +444,7 @@ namespace Game.Tests
             Assert.NotEqual(Color.black, rooms[0].PivotAnim.GetComponent<MeshRenderer>().material.color);
         }
 
-        // ---- F4: on to the next level or the hub
+        // ---- on to the next level or the hub
 
         [Fact]
         public void LevelFinished_MovesToTheNextEpisodesLevel_AndPicksItsChallenges()
@@ -533,7 +533,7 @@ namespace Game.Tests
             return (finished, current, levels, challenges);
         }
 
-        // ---- F5: results screen
+        // ---- results screen
 
         [Fact]
         public void ResultsScreen_ShowsKillsAndPaddedPoints_AndHidesNextLevelOnExpeditions()
@@ -592,7 +592,7 @@ namespace Game.Tests
             return null;
         }
 
-        // ---- F6: wave results and bests
+        // ---- wave results and bests
 
         [Fact]
         public void WaveResults_ShowTheWaveReached_AndRecordBestsOnce()
@@ -614,7 +614,7 @@ namespace Game.Tests
             Assert.Equal(42, hub.Value.collectedPoints);
         }
 
-        // ---- F13: expedition tier choice
+        // ---- expedition tier choice
 
         [Fact]
         public void ExpeditionTiers_UnlockByCrisisLevel_AndPlayingATierPicksItsChallenges()
@@ -656,7 +656,7 @@ namespace Game.Tests
             Assert.Equal(1, played);
         }
 
-        // ---- F10: character stat upgrade
+        // ---- character stat upgrade
 
         [Fact]
         public void StatUpgrade_SpendsTheLevelCost_AndRaisesTheStat_UntilPointsRunShort()
@@ -692,7 +692,7 @@ namespace Game.Tests
             Assert.Equal("0000", ((Text)Field(popup, "pointsText")).text);
         }
 
-        // ---- F11: crisis monitor
+        // ---- crisis monitor
 
         [Fact]
         public void CrisisMonitor_ShowsRequirementProgress_AndUpgradeSpendsThem()
@@ -724,7 +724,7 @@ namespace Game.Tests
             Assert.True(((GameObject)Field(popup, "fullyUpgradeLabelElement")).activeSelf);
         }
 
-        // ---- F19: character stats page
+        // ---- character stats page
 
         [Fact]
         public void StatsPage_ShowsLevelsPointsAndCrisis()
@@ -742,7 +742,7 @@ namespace Game.Tests
             Assert.Equal(AlgorithmsHolder.GetPlayerVitalityValue(3) + "HP", ((Text)Field(Field(page, "vitalityInfo"), "valueText")).text);
         }
 
-        // ---- F16: challenge list
+        // ---- challenge list
 
         [Fact]
         public void ChallengeList_ShowsEachChallengeWithProgress_AndMarksItDoneOnRefresh()
@@ -770,7 +770,7 @@ namespace Game.Tests
             Assert.Equal("", progress.text);
         }
 
-        // ---- F17: pause inventory tabs
+        // ---- pause inventory tabs
 
         [Fact]
         public void InventoryTabs_OpenOnTheInventoryFirst_AndTheStatsTabShowsOnlyStats()
@@ -800,7 +800,7 @@ namespace Game.Tests
             Assert.Equal((InventoryPopupSetter.InventoryScreenMode.Datapads, 1), (reopened.currentScreen, index.Value));
         }
 
-        // ---- F18: keycards page
+        // ---- keycards page
 
         [Theory]
         [InlineData(new[] { 3 }, true, false)]
@@ -817,7 +817,7 @@ namespace Game.Tests
             Assert.Equal(notAvailable, ((GameObject)Field(page, "notAvailableText")).activeSelf);
         }
 
-        // ---- F20: gear grid
+        // ---- gear grid
 
         [Fact]
         public void GearGrid_CountsHubAndLevelItemsLessUsedOnes_FillsTwentySlots_AndSelectsTheFirst()
@@ -846,7 +846,7 @@ namespace Game.Tests
             Assert.Equal("FLASHLIGHT", ((Text)Field(page, "itemNameHeader")).text);
         }
 
-        // ---- F21: level statistics page
+        // ---- level statistics page
 
         [Fact]
         public void StatisticsPage_CountsFoundDatapadsAndCards_AndIsNotAvailableInTheHub()
@@ -874,7 +874,7 @@ namespace Game.Tests
             Assert.False(((GameObject)Field(page, "statisticGameObject")).activeSelf);
         }
 
-        // ---- F22: inventory 3D previews
+        // ---- inventory 3D previews
 
         [Fact]
         public void GearPreview_ShowsOnlyTheSelectedArmoursPivots_WithItsMaterial()
@@ -923,7 +923,7 @@ namespace Game.Tests
             Assert.Equal("Shotgun", pivot.Value.transform.GetChild(0).name);
         }
 
-        // ---- F9: hub episode map and level select
+        // ---- hub episode map and level select
 
         [Fact]
         public void EpisodeMap_UnlocksTheFirstUnfinishedLevel_AndPlayPicksItsChallenges()
@@ -973,7 +973,7 @@ namespace Game.Tests
             Assert.Equal(1, played);
         }
 
-        // ---- F7: level-end cutscene
+        // ---- level-end cutscene
 
         [Fact]
         public void EndCutscene_SwitchesToTheCutsceneCamera_AndStartsTheLevelsCutscene()
@@ -1002,7 +1002,7 @@ namespace Game.Tests
             Assert.Equal(40f, RenderSettings.fogEndDistance);
         }
 
-        // ---- F12: VHS tape collection
+        // ---- VHS tape collection
 
         [Fact]
         public void TapeCollection_CountsFoundTapesAndTheIntro_AndPlaysTheSelectedOne()

@@ -82,7 +82,7 @@ namespace Game.Tests
             return episode;
         }
 
-        // ---- B1: popup input mode
+        // ---- popup input mode
 
         [Fact]
         public void PopupInputMode_OnDemandTakesUiInputUntilDestroyed_AwakeModeIgnoresOverrides()
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.True(module.enabled);
         }
 
-        // ---- B2: general and HUD options
+        // ---- general and HUD options
 
         [Fact]
         public void GeneralOptions_FovArrowWrapsAndSaves_ResetRestoresDefaults()
@@ -143,7 +143,7 @@ namespace Game.Tests
             Assert.Equal("OFF", Value(row));
         }
 
-        // ---- B3: video options
+        // ---- video options
 
         [Fact]
         public void VideoOptions_WindowModeCyclesToExclusiveFullscreen()
@@ -163,7 +163,7 @@ namespace Game.Tests
             Assert.Equal("WINDOW_MODE_EXCLUSIVE_FULLSCREEN", Value(row));
         }
 
-        // ---- B4: controls options
+        // ---- controls options
 
         [Fact]
         public void ControlsOptions_SensitivityRightArrowWrapsToOne()
@@ -182,7 +182,7 @@ namespace Game.Tests
             Assert.Equal(1, FBPP.GetInt(PlayerPrefsKeys.X_AxisSensitivityKey));
         }
 
-        // ---- B5: language
+        // ---- language
 
         [Fact]
         public void Language_ClickFrenchStoresAndSwitches()
@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Equal("Langue", title.text);
         }
 
-        // ---- B6: new game difficulty
+        // ---- new game difficulty
 
         [Fact]
         public void Difficulty_ChoosingHardStartsNewGame()
@@ -239,7 +239,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "selected" }, calls);
         }
 
-        // ---- B7: episode select
+        // ---- episode select
 
         [Fact]
         public void EpisodeSelect_OpenEpisodePicksFirstLevel_EmptyOneIsLocked()
@@ -268,7 +268,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "selected", "locked True", "locked False" }, calls);
         }
 
-        // ---- B8: level select
+        // ---- level select
 
         [Fact]
         public void LevelSelect_FirstUnplayedLevelOpen_RestLocked()
@@ -322,7 +322,7 @@ namespace Game.Tests
             Assert.Equal(0, content.transform.childCount);
         }
 
-        // ---- B9: changelog and credits
+        // ---- changelog and credits
 
         [Fact]
         public void Changelog_HeadingsYellow_TitleDropped_ScrolledToTopAtFrameEnd()
@@ -355,7 +355,7 @@ namespace Game.Tests
             Assert.Equal("Credits" + nl + "Code" + nl, text.text);
         }
 
-        // ---- B10: extras
+        // ---- extras
 
         [Fact]
         public void Extras_EntriesLockedAndReportFocus()
@@ -375,7 +375,7 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false }, calls);
         }
 
-        // ---- B11: save/load slots
+        // ---- save/load slots
 
         [Fact]
         public void SaveSlots_EmptySlotsListed_ClickSavesToSlot()
@@ -435,7 +435,7 @@ namespace Game.Tests
             Assert.False(next.Value);
         }
 
-        // ---- B13: in-game menu
+        // ---- in-game menu
 
         [Fact]
         public void InGameMenu_WaveLevelRaisesOnlyWaveMode()
@@ -448,7 +448,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "wave" }, calls);
         }
 
-        // ---- B14: loading screen
+        // ---- loading screen
 
         [Fact]
         public void Loader_BackToMenuShowsFallback_AndTapeCounterRuns()
@@ -471,7 +471,7 @@ namespace Game.Tests
             Assert.NotEqual(first, timer.text);
         }
 
-        // ---- B15: pickup notices
+        // ---- pickup notices
 
         [Fact]
         public void PickupNotice_AddsUpperCasedLine()
@@ -490,7 +490,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "collect" }, calls);
         }
 
-        // ---- B16: notice feed
+        // ---- notice feed
 
         [Fact]
         public void NoticeFeed_FirstResupplySkipped_SecondTranslatedAndUpperCased()
@@ -533,7 +533,7 @@ namespace Game.Tests
             Assert.Equal("Press jump", line.GetComponentInChildren<Text>().text);
         }
 
-        // ---- B17: badges
+        // ---- badges
 
         [Fact]
         public void Badges_OnePerCollectionType_NewestFirst()
@@ -560,7 +560,7 @@ namespace Game.Tests
             Assert.Equal(new[] { sprite }, got);
         }
 
-        // ---- B18: level timer
+        // ---- level timer
 
         [Fact]
         public void LevelTimer_StartsFromStoredSeconds()
@@ -583,7 +583,7 @@ namespace Game.Tests
             Assert.Equal(66, seconds.Last());
         }
 
-        // ---- B19: combo
+        // ---- combo
 
         [Fact]
         public void Combo_ShownNextFrameWithTwoDigits_SingleHitIgnored()
@@ -606,7 +606,7 @@ namespace Game.Tests
             Assert.Equal("", number.text);
         }
 
-        // ---- B20: damage overlay
+        // ---- damage overlay
 
         [Fact]
         public void DamageOverlay_HidesForUnknownTag_ShowsRotatedSpriteForKnown()
@@ -628,7 +628,7 @@ namespace Game.Tests
             Assert.True(z <= 90f || z >= 270f);
         }
 
-        // ---- B21: enemy health bar
+        // ---- enemy health bar
 
         [Fact]
         public void EnemyHealth_NeverShowsZeroWhileAlive_DeadClearsAndIgnoresName()
@@ -648,7 +648,7 @@ namespace Game.Tests
             Assert.Equal("", name.text);
         }
 
-        // ---- B22: arrow hints
+        // ---- arrow hints
 
         static SingleUIHint Hint(Component parent)
         {
@@ -699,7 +699,7 @@ namespace Game.Tests
             Assert.Equal(0f, hint.GetFade());
         }
 
-        // ---- B23: death popup
+        // ---- death popup
 
         [Fact]
         public void DeathPopup_WaveLevelEnablesOnlyWaveObjects()
@@ -717,7 +717,7 @@ namespace Game.Tests
             Assert.True(hide.activeSelf);
         }
 
-        // ---- B25: list entries
+        // ---- list entries
 
         [Fact]
         public void ShopItem_PadsCost_AndNeedsMoreThanCost()
@@ -779,7 +779,7 @@ namespace Game.Tests
             Assert.False(available.activeSelf);
         }
 
-        // ---- mends
+        // ---- combo colours and the level timer
 
         [Fact]
         public void Combo_PointsKeepTheirOwnUnitColour()
@@ -814,7 +814,7 @@ namespace Game.Tests
             Assert.True(seconds.Count > count);
         }
 
-        // ---- B26: version text
+        // ---- version text
 
         [Fact]
         public void VersionText_ShowsEarlyAccessAndVersion_PositionSetterMovesOnlyX()

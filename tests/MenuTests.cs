@@ -45,7 +45,7 @@ namespace Game.Tests
             return episode;
         }
 
-        // ---- B12: popup proxy and popup-queue reactions
+        // ---- popup proxy and popup-queue reactions
 
         [Fact]
         public void Proxy_ShowsNamedPopupThroughQueue_AndOnlyHidesWhenDisabled()
@@ -120,7 +120,7 @@ namespace Game.Tests
             return e;
         }
 
-        // ---- B24: gameplay analytics
+        // ---- gameplay analytics
 
         [Fact]
         public void EarlyAccessPopup_SendsSummedLevelTimes_OnceServicesRun()
@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.Equal(80, e.Parameters["earlyAccess1_totalFastestTimes"]);
         }
 
-        // ---- B23: death view
+        // ---- death view
 
         [Fact]
         public void DeathCamera_TakesMainTag_AndFreesCursor()
@@ -167,7 +167,7 @@ namespace Game.Tests
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
         }
 
-        // ---- B26: main-menu odds and ends
+        // ---- main-menu odds and ends
 
         [Fact]
         public void MainMenu_LinkOpensUrl_QuitQuits_MenuKeepsCursorFree()

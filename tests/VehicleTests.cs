@@ -117,7 +117,7 @@ namespace Game.Tests
             return (result, arm, startL, hook);
         }
 
-        // ---- G1: drive a simple vehicle
+        // ---- drive a simple vehicle
 
         [Fact]
         public void Vehicle_MountedDrivesForwardOnInputAndDismounts()
@@ -204,7 +204,7 @@ namespace Game.Tests
             });
         }
 
-        // ---- G2: drive a wheeled car
+        // ---- drive a wheeled car
 
         [Fact]
         public void Car_MountedTakesThrottleSteeringAndBrakeAndLetsThePlayerOutWithoutBumping()
@@ -281,7 +281,7 @@ namespace Game.Tests
             Assert.False(car._lightRight.activeSelf);
         }
 
-        // ---- G3: operate a port crane
+        // ---- operate a port crane
 
         [Fact]
         public void Crane_BuildsTwoRopesAndLiftsTheHookUpToItsLimit()
@@ -358,7 +358,7 @@ namespace Game.Tests
             Assert.Equal(lifts, startL.position.y > 5.1f);
         }
 
-        // ---- G4: the player's mount, unmount and snare calls
+        // ---- the player's mount, unmount and snare calls
 
         [Fact]
         public void Player_RidesTheMountPivotAndStepsOffAtTheExitPivot()
