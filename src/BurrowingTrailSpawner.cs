@@ -96,23 +96,23 @@ public class BurrowingTrailSpawner : MonoBehaviour
         // Get origin position
         Vector3 origin = spawnPoint ? spawnPoint.position : dino.position;
 
-        // Determine direction behind dino
-        Vector3 backwardDirection = dino.forward;
-        if (backwardDirection == Vector3.zero)
+        // Determine the dino's forward direction
+        Vector3 forwardDirection = dino.forward;
+        if (forwardDirection == Vector3.zero)
         {
-            backwardDirection = dino.transform.TransformDirection(Vector3.forward);
+            forwardDirection = dino.transform.TransformDirection(Vector3.forward);
         }
 
         // Subtracting forward places the trail spawnDistance behind the origin, and the height is
         // then pinned to origin plus groundOffset.
-        Vector3 pos = origin - (backwardDirection.normalized * spawnDistance);
+        Vector3 pos = origin - (forwardDirection.normalized * spawnDistance);
         pos.y = origin.y + groundOffset;
 
         // Randomize rotation for more variety
         float randomYaw = Random.Range(0f, 360f);
         Quaternion randomRot = Quaternion.Euler(0f, randomYaw, 0f);
 
-        trail.transform.SetPositionAndRotation(pos, Quaternion.LookRotation(backwardDirection, Vector3.up)* randomRot);
+        trail.transform.SetPositionAndRotation(pos, Quaternion.LookRotation(forwardDirection, Vector3.up)* randomRot);
         // The new trail starts at full size and UpdateTrailScales shrinks the older ones right
         // after.
         trail.transform.localScale = Vector3.one * maxScale;
