@@ -262,9 +262,9 @@ public class ArrowHintController : MonoBehaviour
         }
 
         dest.gameObject.SetActive(true);
-        var targetPos = playerTarget.Value.transform.position;
-        var normalPos = NormalisedPosition(targetPos, source.transform.position);
-        var anchor = CalculateBlipPosition(normalPos, out var rot);
+        var playerPos = playerTarget.Value.transform.position;
+        var flatOffset = FlatOffset(playerPos, source.transform.position);
+        var anchor = CalculateBlipPosition(flatOffset, out var rot);
         // Only the direction is kept; it is then mirrored and scaled to 90% of the HUD rect's x
         // and y, so the arrow sits near the edge.
         dest.rect.anchoredPosition = anchor.normalized;
@@ -313,15 +313,15 @@ public class ArrowHintController : MonoBehaviour
         }
     }
 
-    bool IsTargetVisible(Vector3 cameraPosition, ref PlaneData[] planes, MeshRenderer go, Vector3 position)
+    bool IsTargetVisible(Vector3 cameraPosition, ref PlaneData[] planes, MeshRenderer meshRenderer, Vector3 position)
     {
-        return go.IsVisibleFrom(ref planes);
+        return meshRenderer.IsVisibleFrom(ref planes);
     }
 
     /// <summary>
     /// Flattens to the XZ plane, so height difference does not affect the arrow direction.
     /// </summary>
-    Vector3 NormalisedPosition(Vector3 playerPos, Vector3 targetPos)
+    Vector3 FlatOffset(Vector3 playerPos, Vector3 targetPos)
     {
         var xAxis = targetPos.x - playerPos.x;
         var zAxis = targetPos.z - playerPos.z;
