@@ -61,10 +61,10 @@ public class DialogueObject : MonoBehaviour
 		{
 			// Wait commands are built with invariant culture, so a value such as 0.5 is never
 			// written as "0,5" on comma-decimal locales.
-			string editor = "/wait:" + _dialogueInfo._WaitAtStart.ToString(CultureInfo.InvariantCulture) + "/";
+			string startWait = "/wait:" + _dialogueInfo._WaitAtStart.ToString(CultureInfo.InvariantCulture) + "/";
 			for (int i = 0; i < _dialogueInfo._Datas.Count; i++)
 			{
-				string editor2 = "/wait:" + _dialogueInfo._Datas[i].waitAtTheEnd.ToString(CultureInfo.InvariantCulture) + "/";
+				string endWait = "/wait:" + _dialogueInfo._Datas[i].waitAtTheEnd.ToString(CultureInfo.InvariantCulture) + "/";
 				if (!string.IsNullOrEmpty(_dialogueInfo._Datas[i]._Line))
 				{
 					// Line text is a key under the "Story/" prefix. Entries with an empty line are
@@ -78,12 +78,12 @@ public class DialogueObject : MonoBehaviour
 					// use 0.1 and no start wait.
 					if (i == 0)
 					{
-						DialogData item = new DialogData(text, _dialogueInfo._Character.ToString(), null, isAsk: false, _dialogueInfo._Datas[i].speed, _dialogueInfo._Datas[i].speed, _dialogueInfo._Datas[i]._VoiceClip, editor, editor2);
+						DialogData item = new DialogData(text, _dialogueInfo._Character.ToString(), null, isAsk: false, _dialogueInfo._Datas[i].speed, _dialogueInfo._Datas[i].speed, _dialogueInfo._Datas[i]._VoiceClip, startWait, endWait);
 						list.Add(item);
 					}
 					else
 					{
-						DialogData item2 = new DialogData(text, _dialogueInfo._Character.ToString(), null, isAsk: false, 0.1f, _dialogueInfo._Datas[i].speed, _dialogueInfo._Datas[i]._VoiceClip, string.Empty, editor2);
+						DialogData item2 = new DialogData(text, _dialogueInfo._Character.ToString(), null, isAsk: false, 0.1f, _dialogueInfo._Datas[i].speed, _dialogueInfo._Datas[i]._VoiceClip, string.Empty, endWait);
 						list.Add(item2);
 					}
 				}
