@@ -31,8 +31,8 @@ public class EnemyHealthInfoUI : MonoBehaviour
         healthImage.color = Color.Lerp(endColor, startColor, value);
 
         // Never shows 0% while the enemy is still alive, for example 0.004 shows as 1%.
-        int _value = Mathf.Clamp((int)(value * 100f), 1, 100);
-        percentageTxt.text = string.Format("{0}%", _value);
+        int percent = Mathf.Clamp((int)(value * 100f), 1, 100);
+        percentageTxt.text = string.Format("{0}%", percent);
     }
 
     public void SetName(string name)
