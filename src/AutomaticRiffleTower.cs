@@ -165,13 +165,13 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 				cachedRadians -= TimeScaleController.DeltaTime * (1f - cachedDelayAfterKill);
 			}
 
-			var f = Mathf.Sin(cachedRadians) * maxRotate;
+			var yaw = Mathf.Sin(cachedRadians) * maxRotate;
 			
-			main_pivot.transform.localRotation = Quaternion.AngleAxis(f, Vector3.up);
+			main_pivot.transform.localRotation = Quaternion.AngleAxis(yaw, Vector3.up);
 
 			// This fires every frame while the yaw is within 1° of either limit, not just once per
 			// swing.
-			if (Mathf.Abs(f) >= maxRotate - 1) 
+			if (Mathf.Abs(yaw) >= maxRotate - 1) 
 			{
 				onAngleAchieved?.Invoke();
 			}
@@ -183,11 +183,11 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 		cachedHitDelay = Mathf.Clamp(cachedHitDelay - TimeScaleController.DeltaTime, 0f, float.MaxValue);
 		cachedDelayAfterKill = Mathf.Clamp(cachedDelayAfterKill - TimeScaleController.DeltaTime, 0f, float.MaxValue);
 
-		var a = Quaternion.AngleAxis(-maxRotate, main_pivot.transform.up) * transform.forward;
-		var b = Quaternion.AngleAxis(maxRotate, main_pivot.transform.up) * transform.forward;
+		var minSweepDir = Quaternion.AngleAxis(-maxRotate, main_pivot.transform.up) * transform.forward;
+		var maxSweepDir = Quaternion.AngleAxis(maxRotate, main_pivot.transform.up) * transform.forward;
 		
-        Popcron.Gizmos.Ray(transform.position + Vector3.up * 0.9f, a, Color.red);
-        Popcron.Gizmos.Ray(transform.position + Vector3.up * 0.9f, b, Color.red);
+        Popcron.Gizmos.Ray(transform.position + Vector3.up * 0.9f, minSweepDir, Color.red);
+        Popcron.Gizmos.Ray(transform.position + Vector3.up * 0.9f, maxSweepDir, Color.red);
 
 		if (saveData != null)
 		{
@@ -253,9 +253,9 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 
 			Destroy(blood, 10f);
 
-			var flesh = Instantiate(Flash, flashPivot.transform.position, Quaternion.LookRotation(hit.normal));
+			var flash = Instantiate(Flash, flashPivot.transform.position, Quaternion.LookRotation(hit.normal));
 
-			Destroy(flesh, 1f);
+			Destroy(flash, 1f);
 
 			SpawnCartridge();
 
@@ -301,9 +301,9 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 
 						// The yaw is rebuilt from the saved phase using the same formula as the
 						// sweep.
-						var a = Mathf.Sin(cachedRadians) * maxRotate;
+						var yaw = Mathf.Sin(cachedRadians) * maxRotate;
 
-						main_pivot.transform.localRotation = Quaternion.AngleAxis(a, Vector3.up);
+						main_pivot.transform.localRotation = Quaternion.AngleAxis(yaw, Vector3.up);
 
 						break;
 					}
