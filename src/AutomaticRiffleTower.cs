@@ -240,7 +240,7 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 		// The sweep phase is resynced from the current yaw, so sweeping resumes from here once the
 		// target is lost. Note that the phase is taken as the yaw in radians, not as asin(yaw /
 		// maxRotate).
-		cachedRadians = (float)(Mathf.Deg2Rad * this.main_pivot.localRotation.eulerAngles.y);
+		cachedRadians = Mathf.Deg2Rad * this.main_pivot.localRotation.eulerAngles.y;
 	}
 	void SpawnBlood(RaycastHit hit)
 	{
