@@ -25,7 +25,7 @@ public class ExpeditionUI : MonoBehaviour
     [SerializeField] private bool isFailedCheck = false;
     [SerializeField] private StringUnityEvent onLevelTimerSet;
     private List<Coroutine> _cachedCoroutines = new List<Coroutine>();
-    private List<ExpeditionChallengeUI> _cachedCollectables = new List<ExpeditionChallengeUI>();
+    private List<ExpeditionChallengeUI> _cachedChallengeRows = new List<ExpeditionChallengeUI>();
     private ExpecitionChallenge_RewardUI cachedReward = null;
     private List<int> cachedProgress = new List<int>();
     private bool hasExpeditionCounter = false;
@@ -62,32 +62,32 @@ public class ExpeditionUI : MonoBehaviour
                 {
                     if (challengeCollections.List[i] is ExpeditionChallengeInfoHolder infoHolder)
                     {
-                        var collectableUi = Instantiate(expeditionUI, contentRectTransform.gameObject.transform).GetComponent<ExpeditionChallengeUI>();
-                        collectableUi.Set(infoHolder._Info.GetDesc(infoHolder._Progress) ?? string.Empty);
+                        var challengeRow = Instantiate(expeditionUI, contentRectTransform.gameObject.transform).GetComponent<ExpeditionChallengeUI>();
+                        challengeRow.Set(infoHolder._Info.GetDesc(infoHolder._Progress) ?? string.Empty);
                         var progress = infoHolder._Progress;
                         var amount = infoHolder._Info._Amount;
 
                         if (progress >= amount)
                         {
-                            collectableUi.SetCompleted();
+                            challengeRow.SetCompleted();
                             compliteCounter++;
                         }
                         else if (isFailedCheck)
                         {
-                            collectableUi.SetFailed();
+                            challengeRow.SetFailed();
                         }
 
-                        // cachedProgress and _cachedCollectables grow together so Refresh can
+                        // cachedProgress and _cachedChallengeRows grow together so Refresh can
                         // match them by index.
                         cachedProgress.Add(infoHolder._Progress);
-                        _cachedCollectables.Add(collectableUi);
+                        _cachedChallengeRows.Add(challengeRow);
                         // Each row is revealed 0.25 s after the one before it. With three rows
                         // they appear at 0, 0.25 and 0.5 s.
-                        var showCollectableUI = StartCoroutine(Delay(() =>
+                        var showRow = StartCoroutine(Delay(() =>
                         {
-                            collectableUi.Show();
+                            challengeRow.Show();
                         }, i * 0.25f));
-                        _cachedCoroutines.Add(showCollectableUI);
+                        _cachedCoroutines.Add(showRow);
 
                         // Points add up from every challenge, finished or not. They are shown only
                         // when the level gives no item reward.
@@ -156,22 +156,22 @@ public class ExpeditionUI : MonoBehaviour
         {
             for (int i = 0; i < challengeCollections.List.Count; i++)
             {
-                if (challengeCollections.List[i] is ExpeditionChallengeInfoHolder infoHolder && i < _cachedCollectables.Count)
+                if (challengeCollections.List[i] is ExpeditionChallengeInfoHolder infoHolder && i < _cachedChallengeRows.Count)
                 {
                     var progress = infoHolder._Progress;
                     var amount = infoHolder._Info._Amount;
-                    _cachedCollectables[i].Set(infoHolder._Info.GetDesc(Mathf.Clamp(progress, 0, amount)) ?? string.Empty);
-                    if (!_cachedCollectables[i]._IsCompleted)
+                    _cachedChallengeRows[i].Set(infoHolder._Info.GetDesc(Mathf.Clamp(progress, 0, amount)) ?? string.Empty);
+                    if (!_cachedChallengeRows[i]._IsCompleted)
                     {
                         if (i < cachedProgress.Count)
                         {
                             if (progress != cachedProgress[i])
                             {
-                                _cachedCollectables[i].Refresh();
+                                _cachedChallengeRows[i].Refresh();
                                 cachedProgress[i] = progress;
                                 if (progress >= amount)
                                 {
-                                    _cachedCollectables[i].SetCompleted();
+                                    _cachedChallengeRows[i].SetCompleted();
                                 }
                             }
                         }
@@ -215,15 +215,15 @@ public class ExpeditionUI : MonoBehaviour
     {
         challengesHeader.gameObject.SetActive(false);
         expeditionHeader.gameObject.SetActive(false);
-        if (_cachedCollectables.Count > 0)
+        if (_cachedChallengeRows.Count > 0)
         {
-            for (int i = 0; i < _cachedCollectables.Count; i++)
+            for (int i = 0; i < _cachedChallengeRows.Count; i++)
             {
                 // DestroyImmediate removes rows at once, so the new rows in the same Set call are
                 // not laid out beside old ones.
-                DestroyImmediate(_cachedCollectables[i].gameObject);
+                DestroyImmediate(_cachedChallengeRows[i].gameObject);
             }
-            _cachedCollectables.Clear();
+            _cachedChallengeRows.Clear();
         }
         cachedProgress.Clear();
         if (cachedReward != null)
