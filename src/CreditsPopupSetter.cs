@@ -20,12 +20,12 @@ public class CreditsPopupSetter : BasicPopupSetter
     {
         // Splitting on '\n' and re-adding with AppendLine turns every line ending into
         // Environment.NewLine.
-        string[] groups = _credits.text.Split('\n');
+        string[] lines = _credits.text.Split('\n');
         var sb = new StringBuilder();
 
-        for (int i = 0; i < groups.Length; i++)
+        for (int i = 0; i < lines.Length; i++)
         {
-            sb.AppendLine(groups[i]);
+            sb.AppendLine(lines[i]);
         }
 
         _textMeshProUGUI.text = sb.ToString();
