@@ -6,14 +6,14 @@ public class CoroutineHandler : MonoBehaviour
 
   private void Awake()
   {
-    if ((Object) CoroutineHandler.Instance != (Object) null)
+    if (CoroutineHandler.Instance != null)
     {
-      Object.Destroy((Object) ((Component) this).gameObject);
+      Object.Destroy(gameObject);
     }
     else
     {
       CoroutineHandler.Instance = this;
-      Object.DontDestroyOnLoad((Object) ((Component) this).gameObject);
+      Object.DontDestroyOnLoad(gameObject);
     }
   }
 }
