@@ -88,8 +88,7 @@ public class EnemyInvSpawner : MonoBehaviour
 			// Renderers stay hidden until the idle spawn has run for a moment, so the model is
 			// never drawn in its prefab pose.
 			SkinnedMeshRenderer[] renderes = component.GetComponentsInChildren<SkinnedMeshRenderer>();
-			SkinnedMeshRenderer[] array = renderes;
-			foreach (SkinnedMeshRenderer skinnedMeshRenderer in array)
+			foreach (SkinnedMeshRenderer skinnedMeshRenderer in renderes)
 			{
 				skinnedMeshRenderer.enabled = false;
 			}
