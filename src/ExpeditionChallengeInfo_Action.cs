@@ -25,13 +25,12 @@ public class ExpeditionChallengeInfo_Action : ExpeditionChallengeInfo
     /// </summary>
     public override ExpeditionChallengeData GetExpeditionChallengeData()
     {
-        ExpeditionChallengeData data = new ExpeditionChallengeData()
+        return new ExpeditionChallengeData()
         {
             Amount = 0, 
             Tag = (int)_ActionChallengeType,
             ChallengeType = _ChallengeType
         };
-        return data;
     }
 
     /// <summary>

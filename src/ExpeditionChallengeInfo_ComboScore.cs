@@ -30,12 +30,11 @@ public class ExpeditionChallengeInfo_ComboScore : ExpeditionChallengeInfo
     public override ExpeditionChallengeData GetExpeditionChallengeData()
     {
         // Progress starts at 0. Tag stores the combo enum's integer for matching in IsEquals.
-        ExpeditionChallengeData data = new ExpeditionChallengeData()
+        return new ExpeditionChallengeData()
         {
             Amount = 0, 
             Tag = (int)_ComboChallengeType,
             ChallengeType = _ChallengeType
         };
-        return data;
     }
 }

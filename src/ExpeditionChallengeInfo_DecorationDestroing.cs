@@ -30,12 +30,11 @@ public class ExpeditionChallengeInfo_DecorationDestroing : ExpeditionChallengeIn
     public override ExpeditionChallengeData GetExpeditionChallengeData()
     {
         // Progress starts at 0. Tag stores the decoration ID's integer for matching in IsEquals.
-        ExpeditionChallengeData data = new ExpeditionChallengeData()
+        return new ExpeditionChallengeData()
         {
             Amount = 0, 
             Tag = (int)_DecorationID,
             ChallengeType = _ChallengeType
         };
-        return data;
     }
 }

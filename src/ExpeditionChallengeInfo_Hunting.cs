@@ -33,12 +33,11 @@ public class ExpeditionChallengeInfo_Hunting : ExpeditionChallengeInfo
     /// </summary>
     public override ExpeditionChallengeData GetExpeditionChallengeData()
     {
-        ExpeditionChallengeData data = new ExpeditionChallengeData()
+        return new ExpeditionChallengeData()
         {
             Amount = 0,
             Tag = (int)_DinoTag,
             ChallengeType = _ChallengeType
         };
-        return data;
     }
 }

@@ -37,12 +37,11 @@ public class ExpeditionChallengeInfo_ItemCollecting : ExpeditionChallengeInfo
     public override ExpeditionChallengeData GetExpeditionChallengeData()
     {
         // Progress starts at 0. Tag stores the item ID's integer for matching in IsEquals.
-        ExpeditionChallengeData data = new ExpeditionChallengeData()
+        return new ExpeditionChallengeData()
         {
             Amount = 0,
             Tag = (int)_ItemID,
             ChallengeType = _ChallengeType
         };
-        return data;
     }
 }

@@ -21,12 +21,11 @@ public class ExpeditionChallengeInfo_Points : ExpeditionChallengeInfo
     {
         // Tag is -1 because points challenges have no sub-type. IsEquals is not overridden, so
         // only the challenge type is compared.
-        ExpeditionChallengeData data = new ExpeditionChallengeData()
+        return new ExpeditionChallengeData()
         {
             Amount = 0, 
             Tag = -1,
             ChallengeType = _ChallengeType
         };
-        return data;
     }
 }
