@@ -74,8 +74,8 @@ public class AnyKeyLogic : MonoBehaviour
             if (_PlayerInputActionsVariable.Value.controllers.Keyboard.GetAnyButtonDown())
                 return true;
 
-            if (_PlayerInputActionsVariable.Value.GetButtonDown(0) ||
-                _PlayerInputActionsVariable.Value.GetButtonDown(1))
+            if (_PlayerInputActionsVariable.Value.GetButtonDown((int)ActionID.MOVE_X) ||
+                _PlayerInputActionsVariable.Value.GetButtonDown((int)ActionID.MOVE_Y))
                 return true;
 
             foreach (var joystick in _PlayerInputActionsVariable.Value.controllers.Joysticks)
