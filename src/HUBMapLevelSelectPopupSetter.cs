@@ -244,7 +244,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
             // This ends as the count of unlocked story items minus one, which is the index of the
             // last unlocked story item in allItems. That index only holds because allItems
             // contains nothing but story items until SetOtherLevels runs.
-            var indexOfFirstSelectItem = -1;
+            var indexOfLastUnlockedItem = -1;
             
             for (var i = 0; i < episodeInfo.totalEpisodes; i++)
             {
@@ -323,7 +323,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                                 .GetComponent<SelectItem>();
                         }
                         
-                        var levelNameKey = LocalizationManager.GetTranslation(episodeInfo.levels[i].level.levelNameKey)?.ToUpper();
+                        var localizedLevelName = LocalizationManager.GetTranslation(episodeInfo.levels[i].level.levelNameKey)?.ToUpper();
                         var levelName = episodeInfo.levels[i].level.levelName;
                         if (episodeInfo.levels[i].levelUINumber.HasValue)
                         {
@@ -344,7 +344,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                         // inside the loop body. Each click therefore refers to its own level and
                         // item.
                         selectItem.Set(
-                            levelNameKey,
+                            localizedLevelName,
                             () =>
                             {
                                 // The selected level has to be set before the calls below, because
@@ -404,7 +404,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
 
                         allItems.Add(selectItem);
 
-                        indexOfFirstSelectItem++;
+                        indexOfLastUnlockedItem++;
                     }
                     else
                     {
@@ -449,9 +449,9 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
             // Clicking the last unlocked story level pre-selects the furthest point the player has
             // reached. It also fills in the best scores, icons and modifiers through the click
             // handler.
-            if (allItems.Count > 0 && indexOfFirstSelectItem > -1)
+            if (allItems.Count > 0 && indexOfLastUnlockedItem > -1)
             {
-                allItems[indexOfFirstSelectItem].Click();
+                allItems[indexOfLastUnlockedItem].Click();
             }
         }
 
@@ -608,7 +608,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
                     }
                     
                     
-                    var levelNameKey = LocalizationManager.GetTranslation(episodeInf.other[i].level.levelNameKey)?.ToUpper();
+                    var localizedLevelName = LocalizationManager.GetTranslation(episodeInf.other[i].level.levelNameKey)?.ToUpper();
                     var levelName = episodeInf.other[i].level.levelName;
 
                     Vector2 sourceResolution = new Vector2(1652, 918); // uvek velicina 1652x918
@@ -617,7 +617,7 @@ public class HUBMapLevelSelectPopupSetter : MonoBehaviour
 
                     selectItem.GetComponent<RectTransform>().anchoredPosition = scaledPositionInContentArea + contentRectTransform.rect.size / 2;
                     selectItem.Set(
-                        levelNameKey,
+                        localizedLevelName,
                         () =>
                         {
                             selectedLevelInfoVariable.Value = cachedLevel;
