@@ -62,7 +62,7 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
 
     private int unlockedVHS = 0;
 
-    List<VHSCoverUI> tmpDict = new List<VHSCoverUI>();
+    List<VHSCoverUI> covers = new List<VHSCoverUI>();
 
     /// <summary>
     /// Grid size is fixed: slots past the database count get the work-in-progress cover, and the
@@ -79,7 +79,7 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
     void Clear()
     {
         unlockedVHS = 0;
-        tmpDict.Clear();
+        covers.Clear();
 
         if (contentRectTransform.transform.childCount > 0)
             foreach (Transform c in contentRectTransform.transform)
@@ -119,7 +119,7 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
                 tmpCoverUI = Instantiate(workInProgress_coverPrefab.gameObject, contentRectTransform.gameObject.transform).GetComponent<VHSCoverUI>();
             }
 
-            tmpDict.Add(tmpCoverUI);
+            covers.Add(tmpCoverUI);
             // A null info (locked or work-in-progress slot) still selects the cover visually but
             // fires the empty-selection event and keeps the previous cachedSelected.
             tmpCoverUI.Set(tmpVHS_Info, (selected) =>
@@ -129,7 +129,7 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
                     cachedSelected = selected;
                 }
 
-                foreach (var item in tmpDict)
+                foreach (var item in covers)
                 {
                     item.OnDeselect();
                 }
@@ -147,12 +147,12 @@ public class HUBVHSCollectionPopupSetter : MonoBehaviour
 
             // Each cover is added twice, so deselect and intro-animation loops touch every cover
             // two times.
-            tmpDict.Add(tmpCoverUI);
+            covers.Add(tmpCoverUI);
 
             
         }
 
-        foreach (var item in tmpDict)
+        foreach (var item in covers)
         {
             item.OnAnim();
             VHS_Info tmp = item.GetInfo();
