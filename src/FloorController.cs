@@ -396,17 +396,17 @@ public class FloorController : MonoBehaviour
     /// </summary>
     public List<MapLevelInfo> GetAllFloorsInfo()
     {
-        List<MapLevelInfo> ints = new List<MapLevelInfo>();
+        List<MapLevelInfo> floors = new List<MapLevelInfo>();
         foreach (MapLevelInfo mapInfo in _LevelInfos)
         {
             foreach (MapRoomInfo roomInfo in mapInfo._roomInfos)
             {
-                ints.Add(mapInfo);
+                floors.Add(mapInfo);
                 break;
             }
         }
 
-        return ints;
+        return floors;
     }
 
     /// <summary>
