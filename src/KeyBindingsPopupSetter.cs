@@ -583,24 +583,24 @@ public class KeyBindingsPopupSetter : BasicPopupSetter
 
         // For keyboard/mouse the switch matches no case, so the identifier keeps its default
         // values and is never compared.
-        var hardwareGuid = new ControllerIdentifier();
+        var controllerIdentifier = new ControllerIdentifier();
         switch (gameControllerToRebind)
         {
             case GameControllerType.DualShock4:
-                hardwareGuid.hardwareTypeGuid = new Guid("cd9718bf-a87a-44bc-8716-60a0def28a9f");
-                hardwareGuid.controllerType = ControllerType.Joystick;
+                controllerIdentifier.hardwareTypeGuid = new Guid("cd9718bf-a87a-44bc-8716-60a0def28a9f");
+                controllerIdentifier.controllerType = ControllerType.Joystick;
                 break;
             case GameControllerType.DualSense:
-                hardwareGuid.hardwareTypeGuid = new Guid("5286706d-19b4-4a45-b635-207ce78d8394");
-                hardwareGuid.controllerType = ControllerType.Joystick;
+                controllerIdentifier.hardwareTypeGuid = new Guid("5286706d-19b4-4a45-b635-207ce78d8394");
+                controllerIdentifier.controllerType = ControllerType.Joystick;
                 break;
             case GameControllerType.Xbox360:
-                hardwareGuid.hardwareTypeGuid = new Guid("d74a350e-fe8b-4e9e-bbcd-efff16d34115");
-                hardwareGuid.controllerType = ControllerType.Joystick;
+                controllerIdentifier.hardwareTypeGuid = new Guid("d74a350e-fe8b-4e9e-bbcd-efff16d34115");
+                controllerIdentifier.controllerType = ControllerType.Joystick;
                 break;
             case GameControllerType.XboxOne:
-                hardwareGuid.hardwareTypeGuid = new Guid("19002688-7406-4f4a-8340-8d25335406c8");
-                hardwareGuid.controllerType = ControllerType.Joystick;
+                controllerIdentifier.hardwareTypeGuid = new Guid("19002688-7406-4f4a-8340-8d25335406c8");
+                controllerIdentifier.controllerType = ControllerType.Joystick;
                 break;
         }
 
@@ -625,7 +625,7 @@ public class KeyBindingsPopupSetter : BasicPopupSetter
             for (int i = 0; i < gamepadMaps.Count; i++)
             {
                 if (gamepadMaps[i].categoryId == (int)actionCategory &&
-                    gamepadMaps[i].hardwareGuid == hardwareGuid.hardwareTypeGuid)
+                    gamepadMaps[i].hardwareGuid == controllerIdentifier.hardwareTypeGuid)
                 {
                     gamepadMap = gamepadMaps[i];
                     break;
