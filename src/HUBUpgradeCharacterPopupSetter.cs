@@ -118,9 +118,9 @@ public class HUBUpgradeCharacterPopupSetter : MonoBehaviour
         // upper-cased and joined with "  |  ".
         if (_LevelInfo.Value != null)
         {
-            string levelText = LocalizationManager.GetTranslation(_LevelInfo.Value.levelNameKey, true, 0, true, false, null, null)?.ToUpper() + "  |  " + LocalizationManager.GetTranslation(difficultyLevelVariable.Value.ToString().ToUpper(), true, 0, true, false, null, null)?.ToUpper();
+            string levelNameWithDifficulty = LocalizationManager.GetTranslation(_LevelInfo.Value.levelNameKey, true, 0, true, false, null, null)?.ToUpper() + "  |  " + LocalizationManager.GetTranslation(difficultyLevelVariable.Value.ToString().ToUpper(), true, 0, true, false, null, null)?.ToUpper();
 
-            onLevelNameSet?.Invoke(levelText);
+            onLevelNameSet?.Invoke(levelNameWithDifficulty);
         }
     }
 
