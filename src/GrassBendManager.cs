@@ -16,7 +16,7 @@ public class GrassBendManager : MonoBehaviour
     [SerializeField] private GameObjectCollection enemies;
     [SerializeField] private BoolVariable levelEnded;
 
-    private Coroutine tmp;
+    private Coroutine updateGrassBendingCoroutine;
 
     private void Awake()
     {
@@ -32,22 +32,23 @@ public class GrassBendManager : MonoBehaviour
 
     private void Start()
     {
-        if (tmp != null)
+        if (updateGrassBendingCoroutine != null)
         {
-            StopCoroutine(tmp);
-            tmp = null;
+            StopCoroutine(updateGrassBendingCoroutine);
+            updateGrassBendingCoroutine = null;
         }
 
-        // The returned coroutine is not stored in tmp, so the stops on tmp never affect this loop.
+        // The returned coroutine is not stored in updateGrassBendingCoroutine, so the stops on
+        // updateGrassBendingCoroutine never affect this loop.
         StartCoroutine(UpdateGrassBending());
     }
 
     private void OnDestroy()
     {
-        if (tmp != null)
+        if (updateGrassBendingCoroutine != null)
         {
-            StopCoroutine(tmp);
-            tmp = null;
+            StopCoroutine(updateGrassBendingCoroutine);
+            updateGrassBendingCoroutine = null;
         }
     }
 
