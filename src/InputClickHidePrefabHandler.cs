@@ -9,7 +9,7 @@ public class InputClickHidePrefabHandler : MonoBehaviour
 
   private void Update()
   {
-    if (ReInput.controllers.Mouse == null || !((Controller) ReInput.controllers.Mouse).GetButtonDown(0) || this.onTap == null)
+    if (ReInput.controllers.Mouse == null || !ReInput.controllers.Mouse.GetButtonDown(0) || this.onTap == null)
       return;
     this.onTap.Invoke();
   }
