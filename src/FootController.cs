@@ -39,7 +39,7 @@ public class FootController : MonoBehaviour
         // The kick cost is also the stamina cap, so a full bar always pays for exactly one kick.
         int kickStaminaVal = AlgorithmsHolder.GetPlayerVitalityValue(_hubDataVariable.Value.enduranceLevel);
 
-        if (_PlayerInputActionsVariable.Value.GetButtonDown(4) &&
+        if (_PlayerInputActionsVariable.Value.GetButtonDown((int)InputHelper.ActionID.KICK) &&
             footKickStamina.Value >= kickStaminaVal)
         {
             // Clearing the lock lets the next Hit deal damage once for this kick.
