@@ -206,9 +206,9 @@ public class InventoryPopupSetter : MonoBehaviour
         }
 
         //Get current selected invenotry menu index and show the last menu the player was on
-        if (selectedInventoryMenuIndex.Value == -1)
+        if (selectedInventoryMenuIndex.Value == (int)InventoryScreenMode.None)
         {
-            selectedInventoryMenuIndex.Value = 5;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Inventory;
             currentScreen = InventoryScreenMode.Inventory;
         }
         else
@@ -223,12 +223,12 @@ public class InventoryPopupSetter : MonoBehaviour
             }
             else if (CurrentLevel.Value.levelMapPrefab != null)
             {
-                selectedInventoryMenuIndex.Value = 3;
+                selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Map;
                 currentScreen = InventoryScreenMode.Map;
             }
             else
             {
-                selectedInventoryMenuIndex.Value = 1;
+                selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Datapads;
                 currentScreen = InventoryScreenMode.Datapads;
             }
         }
@@ -317,7 +317,7 @@ public class InventoryPopupSetter : MonoBehaviour
             // The upgrade hint belongs to the Stats tab only, so every other tab hides it.
             SetGameObjectState(upgradeInfoParent, false);
 
-            selectedInventoryMenuIndex.Value = 0;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Weapons;
             currentScreen = InventoryScreenMode.Weapons;
 
             onWeaponScreenShow?.Invoke();
@@ -343,7 +343,7 @@ public class InventoryPopupSetter : MonoBehaviour
 
             SetGameObjectState(upgradeInfoParent, false);
 
-            selectedInventoryMenuIndex.Value = 1;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Datapads;
             currentScreen = InventoryScreenMode.Datapads;
 
             onDatapadsScreenShow?.Invoke();
@@ -369,7 +369,7 @@ public class InventoryPopupSetter : MonoBehaviour
 
             SetGameObjectState(upgradeInfoParent, false);
 
-            selectedInventoryMenuIndex.Value = 2;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Bestiary;
             currentScreen = InventoryScreenMode.Bestiary;
             onBestiarycreenShow?.Invoke();
         });
@@ -394,7 +394,7 @@ public class InventoryPopupSetter : MonoBehaviour
 
             SetGameObjectState(upgradeInfoParent, false);
 
-            selectedInventoryMenuIndex.Value = 3;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Map;
             currentScreen = InventoryScreenMode.Map;
             onMapScreenShow?.Invoke();
         });
@@ -428,7 +428,7 @@ public class InventoryPopupSetter : MonoBehaviour
                 SetGameObjectState(upgradeInfoParent, false);
             }
 
-            selectedInventoryMenuIndex.Value = 4;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Stats;
             currentScreen = InventoryScreenMode.Stats;
 
             onStatsScreenShow?.Invoke();
@@ -454,7 +454,7 @@ public class InventoryPopupSetter : MonoBehaviour
 
             SetGameObjectState(upgradeInfoParent, false);
 
-            selectedInventoryMenuIndex.Value = 5;
+            selectedInventoryMenuIndex.Value = (int)InventoryScreenMode.Inventory;
             currentScreen = InventoryScreenMode.Inventory;
 
             onInventoryScreenShow?.Invoke();
