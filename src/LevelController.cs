@@ -1084,12 +1084,12 @@ public class LevelController : MonoBehaviour
                     // A light counts as in range when it is within the light draw distance, scaled
                     // by the quality multiplier, and within the light's vertical limit. The
                     // vertical limit is not scaled.
-                    bool isC = (Vector3.Distance(cameraPosition, position) < (ligthDist.x * multiplier))
+                    bool isInLightRange = (Vector3.Distance(cameraPosition, position) < (ligthDist.x * multiplier))
                                 && (Math.Abs(cameraPosition.y - position.y) < ligthDist.y);
 
                     if (lights[i].gameObject.layer != 20)
                     {
-                        if (isC)
+                        if (isInLightRange)
                         {
                             // Intensity moves 15 units per second toward the stored original
                             // value, or toward 0. The clamp keeps it inside that range. The
@@ -1109,7 +1109,7 @@ public class LevelController : MonoBehaviour
                         // range, not an intensity.
                         if (lights[i].gameObject.layer == 21)
                         {
-                            if (isC)
+                            if (isInLightRange)
                             {
                                 lights[i].range = Mathf.Clamp(lights[i].range + (Time.deltaTime * 15), 0, lightIntensivity[i]);
                             }
@@ -1123,7 +1123,7 @@ public class LevelController : MonoBehaviour
                     // Shadows come back only once the light is brightening with intensity above 0.
                     // They are dropped only after it has fully faded to 0, so a fading light keeps
                     // its shadows until it is dark.
-                    if (isC)
+                    if (isInLightRange)
                     {
                         if (lights[i].intensity > 0)
                         {
