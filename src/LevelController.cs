@@ -1240,8 +1240,7 @@ public class LevelController : MonoBehaviour
 
         foreach (var pair in _tmpObject)
         {
-            GameLevelObjectType type = pair.Value.objectType;
-            pair.Value.dist = GetDist(type);
+            pair.Value.dist = GetDist(pair.Value.objectType);
         }
     }
 
