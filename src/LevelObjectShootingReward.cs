@@ -86,10 +86,10 @@ public class LevelObjectShootingReward : MonoBehaviour, ISaveLoadObject
         {
             if (data.levelSaveData?.levelObjects.Count > 0)
             {
-                var saveID = -1;
+                var index = -1;
                 foreach (BaseSaveData item in data.levelSaveData.levelObjects)
                 {
-                    saveID++;
+                    index++;
 
                     if (item.saveID == saveData.saveID)
                     {
