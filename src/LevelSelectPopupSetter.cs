@@ -76,12 +76,12 @@ public class LevelSelectPopupSetter : MonoBehaviour
                         if (hasKey)
                         {
                             item = Instantiate(itemUnlockedPrefab, contentRectTransform.gameObject.transform).GetComponent<SelectItem>();
-                            string levelName = LocalizationManager.GetTranslation(episode.levels[i].level.levelNameKey)?.ToUpper();
-                            string levelNameKey = episode.levels[i].level.levelName;
+                            string localizedLevelName = LocalizationManager.GetTranslation(episode.levels[i].level.levelNameKey)?.ToUpper();
+                            string levelKey = episode.levels[i].level.levelName;
 
                             // Set gets three callbacks: choose the level, show its best scores,
                             // and hide them.
-                            item.Set(levelName, () =>
+                            item.Set(localizedLevelName, () =>
                             {
                                 selectedLevelInfoVariable.Value = cachedLevel;
                                 if (onLevelSelected != null)
@@ -93,9 +93,9 @@ public class LevelSelectPopupSetter : MonoBehaviour
                                 // int.MaxValue marks a saved entry with no time. Then the
                                 // best-score panel is hidden, since there is no completed run to
                                 // show.
-                                if (HasKey(levelNameKey))
+                                if (HasKey(levelKey))
                                 {
-                                    var levelTimerCurrent = GetCurrentIntValue(levelNameKey, "levelTimer", int.MaxValue);
+                                    var levelTimerCurrent = GetCurrentIntValue(levelKey, "levelTimer", int.MaxValue);
                                     if (levelTimerCurrent != int.MaxValue)
                                     {
                                         if (bestScores != null)
@@ -112,17 +112,17 @@ public class LevelSelectPopupSetter : MonoBehaviour
 
                                         if (monstersInfo != null)
                                         {
-                                            monstersInfo.text = GetCurrentIntValue(levelNameKey, "killCounter", 0).ToString();
+                                            monstersInfo.text = GetCurrentIntValue(levelKey, "killCounter", 0).ToString();
                                         }
 
                                         if (secretsInfo != null)
                                         {
-                                            secretsInfo.text = GetCurrentIntValue(levelNameKey, "secretCounter", 0).ToString() + "/" + secretNumber.ToString();
+                                            secretsInfo.text = GetCurrentIntValue(levelKey, "secretCounter", 0).ToString() + "/" + secretNumber.ToString();
                                         }
 
                                         if (pointsInfo != null)
                                         {
-                                            pointsInfo.text = GetCurrentIntValue(levelNameKey, "totalPoints", 0).ToString();
+                                            pointsInfo.text = GetCurrentIntValue(levelKey, "totalPoints", 0).ToString();
                                         }
                                     }
                                     else
