@@ -101,9 +101,9 @@ public class LevelObjectShooting : MonoBehaviour {
     public void StartWave()
     {
         // The integer upper bound is exclusive, so 1 or 2 static targets spawn.
-        var myRandom = Random.Range(1, 3);
+        var staticTargetCount = Random.Range(1, 3);
 
-        spawned = myRandom;
+        spawned = staticTargetCount;
         Randomized.Clear();
         All.Clear();
         All.AddRange(Line1);
@@ -112,7 +112,7 @@ public class LevelObjectShooting : MonoBehaviour {
         
         var uniqueLines = new HashSet<int>();
         
-        while (myRandom > 0)
+        while (staticTargetCount > 0)
         {
             var index = Random.Range(0, All.Count);
             var rndItem = All[index];
@@ -125,7 +125,7 @@ public class LevelObjectShooting : MonoBehaviour {
             var lineIndex = GetLineIndex(rndItem);
             uniqueLines.Add(lineIndex);
             
-            myRandom--;
+            staticTargetCount--;
         }
         
         int pendingUniqueLines = 3 - uniqueLines.Count;
