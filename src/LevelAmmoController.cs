@@ -46,7 +46,7 @@ public class LevelAmmoController : MonoBehaviour
 
                     // Disabled entries skip the increment at the bottom, so this index counts only
                     // enabled weapons and is matched against positions in WeaponDetailsList.
-                    var ammo = GetAmmoForWeaponID(weaponIndex);
+                    var ammo = GetAmmoForWeaponIndex(weaponIndex);
                     // Removes matching ammo pickups until their combined amount reaches the
                     // carried ammo or none remain. For example, with 40 carried and pickups of 12,
                     // four are removed (48), so removal can overshoot.
@@ -116,11 +116,11 @@ public class LevelAmmoController : MonoBehaviour
         }
     }
 
-    private Ammo GetAmmoForWeaponID(int id)
+    private Ammo GetAmmoForWeaponIndex(int index)
     {
         for (int i = 0; i < _weaponCollection.WeaponDetailsList.Count; i++)
         {
-            if (i == id)
+            if (i == index)
             {
                 return _weaponCollection.WeaponDetailsList[i].WeaponScriptableObject.AmmoProperty;
             }
