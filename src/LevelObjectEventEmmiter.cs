@@ -48,12 +48,10 @@ public class LevelObjectEventEmmiter : MonoBehaviour
 
     float CalcDist()
     {
-        Vector3 temp = transform.position;     
         // Without a player the distance falls back to 0. Update already returns early in that
         // case.
         Vector3 playerPos = _player.Value != null ? _player.Value.transform.position : transform.position;
-        float distance = Vector3.Distance(new Vector3(temp.x, temp.y, temp.z), new Vector3(playerPos.x, playerPos.y, playerPos.z));
-        return distance;
+        return Vector3.Distance(transform.position, playerPos);
     }
 
     public void Checktem()
