@@ -213,7 +213,7 @@ public class LevelObjectVehicle_PortCrane : MonoBehaviour, ISaveLoadObject, IObj
                     // The FOV in use before mounting is cached so that dismounting can restore it.
                     cachedFov = fovValue.Value;
                     fovValue.Value = _VehicleFOV;
-                    OnResetFog?.Raise(1);
+                    OnResetFog?.Raise((int)FogDataInfo.FogType.Vehicle);
                     cachedPlayerController.MoutVehicle(_mountPivot.transform);
 
                     onMount?.Invoke();
@@ -221,7 +221,7 @@ public class LevelObjectVehicle_PortCrane : MonoBehaviour, ISaveLoadObject, IObj
                 else
                 {
                     fovValue.Value = cachedFov;
-                    OnResetFog?.Raise(0);
+                    OnResetFog?.Raise((int)FogDataInfo.FogType.Default);
                     cachedPlayerController.UnMountVehicle(_unMountPivot.transform);
                     currentRotationSpeed = 0f;
 
@@ -265,7 +265,7 @@ public class LevelObjectVehicle_PortCrane : MonoBehaviour, ISaveLoadObject, IObj
             currentRotationSpeed = 0f; // сброс при входе
             cachedFov = fovValue.Value;
             fovValue.Value = _VehicleFOV;
-            OnResetFog?.Raise(1);
+            OnResetFog?.Raise((int)FogDataInfo.FogType.Vehicle);
             // Unlike Interact, there is no null check on the player controller here, so a player
             // target must exist when a mounted state is restored.
             cachedPlayerController.MoutVehicle(_mountPivot.transform);
