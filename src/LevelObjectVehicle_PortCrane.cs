@@ -315,7 +315,7 @@ public class LevelObjectVehicle_PortCrane : MonoBehaviour, ISaveLoadObject, IObj
             if (WasInteracted)
             {
                 // Вращение платформы по Y (game)
-                Vector2 input = _PlayerInputActions.Value.GetAxis2D(0, 1);
+                Vector2 input = _PlayerInputActions.Value.GetAxis2D(ActionKeys.GroupMovement, ActionKeys.Move);
 
                 input.y = Mathf.Clamp(input.y, -1f, 1f);
 
