@@ -95,17 +95,17 @@ public class OnColldeController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = other.gameObject;
-		if (triggerWithAny || gameObject.layer == collideLayer)
+		GameObject otherObject = other.gameObject;
+		if (triggerWithAny || otherObject.layer == collideLayer)
 		{
 			IsCharacterInTrigger = true;
-			onTriggerEnter.Invoke(gameObject);
+			onTriggerEnter.Invoke(otherObject);
 		}
 		// Every entering object is cached, matching or not, so that the "any" setting and the
 		// layer are checked again at stay time.
 		for (int i = 0; i < cachedTriggers.Count; i++)
 		{
-			if (cachedTriggers[i].gameObject == gameObject)
+			if (cachedTriggers[i].gameObject == otherObject)
 			{
 				return;
 			}
@@ -114,8 +114,8 @@ public class OnColldeController : MonoBehaviour
 		// checks.
 		cachedTriggers.Add(new CollidingGameObject
 		{
-			gameObject = gameObject,
-			layer = gameObject.layer
+			gameObject = otherObject,
+			layer = otherObject.layer
 		});
 	}
 
@@ -125,17 +125,17 @@ public class OnColldeController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = other.gameObject;
-		if (triggerWithAny || gameObject.layer == collideLayer)
+		GameObject otherObject = other.gameObject;
+		if (triggerWithAny || otherObject.layer == collideLayer)
 		{
 			// This is a single flag, not a count. When one of several matching objects leaves, it
 			// reads false while others are still inside.
 			IsCharacterInTrigger = false;
-			onTriggerExit.Invoke(gameObject);
+			onTriggerExit.Invoke(otherObject);
 		}
 		for (int i = 0; i < cachedTriggers.Count; i++)
 		{
-			if (cachedTriggers[i].gameObject == gameObject)
+			if (cachedTriggers[i].gameObject == otherObject)
 			{
 				cachedTriggers.RemoveAt(i);
 				break;
@@ -149,23 +149,23 @@ public class OnColldeController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = other.gameObject;
-		if (collideWithAny || gameObject.layer == collideLayer)
+		GameObject otherObject = other.gameObject;
+		if (collideWithAny || otherObject.layer == collideLayer)
 		{
 			IsCharacterInCollider = true;
-			onColliderEnter.Invoke(gameObject);
+			onColliderEnter.Invoke(otherObject);
 		}
 		for (int i = 0; i < cachedCollisions.Count; i++)
 		{
-			if (cachedCollisions[i].gameObject == gameObject)
+			if (cachedCollisions[i].gameObject == otherObject)
 			{
 				return;
 			}
 		}
 		cachedCollisions.Add(new CollidingGameObject
 		{
-			gameObject = gameObject,
-			layer = gameObject.layer
+			gameObject = otherObject,
+			layer = otherObject.layer
 		});
 	}
 
@@ -175,15 +175,15 @@ public class OnColldeController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = other.gameObject;
-		if (collideWithAny || gameObject.layer == collideLayer)
+		GameObject otherObject = other.gameObject;
+		if (collideWithAny || otherObject.layer == collideLayer)
 		{
 			IsCharacterInCollider = false;
-			onColliderExit.Invoke(gameObject);
+			onColliderExit.Invoke(otherObject);
 		}
 		for (int i = 0; i < cachedCollisions.Count; i++)
 		{
-			if (cachedCollisions[i].gameObject == gameObject)
+			if (cachedCollisions[i].gameObject == otherObject)
 			{
 				cachedCollisions.RemoveAt(i);
 				break;
