@@ -742,17 +742,17 @@ public class PowerCircuit : MonoBehaviour, IObjectInteractable, ISaveLoadObject
         {
             if (data.levelSaveData?.levelObjects.Count > 0)
             {
-                foreach (var saveData in data.levelSaveData.levelObjects)
+                foreach (var levelObject in data.levelSaveData.levelObjects)
                 {
-                    if (saveData.saveID == this.saveData.saveID)
+                    if (levelObject.saveID == saveData.saveID)
                     {
                         // The cast assumes a matching saveID always belongs to a
                         // PowerCircuitSaveData. A different type stored under the same ID throws
                         // here.
-                        this.saveData = (PowerCircuitSaveData)saveData;
-                        IsDone = this.saveData.isDone;
-                        CurrentState = this.saveData.currentState;
-                        WasInteracted = this.saveData.wasInteracted;
+                        saveData = (PowerCircuitSaveData)levelObject;
+                        IsDone = saveData.isDone;
+                        CurrentState = saveData.currentState;
+                        WasInteracted = saveData.wasInteracted;
 
                         if (pipeCoroutine != null)
                         {
