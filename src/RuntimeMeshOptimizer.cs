@@ -215,7 +215,7 @@ public class RuntimeMeshOptimizer : MonoBehaviour
     {
         Transform parent = transform;
         MeshFilter[] meshFilters = parent.GetComponentsInChildren<MeshFilter>(true);
-        Dictionary<Material, List<CombineInstance>> min16meshMap = new Dictionary<Material, List<CombineInstance>>();
+        Dictionary<Material, List<CombineInstance>> meshesByMaterial = new Dictionary<Material, List<CombineInstance>>();
         List<GameObject> originalObjects = new List<GameObject>();
 
         try
@@ -242,17 +242,17 @@ public class RuntimeMeshOptimizer : MonoBehaviour
 
                 // Here the grouping key is the material reference itself, unlike the Global mode,
                 // which groups by name.
-                if (!min16meshMap.ContainsKey(mat))
-                    min16meshMap[mat] = new List<CombineInstance>();
+                if (!meshesByMaterial.ContainsKey(mat))
+                    meshesByMaterial[mat] = new List<CombineInstance>();
 
                 CombineInstance ci = new CombineInstance();
                 ci.mesh = currentMesh;
                 ci.transform = parent.worldToLocalMatrix * mf.transform.localToWorldMatrix;
-                min16meshMap[mat].Add(ci);
+                meshesByMaterial[mat].Add(ci);
                 originalObjects.Add(mf.gameObject);
             }
 
-            if (min16meshMap.Count == 0) return;
+            if (meshesByMaterial.Count == 0) return;
 
             Mesh combinedMesh = new Mesh();
             combinedMesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32; // поддержка больших меш
@@ -260,10 +260,10 @@ public class RuntimeMeshOptimizer : MonoBehaviour
             List<Vector3> allNormals = new List<Vector3>();
             List<Vector2> allUVs = new List<Vector2>();
             List<int[]> subMeshTriangles = new List<int[]>();
-            Material[] materials = new Material[min16meshMap.Count];
+            Material[] materials = new Material[meshesByMaterial.Count];
             int matIndex = 0;
 
-            foreach (var kvp in min16meshMap)
+            foreach (var kvp in meshesByMaterial)
             {
                 Material mat = kvp.Key;
                 List<CombineInstance> combineList = kvp.Value;
