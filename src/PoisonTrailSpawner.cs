@@ -106,20 +106,20 @@ public class PoisonTrailSpawner : MonoBehaviour
         // Origin
         Vector3 origin = spawnPoint ? spawnPoint.position : dino.position;
 
-        // Backward direction behind Dino
-        Vector3 backwardDirection = dino.forward;
-        if (backwardDirection == Vector3.zero)
+        // Dino's forward direction
+        Vector3 forwardDirection = dino.forward;
+        if (forwardDirection == Vector3.zero)
         {
-            backwardDirection = dino.transform.TransformDirection(Vector3.forward);
+            forwardDirection = dino.transform.TransformDirection(Vector3.forward);
         }
 
-        Vector3 pos = origin - (backwardDirection.normalized * spawnDistance);
+        Vector3 pos = origin - (forwardDirection.normalized * spawnDistance);
         pos.y = origin.y + groundOffset;
 
         float randomYaw = UnityEngine.Random.Range(0f, 360f);
         Quaternion randomRot = Quaternion.Euler(0f, randomYaw, 0f);
 
-        trail.transform.SetPositionAndRotation(pos, Quaternion.LookRotation(backwardDirection, Vector3.up)* randomRot);
+        trail.transform.SetPositionAndRotation(pos, Quaternion.LookRotation(forwardDirection, Vector3.up)* randomRot);
         // Starting at zero lets the grow phase scale up from nothing.
         trail.transform.localScale = Vector3.zero;
 
