@@ -18,13 +18,13 @@ public class NPC_AttackFlyState : NPC_AttackState
 		RaycastHit raycastHit;
 		// The ray starts one unit above pos and goes straight up; with no hit on _FlyingMask the
 		// attack is possible.
-		bool flag = !Physics.Raycast(new Vector3(pos.x, pos.y + 1f, pos.z), Vector3.up, out raycastHit, float.PositiveInfinity, (int)this.parent.entity._FlyingMask);
+		bool attackPossible = !Physics.Raycast(new Vector3(pos.x, pos.y + 1f, pos.z), Vector3.up, out raycastHit, float.PositiveInfinity, (int)this.parent.entity._FlyingMask);
 		// A first hit that carries FlyingZoneCollider still allows the attack.
-		if (!flag && raycastHit.collider != null && raycastHit.collider.gameObject.GetComponent<FlyingZoneCollider>() != null)
+		if (!attackPossible && raycastHit.collider != null && raycastHit.collider.gameObject.GetComponent<FlyingZoneCollider>() != null)
 		{
-			flag = true;
+			attackPossible = true;
 		}
-		return flag;
+		return attackPossible;
 	}
 
 	protected override bool IsStunPossible()
