@@ -143,12 +143,12 @@ public class Loader : MonoBehaviour
                 if (m_HubSaveDataVariable.Value == null)
                     m_HubSaveDataVariable.Value = new GameData.HubSaveData();
 
-                int ph = AlgorithmsHolder.GetPlayerEnduranceValue(m_HubSaveDataVariable.Value.enduranceLevel);
+                int enduranceValue = AlgorithmsHolder.GetPlayerEnduranceValue(m_HubSaveDataVariable.Value.enduranceLevel);
                 m_forcePlayerHealth.Value = true;
                 m_IsCrouching.Value = false;
-                m_Stamina.Value = ph;
-                m_FootKickStamina.Value = ph;
-                m_Air.Value = ph;
+                m_Stamina.Value = enduranceValue;
+                m_FootKickStamina.Value = enduranceValue;
+                m_Air.Value = enduranceValue;
                 m_KillCounter.Value = 0;
                 m_SecretCounter.Value = 0;
                 m_LevelTimer.Value = 0;
@@ -174,15 +174,15 @@ public class Loader : MonoBehaviour
             if (m_HubSaveDataVariable.Value == null)
                 m_HubSaveDataVariable.Value = new GameData.HubSaveData();
 
-            int ph = AlgorithmsHolder.GetPlayerEnduranceValue(m_HubSaveDataVariable.Value.enduranceLevel);
+            int enduranceValue = AlgorithmsHolder.GetPlayerEnduranceValue(m_HubSaveDataVariable.Value.enduranceLevel);
             playerSaveData.Value = string.Empty;
 
             m_forcePlayerHealth.Value = true;
             m_IsFlashLight.Value = false;
             m_IsCrouching.Value = false;
-            m_Stamina.Value = ph;
-            m_FootKickStamina.Value = ph;
-            m_Air.Value = ph;
+            m_Stamina.Value = enduranceValue;
+            m_FootKickStamina.Value = enduranceValue;
+            m_Air.Value = enduranceValue;
             m_KillCounter.Value = 0;
             m_SecretCounter.Value = 0;
             m_LevelTimer.Value = 0;
