@@ -205,11 +205,11 @@ public class Loader : MonoBehaviour
         } catch ( System.InvalidCastException err ) {
             if (m_GameData != null) {
 
-                if (m_GameData.saveVersion != 5) {
-                    Debug.LogError($"OLD SAVE IS CORRUPTED [ SaveAppVer: {m_GameData.appVersion}, SaveVer: {m_GameData.saveVersion}, Curren App Ver: {Application.version}, Curren Save Ver: {5}] : {err.Message} , {err.StackTrace}");
+                if (m_GameData.saveVersion != ELVARO_Constants.SaveVersion) {
+                    Debug.LogError($"OLD SAVE IS CORRUPTED [ SaveAppVer: {m_GameData.appVersion}, SaveVer: {m_GameData.saveVersion}, Curren App Ver: {Application.version}, Curren Save Ver: {ELVARO_Constants.SaveVersion}] : {err.Message} , {err.StackTrace}");
                     onOldSaveNotSupported?.Invoke();
                 } else {
-                    Debug.LogError($"SAVE IS CORRUPTED [ SaveAppVer: {m_GameData.appVersion}, SaveVer: {m_GameData.saveVersion}, Curren App Ver: {Application.version}, Curren Save Ver: {5}] : {err.Message} , {err.StackTrace}");
+                    Debug.LogError($"SAVE IS CORRUPTED [ SaveAppVer: {m_GameData.appVersion}, SaveVer: {m_GameData.saveVersion}, Curren App Ver: {Application.version}, Curren Save Ver: {ELVARO_Constants.SaveVersion}] : {err.Message} , {err.StackTrace}");
                     onSaveCorrupted?.Invoke();
                 }
 
