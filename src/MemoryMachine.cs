@@ -248,9 +248,9 @@ public class MemoryMachine : MonoBehaviour, IObjectInteractable
             {
                 if (CheckPool[0].rank != CheckPool[1].rank)
                 {
-                    foreach (var i in CheckPool)
+                    foreach (var pooledCard in CheckPool)
                     {
-                        i.Deselect();
+                        pooledCard.Deselect();
                     }
 
                     // Misses first use up shots; with no shots left each miss costs one point,
