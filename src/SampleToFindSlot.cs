@@ -90,50 +90,50 @@ public class SampleToFindSlot : MonoBehaviour
                 break;
         }
 
-        int row1Add = 0;
-        int row1Minus = 0;
+        int row1Left = 0;
+        int row1Right = 0;
 
         // Left adds to the left count. Double adds to both counts. Right and Empty add nothing.
         // Example: Left, Double, Right gives left 2 and right 1.
         if (row1_type == SingleSampleSlot.SampleSlotType.Left)
         {
-            row1Add++;
+            row1Left++;
         }
         if (row1_type == SingleSampleSlot.SampleSlotType.Double)
         {
-            row1Add++;
-            row1Minus++;
+            row1Left++;
+            row1Right++;
         }
 
-        int row2Add = 0;
-        int row2Minus = 0;
+        int row2Left = 0;
+        int row2Right = 0;
 
         if (row2_type == SingleSampleSlot.SampleSlotType.Left)
         {
-            row2Add++;
+            row2Left++;
         }
         if (row2_type == SingleSampleSlot.SampleSlotType.Double)
         {
-            row2Add++;
-            row2Minus++;
+            row2Left++;
+            row2Right++;
         }
 
-        int row3Add = 0;
-        int row3Minus = 0;
+        int row3Left = 0;
+        int row3Right = 0;
 
         if (row3_type == SingleSampleSlot.SampleSlotType.Left)
         {
-            row3Add++;
+            row3Left++;
         }
         if (row3_type == SingleSampleSlot.SampleSlotType.Double)
         {
-            row3Add++;
-            row3Minus++;
+            row3Left++;
+            row3Right++;
         }
 
         // A total of 0 lights nothing. Only active markers are lit, so a total above the target
         // lights only the markers that are shown.
-        var resultLeft = row1Add + row2Add + row3Add;
+        var resultLeft = row1Left + row2Left + row3Left;
         switch (resultLeft)
         {
             case 1:
@@ -168,7 +168,7 @@ public class SampleToFindSlot : MonoBehaviour
                 break;
         }
 
-        var resultRight = row1Minus + row2Minus + row3Minus;
+        var resultRight = row1Right + row2Right + row3Right;
         switch (resultRight)
         {
             case 1:
