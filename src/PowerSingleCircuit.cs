@@ -139,7 +139,7 @@ public class PowerSingleCircuit : MonoBehaviour, IArcadeCard
             this.mode += 1;
             if (this.mode >= modeCount)
             {
-                this.mode = 1;
+                this.mode = (int)CircuitMode.Horizontal;
             }
 
             renderer.material = parent.GetCircuisModeMaterial((CircuitMode)this.mode);
