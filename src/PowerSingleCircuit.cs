@@ -176,36 +176,36 @@ public class PowerSingleCircuit : MonoBehaviour, IArcadeCard
         switch ((CircuitMode)mode)
         {
             case CircuitMode.Horizontal:
-                var directions = new List<Vector2>();
-                directions.Add(Vector2.left);
-                directions.Add(Vector2.right);
-                return directions;
+                var horizontal = new List<Vector2>();
+                horizontal.Add(Vector2.left);
+                horizontal.Add(Vector2.right);
+                return horizontal;
 
             case CircuitMode.Vertical:
-                var directions2 = new List<Vector2>();
-                directions2.Add(Vector2.up);
-                directions2.Add(Vector2.down);
-                return directions2;
+                var vertical = new List<Vector2>();
+                vertical.Add(Vector2.up);
+                vertical.Add(Vector2.down);
+                return vertical;
             case CircuitMode.L1:
-                var directions3 = new List<Vector2>();
-                directions3.Add(Vector2.left);
-                directions3.Add(Vector2.up);
-                return directions3;
+                var l1 = new List<Vector2>();
+                l1.Add(Vector2.left);
+                l1.Add(Vector2.up);
+                return l1;
             case CircuitMode.L2:
-                var directions5 = new List<Vector2>();
-                directions5.Add(Vector2.up);
-                directions5.Add(Vector2.right);
-                return directions5;
+                var l2 = new List<Vector2>();
+                l2.Add(Vector2.up);
+                l2.Add(Vector2.right);
+                return l2;
             case CircuitMode.L3:
-                var directions4 = new List<Vector2>();
-                directions4.Add(Vector2.right);
-                directions4.Add(Vector2.down);
-                return directions4;
+                var l3 = new List<Vector2>();
+                l3.Add(Vector2.right);
+                l3.Add(Vector2.down);
+                return l3;
             case CircuitMode.L4:
-                var directions6 = new List<Vector2>();
-                directions6.Add(Vector2.left);
-                directions6.Add(Vector2.down);
-                return directions6;
+                var l4 = new List<Vector2>();
+                l4.Add(Vector2.left);
+                l4.Add(Vector2.down);
+                return l4;
         }
 
         return null;
