@@ -7,7 +7,7 @@ public class NumberConversionHelper
   public static string ToRomanNumber(int number)
   {
     StringBuilder stringBuilder = new StringBuilder();
-    int[] numArray = new int[13]
+    int[] romanValues = new int[13]
     {
       1,
       4,
@@ -23,7 +23,7 @@ public class NumberConversionHelper
       900,
       1000
     };
-    string[] strArray = new string[13]
+    string[] romanSymbols = new string[13]
     {
       "I",
       "IV",
@@ -41,12 +41,12 @@ public class NumberConversionHelper
     };
     while (number > 0)
     {
-      for (int index = ((IEnumerable<int>) numArray).Count<int>() - 1; index >= 0; --index)
+      for (int index = ((IEnumerable<int>) romanValues).Count<int>() - 1; index >= 0; --index)
       {
-        if (number / numArray[index] >= 1)
+        if (number / romanValues[index] >= 1)
         {
-          number -= numArray[index];
-          stringBuilder.Append(strArray[index]);
+          number -= romanValues[index];
+          stringBuilder.Append(romanSymbols[index]);
           break;
         }
       }
