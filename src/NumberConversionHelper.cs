@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 
 public class NumberConversionHelper
@@ -41,7 +40,7 @@ public class NumberConversionHelper
     };
     while (number > 0)
     {
-      for (int index = ((IEnumerable<int>) romanValues).Count<int>() - 1; index >= 0; --index)
+      for (int index = romanValues.Length - 1; index >= 0; --index)
       {
         if (number / romanValues[index] >= 1)
         {
