@@ -89,8 +89,7 @@ public class NPC_AttackState : IState
         }
 
         bool canCalcPath;
-        var res = GetScentPlayerPos(out canCalcPath);
-        Vector3 playerPos = res;
+        Vector3 playerPos = GetScentPlayerPos(out canCalcPath);
 
         // No reachable scent: stop, let the transform data pick the next state, and hand over the
         // last known position.
@@ -111,7 +110,7 @@ public class NPC_AttackState : IState
             cachePlayerPos = playerPos;
 
             float distance;
-            if (DistanceAttack(res, out distance))
+            if (DistanceAttack(playerPos, out distance))
             {
                 RaycastHit hit;
                 // Forward ray from chest height; a hit on layer 9 means a clear line to shoot, any
