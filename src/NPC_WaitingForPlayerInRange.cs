@@ -84,9 +84,7 @@ public class NPC_WaitingForPlayerInRange : IState
 
     protected virtual bool IsAttackPossible(Vector3 pos)
     {
-        Vector3 p = pos;
-        Vector3 o = gObject.transform.position;
-        float distance = Vector3.Distance(p, o);
+        float distance = Vector3.Distance(pos, gObject.transform.position);
 
         return distance < _controller._WaitingForPlayerInRange;
     }

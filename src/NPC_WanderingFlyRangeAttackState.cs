@@ -32,9 +32,7 @@ public class NPC_WanderingFlyRangeAttackState : NPC_WanderingFlyState
         if (isAttackTriggered)
             return true;
 
-        Vector3 p = pos;
-        Vector3 o = gObject.transform.position;
-        float distance = Vector3.Distance(p, o);
+        float distance = Vector3.Distance(pos, gObject.transform.position);
 
         return distance < _controller._WanderingAttackRange;
     }

@@ -56,9 +56,7 @@ public class NPC_WanderingFlyState : NPC_WanderingState
         if (navMeshAgentIsNotSet)
             return false;
 
-        Vector3 p = pos;
-
-        bool isClearAbove = !Physics.Raycast(new Vector3(p.x, p.y + 1, p.z),
+        bool isClearAbove = !Physics.Raycast(new Vector3(pos.x, pos.y + 1, pos.z),
                                      Vector3.up, out RaycastHit hit, parent.entity.NavMeshAgentProperty.height,
                                      parent.entity._FlyingMask);
 

@@ -33,9 +33,7 @@ public class NPC_WanderingRangeAttackState : NPC_WanderingState
         if (isAttackTriggered)
             return true;
 
-        Vector3 p = pos;
-        Vector3 o = gObject.transform.position;
-        float distance = Vector3.Distance(p, o);
+        float distance = Vector3.Distance(pos, gObject.transform.position);
 
         return distance < _controller._WanderingAttackRange;
     }
