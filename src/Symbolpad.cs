@@ -375,13 +375,13 @@ public class Symbolpad : MonoBehaviour, ISaveLoadObject
             if (data.levelSaveData?.levelObjects.Count > 0)
             {
                 int index = -1;
-                foreach (var coin in data.levelSaveData.levelObjects)
+                foreach (var levelObject in data.levelSaveData.levelObjects)
                 {
                     index++;
-                    if (coin.saveID == saveData.saveID)
+                    if (levelObject.saveID == saveData.saveID)
                     {
                        
-                        saveData = (KeypadSaveData) coin;
+                        saveData = (KeypadSaveData) levelObject;
 
                         IsDone = saveData.isDone;
 

@@ -417,15 +417,15 @@ public class TankButtonPanel : MonoBehaviour, ISaveLoadObject
             if (data.levelSaveData?.levelObjects.Count > 0)
             {
                 int index = -1;
-                foreach (var coin in data.levelSaveData.levelObjects)
+                foreach (var levelObject in data.levelSaveData.levelObjects)
                 {
                     index++;
-                    if (coin.saveID == saveData.saveID)
+                    if (levelObject.saveID == saveData.saveID)
                     {
                        
                         // The cast assumes the matching entry is a TankButtonPanelSaveData and
                         // throws if it is not.
-                        saveData = (TankButtonPanelSaveData) coin;
+                        saveData = (TankButtonPanelSaveData) levelObject;
 
                         fuelLevel3 = saveData.fuelLevel3;
                         

@@ -1039,13 +1039,13 @@ namespace TalnoDex.Scripts.NonPlayer
             {
                 if (data.levelSaveData?.levelObjects.Count > 0)
                 {
-                    foreach (var t1 in data.levelSaveData.levelObjects)
+                    foreach (var levelObject in data.levelSaveData.levelObjects)
                     {
-                        if (t1.saveID == saveData.saveID)
+                        if (levelObject.saveID == saveData.saveID)
                         {
                             NavMeshAgentProperty.enabled = false;
                             var isAlive = true;
-                            saveData = (EnemySaveData)t1;
+                            saveData = (EnemySaveData)levelObject;
                             _IsPointsGained = saveData.isPointsGained;
                             _IsChallengeUpdated = saveData.isChallengeUpdated;
                             GetComponent<Health>().SetHealth(saveData.health);

@@ -134,13 +134,13 @@ namespace TalnoDex.Scripts.NonPlayer
             {
                 if (data?.levelSaveData?.levelObjects.Count > 0)
                 {
-                    foreach (var go in data.levelSaveData.levelObjects)
+                    foreach (var levelObject in data.levelSaveData.levelObjects)
                     {
                         // The first entry with this ID wins. If an entry with the same ID is not a
                         // WaveSaveData, the cast throws.
-                        if (go.saveID == saveData.saveID)
+                        if (levelObject.saveID == saveData.saveID)
                         {
-                            this.saveData = (WaveSaveData)go;
+                            this.saveData = (WaveSaveData)levelObject;
                             this.CurrentWaveIndex = this.saveData.currentWaveIndex;
                             this.TmpWaveIndex = this.saveData.tmpWaveIndex;
 
