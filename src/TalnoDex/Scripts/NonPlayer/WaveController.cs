@@ -92,7 +92,7 @@ namespace TalnoDex.Scripts.NonPlayer
             };
         }
 
-        List<Coroutine> tmpList = new List<Coroutine>();
+        List<Coroutine> spawnCoroutines = new List<Coroutine>();
         private void Start()
         {
             InitSaveID();
@@ -321,7 +321,7 @@ namespace TalnoDex.Scripts.NonPlayer
                             var tPlayer = playerTarget.Value.transform;
                             // An item's MinDistSpawnToOverride of -1 means it uses the
                             // controller's _MinDistSpawn.
-                            tmpList.Add(StartCoroutine(DelaySpawn(tPlayer, tWave, item.MinDistSpawnToOverride != -1f ? item.MinDistSpawnToOverride : _MinDistSpawn, () =>
+                            spawnCoroutines.Add(StartCoroutine(DelaySpawn(tPlayer, tWave, item.MinDistSpawnToOverride != -1f ? item.MinDistSpawnToOverride : _MinDistSpawn, () =>
                             {
                                 item.ForceSpawn();
                             })));
@@ -345,8 +345,8 @@ namespace TalnoDex.Scripts.NonPlayer
                         int deadCount = 0;
                         var countDead = wave._Items.Count(t =>
                         {
-                            var isAllDead = t.IsAllDead(out var tmpInt);
-                            deadCount += tmpInt;
+                            var isAllDead = t.IsAllDead(out var itemDeadCount);
+                            deadCount += itemDeadCount;
                             return isAllDead;
                         });
                         if(this._EnemiesLeftInCurrentWave != null && this._TotalEnemiesInCurrentWave != null)
@@ -442,18 +442,18 @@ namespace TalnoDex.Scripts.NonPlayer
 
         private void OnDestroy()
         {
-            if(tmpList.Count > 0)
+            if(spawnCoroutines.Count > 0)
             {
-                for (int i = 0; i < tmpList.Count; i++)
+                for (int i = 0; i < spawnCoroutines.Count; i++)
                 {
-                    if(tmpList[i] != null)
+                    if(spawnCoroutines[i] != null)
                     {
-                        StopCoroutine(tmpList[i]);
-                        tmpList[i] = null;
+                        StopCoroutine(spawnCoroutines[i]);
+                        spawnCoroutines[i] = null;
                     }
                 }
             }
-            tmpList.Clear();
+            spawnCoroutines.Clear();
         }
 
         public void SetSpawnMode(bool isEnabled)
@@ -470,11 +470,11 @@ namespace TalnoDex.Scripts.NonPlayer
         /// Polls every 0.1 seconds and spawns only once the two transforms are at least dist apart.
         /// If either one is null, nothing spawns.
         /// </summary>
-        private IEnumerator DelaySpawn(Transform tWave, Transform tPlayer, float dist, Action onFullfiled)
+        private IEnumerator DelaySpawn(Transform tPlayer, Transform tWave, float dist, Action onFullfiled)
         {
-            if (tWave != null && tPlayer != null)
+            if (tPlayer != null && tWave != null)
             {
-                while (Vector3.Distance(tWave.position, tPlayer.position) < dist)
+                while (Vector3.Distance(tPlayer.position, tWave.position) < dist)
                 {
                     yield return new WaitForSeconds(0.1f);
                 }
@@ -524,11 +524,11 @@ namespace TalnoDex.Scripts.NonPlayer
             var res = new List<BaseSaveData>();
             if (this.respawns != null && this.respawns.Count > 0)
             {
-                foreach (var res2 in this.respawns)
+                foreach (var respawn in this.respawns)
                 {
-                    if(res2.waveEnemeiesList != null && res2.waveEnemeiesList.Count > 0)
+                    if(respawn.waveEnemeiesList != null && respawn.waveEnemeiesList.Count > 0)
                     {
-                        res.AddRange(res2.waveEnemeiesList);
+                        res.AddRange(respawn.waveEnemeiesList);
                     }
                 }
             }
