@@ -89,10 +89,10 @@ using System.Text;
 			m_TimerRunning = true;
 			// The start is shifted back by the stored offset, so the first reported value equals
 			// that offset instead of zero.
-			var currentTime = CurrentTime;
+			var startTime = CurrentTime;
 			if (startTimeVal != null)
 			{
-				currentTime -= startTimeVal.Value;
+				startTime -= startTimeVal.Value;
 			}
 
 			while (true)
@@ -100,7 +100,7 @@ using System.Text;
 				if (textUI != null)
 				{
 					stringBuilder.Clear();
-					var newTime = CurrentTime - currentTime;
+					var newTime = CurrentTime - startTime;
 
 					// The coroutine runs every frame, but the text is rebuilt and the event raised
 					// only when the whole-second count changes.
@@ -116,7 +116,7 @@ using System.Text;
 				{
 					// Without a text target, the event fires every frame, even when the second has
 					// not changed.
-					var newTime = CurrentTime - currentTime;
+					var newTime = CurrentTime - startTime;
 					onTimerCounterSet?.Invoke(newTime);
 				}
 
