@@ -61,18 +61,18 @@ public class UIObjectPopupQueueUpdater : MonoBehaviour
     {
       if (this.checkPopupNames.Count <= 0 || UIPopup.VisiblePopups == null || UIPopup.VisiblePopups.Count <= 0)
         return;
-      bool flag = false;
+      bool isCheckPopupVisible = false;
       for (int index = 0; index < UIPopup.VisiblePopups.Count; ++index)
       {
         if (this.checkPopupNames.Contains(UIPopup.VisiblePopups[index].PopupName))
         {
-          flag = true;
+          isCheckPopupVisible = true;
           break;
         }
       }
       for (int index = 0; index < UIPopup.VisiblePopups.Count; ++index)
       {
-        if ((!flag || this.ignorePopupNames == null || !this.ignorePopupNames.Contains(UIPopup.VisiblePopups[index].PopupName)) && !this.checkPopupNames.Contains(UIPopup.VisiblePopups[index].PopupName))
+        if ((!isCheckPopupVisible || this.ignorePopupNames == null || !this.ignorePopupNames.Contains(UIPopup.VisiblePopups[index].PopupName)) && !this.checkPopupNames.Contains(UIPopup.VisiblePopups[index].PopupName))
         {
           this.m_OnOtherPopupVisible?.Invoke();
           return;
