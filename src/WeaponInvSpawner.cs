@@ -43,13 +43,13 @@ public class WeaponInvSpawner : MonoBehaviour
 			// index follows WeaponDetailsList order.
 			if (j == selectedUIWeaponIndex)
 			{
-				GameObject gameObject = Object.Instantiate(weaponCollection.WeaponDetailsList[j].WeaponScriptableObject.InventoryWeaponPrefab, pivot.Value.transform);
+				GameObject weaponModel = Object.Instantiate(weaponCollection.WeaponDetailsList[j].WeaponScriptableObject.InventoryWeaponPrefab, pivot.Value.transform);
 				// Position is set in world space first and then in local space. The later
 				// localPosition is what places the model on the pivot.
-				gameObject.transform.position = Vector3.zero;
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.name = weaponCollection.WeaponDetailsList[j].WeaponScriptableObject.InventoryWeaponPrefab.name;
+				weaponModel.transform.position = Vector3.zero;
+				weaponModel.transform.localPosition = Vector3.zero;
+				weaponModel.transform.localScale = Vector3.one;
+				weaponModel.name = weaponCollection.WeaponDetailsList[j].WeaponScriptableObject.InventoryWeaponPrefab.name;
 			}
 		}
 	}
