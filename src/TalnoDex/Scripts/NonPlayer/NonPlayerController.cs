@@ -536,7 +536,7 @@ namespace TalnoDex.Scripts.NonPlayer
         /// </summary>
         private void SpawnProjectile(float angle, GameObject distanceProjectile, GameObject distanceParticleGameObject)
         {
-            var projectileGameObject = (GameObject)Instantiate(distanceProjectile,
+            var projectileGameObject = Instantiate(distanceProjectile,
                 transform.position + _DistanceProjectileOffset, Quaternion.identity,
                 null);
 
@@ -544,7 +544,7 @@ namespace TalnoDex.Scripts.NonPlayer
 
             var rot = transform.rotation * Quaternion.Euler(0, angle, 0);
             projectileGameObject.transform.rotation = rot;
-            var particle = (GameObject)Instantiate(distanceParticleGameObject,
+            var particle = Instantiate(distanceParticleGameObject,
                 transform.position + _DistanceProjectileOffset, Quaternion.identity,
                 _DistanceProjectileParent);
             particle.transform.localPosition = Vector3.zero;
@@ -1304,8 +1304,7 @@ namespace TalnoDex.Scripts.NonPlayer
             // Without a player target, the distance is zero, so the checks that require a distance
             // under 10 still pass.
             Vector3 target = playerTarget.Value != null ? playerTarget.Value.transform.position : transform.position;
-            float dist = Vector3.Distance(pos, target);
-            return dist;
+            return Vector3.Distance(pos, target);
         }
 
         /// <summary>
