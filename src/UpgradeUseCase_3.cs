@@ -9,25 +9,25 @@ public class UpgradeUseCase_3 : BaseUpgradeUseCase, IUpgradeUseCase
   public string Upgrade(string save)
   {
     JToken oldSave = JsonConvert.DeserializeObject<JToken>(save);
-    Func<string, int, int> parseInt = (Func<string, int, int>) ((paramName, defaultValue) =>
+    Func<string, int, int> parseInt = (paramName, defaultValue) =>
     {
       int result;
-      return oldSave[(object) paramName] == null || !int.TryParse((string) oldSave[(object) paramName], out result) ? defaultValue : result;
-    });
-    Func<string, bool> parseBool = (Func<string, bool>) (paramName => oldSave[(object) paramName] != null && (bool) oldSave[(object) paramName]);
-    Func<string, string> parseString = (Func<string, string>) (paramName => oldSave[(object) paramName] == null ? string.Empty : (string) oldSave[(object) paramName]);
-    Func<string, Vector3> parseVector3 = (Func<string, Vector3>) (paramName =>
+      return oldSave[paramName] == null || !int.TryParse((string) oldSave[paramName], out result) ? defaultValue : result;
+    };
+    Func<string, bool> parseBool = paramName => oldSave[paramName] != null && (bool) oldSave[paramName];
+    Func<string, string> parseString = paramName => oldSave[paramName] == null ? string.Empty : (string) oldSave[paramName];
+    Func<string, Vector3> parseVector3 = paramName =>
     {
-      if (oldSave[(object) paramName] == null)
+      if (oldSave[paramName] == null)
         return Vector3.zero;
-      JObject jobject = oldSave[(object) paramName] as JObject;
+      JObject jobject = oldSave[paramName] as JObject;
       return new Vector3()
       {
         x = (float) jobject["x"],
         y = (float) jobject["y"],
         z = (float) jobject["z"]
       };
-    });
+    };
     GameData gameData = JsonUtility.FromJson<GameData>(save);
     gameData.levelSaveData = new GameData.LevelSaveData();
     gameData.levelSaveData.levelName = parseString("levelName");
@@ -40,15 +40,15 @@ public class UpgradeUseCase_3 : BaseUpgradeUseCase, IUpgradeUseCase
       Type type = Type.GetType(jobject["$type"].ToString());
       if (type != null && !typeof (BaseSaveData).IsAssignableFrom(type))
         throw new VersionManagerException("Unexpected level object type: " + type.FullName);
-      dynamic baseSaveData = ((JToken) jobject).ToObject(type);
+      dynamic baseSaveData = jobject.ToObject(type);
       gameData.levelSaveData.levelObjects.Add(baseSaveData);
     }
     JObject itemCollected = (JObject) oldSave["itemCollected"];
-    gameData.levelSaveData.itemCollected = ((JToken) itemCollected).ToObject<List<int>>();
+    gameData.levelSaveData.itemCollected = itemCollected.ToObject<List<int>>();
     gameData.levelSaveData.inventoryItemCollected = new List<int>();
     gameData.levelSaveData.inventoryItemUsed = new List<int>();
     JObject weaponCollection = (JObject) oldSave["weaponCollection"];
-    gameData.levelSaveData.weaponCollection = ((JToken) weaponCollection).ToObject<List<WeaponSaveData>>();
+    gameData.levelSaveData.weaponCollection = weaponCollection.ToObject<List<WeaponSaveData>>();
     gameData.levelSaveData.selectedWeapon = parseInt("selectedWeapon", 0);
     gameData.levelSaveData.playerPositon = parseVector3("playerPositon");
     gameData.levelSaveData.playerRotation = (Vector4) parseVector3("playerRotation");
@@ -142,7 +142,7 @@ public class UpgradeUseCase_3 : BaseUpgradeUseCase, IUpgradeUseCase
       for (int index = 0; index < gameData.levelSaveData.weaponCollection.Count; ++index)
         gameData.levelSaveData.weaponCollection[index].WeaponFireMode = (int)WeaponFireMode.single;
     }
-    return JsonConvert.SerializeObject((object) gameData, new JsonSerializerSettings()
+    return JsonConvert.SerializeObject(gameData, new JsonSerializerSettings()
     {
       TypeNameHandling = TypeNameHandling.All,
       ReferenceLoopHandling = ReferenceLoopHandling.Ignore
