@@ -22,6 +22,6 @@ public class UpgradeUseCase_4 : BaseUpgradeUseCase, IUpgradeUseCase
       {
         ItemID.Flashlight
       };
-    return JsonConvert.SerializeObject((object) gameData, settings);
+    return JsonConvert.SerializeObject(gameData, settings);
   }
 }

@@ -13,6 +13,6 @@ public class UpgradeUseCase_5 : BaseUpgradeUseCase, IUpgradeUseCase
     GameData gameData = JsonConvert.DeserializeObject<GameData>(save, settings);
     if (gameData.levelSaveData.weaponCollection != null && gameData.levelSaveData.weaponCollection.Count < 8)
       gameData.levelSaveData.weaponCollection.Insert(6, new WeaponSaveData());
-    return JsonConvert.SerializeObject((object) gameData, settings);
+    return JsonConvert.SerializeObject(gameData, settings);
   }
 }
