@@ -314,11 +314,10 @@ public class Symbolpad : MonoBehaviour, ISaveLoadObject
 
     private void RefreshSymbols()
     {
-        // The ToString and Parse round trip returns the same integer.
-        digitRenerer1.material = GetMaterial(int.Parse(digit1.ToString()));
-        digitRenerer2.material = GetMaterial(int.Parse(digit2.ToString()));
-        digitRenerer3.material = GetMaterial(int.Parse(digit3.ToString()));
-        digitRenerer4.material = GetMaterial(int.Parse(digit4.ToString()));
+        digitRenerer1.material = GetMaterial(digit1);
+        digitRenerer2.material = GetMaterial(digit2);
+        digitRenerer3.material = GetMaterial(digit3);
+        digitRenerer4.material = GetMaterial(digit4);
     }
 
     /// <summary>
