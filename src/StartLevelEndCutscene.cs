@@ -79,14 +79,14 @@ public class StartLevelEndCutscene : MonoBehaviour
             skybox.transform.position = transform.position;
         }
         
-        // Manual trigger, only when gizmos are enabled: button 5 replays the cutscene.
+        // Manual trigger, only when gizmos are enabled: the ACTION action replays the cutscene.
         if (!Popcron.Gizmos.Enabled)
             return;
 
         if (Rewired.ReInput.isReady)
         {
             if (_PlayerInputActionsVariable.Value != null &&
-                _PlayerInputActionsVariable.Value.GetButtonDown(5))
+                _PlayerInputActionsVariable.Value.GetButtonDown((int)InputHelper.ActionID.ACTION))
             {
                 Play();
             }
