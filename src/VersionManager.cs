@@ -7,8 +7,6 @@ using System.Collections.Generic;
 /// </summary>
 public class VersionManager : MonoSingleton<VersionManager>
 {
-    public const int CurrentSaveVersion = 5;
-
     private readonly SortedDictionary<int, IUpgradeUseCase> upgradeUseCases = new SortedDictionary<int, IUpgradeUseCase>();
 
     private new void Awake()
@@ -24,7 +22,7 @@ public class VersionManager : MonoSingleton<VersionManager>
         isModified = false;
         foreach (var upgrade in upgradeUseCases)
         {
-            if (upgrade.Key > saveVersion && upgrade.Key <= CurrentSaveVersion)
+            if (upgrade.Key > saveVersion && upgrade.Key <= ELVARO_Constants.SaveVersion)
             {
                 save = upgrade.Value.Upgrade(save);
                 isModified = true;
