@@ -80,8 +80,8 @@ public class PointsController : MonoBehaviour
 		TotalPoints.Value += points;
 		ComboPoints += points;
 		OnComboPointsSet?.Raise(ComboPoints);
-		challengeDataEvent?.Raise(new ExpeditionChallengeData {ChallengeType = ExpeditionChallengeType.Combo, Amount = ComboPoints, Tag = 2 });
-		challengeDataEvent?.Raise(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Combo, Amount = pointsList.Count, Tag = 1 });
+		challengeDataEvent?.Raise(new ExpeditionChallengeData {ChallengeType = ExpeditionChallengeType.Combo, Amount = ComboPoints, Tag = (int)ComboChallengeType.TotalScore });
+		challengeDataEvent?.Raise(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Combo, Amount = pointsList.Count, Tag = (int)ComboChallengeType.EnemiesInRow });
 		challengeDataEvent?.Raise(new ExpeditionChallengeData { ChallengeType = ExpeditionChallengeType.Points, Amount = TotalPoints.Value });
 		comboTimer = StartCoroutine(Delay(() =>
 		{
