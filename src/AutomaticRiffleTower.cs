@@ -218,16 +218,16 @@ public class AutomaticRiffleTower : MonoBehaviour, ISaveLoadObject
 		return null;
 	}
 	/// <summary>
-	/// Returns true only when the target is behind the turret (negative dot product). The caller
-	/// drops the target in that case. The y component is replaced with the forward y so height does
-	/// not count.
+	/// Returns true only when the target is in front of the turret (positive dot product); the
+	/// caller drops a target behind it. The y component is replaced with the forward y so height
+	/// does not count.
 	/// </summary>
 	bool IsInRange(Vector3 dest)
 	{
 		var dir = transform.TransformDirection(Vector3.forward);
 		var res = dest - transform.position;
 		res.y = dir.y;
-		return Vector3.Dot(dir, res) < 0;
+		return Vector3.Dot(dir, res) > 0;
 	}
 	public void RotateTowards(Vector3 target)
 	{
