@@ -115,6 +115,7 @@ public class BossBattleZawor : MonoBehaviour, ISaveLoadObject, IObjectInteractab
             // cast throws if an entry with this ID is of another save type.
             saveData = (ZaworSaveData)levelObject;
             isInRange = saveData.isInRange;
+            WasInteracted = saveData.wasInteracted;
             _streamTime = saveData._streamTime;
             _cooldownTime = saveData._cooldownTime;
             _zaworState = saveData._zaworState;

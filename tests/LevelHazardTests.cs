@@ -283,6 +283,10 @@ namespace Game.Tests
             Assert.Empty(cooldown);
             EngineLoop.Run(1f);
             Assert.Single(cooldown);
+
+            var pulled = Kit.Log(fresh, "onLeaverTrigger");
+            fresh.Interact();
+            Assert.Empty(pulled);
         }
 
         // ---- laser turret
@@ -318,6 +322,10 @@ namespace Game.Tests
             Assert.Equal(90f, target.HealthCount);
             EngineLoop.Run(0.2f);
             Assert.Equal(80f, target.HealthCount);
+
+            target.transform.position = new Vector3(2, 0, 5);
+            EngineLoop.Run(0.6f);
+            Assert.Equal(70f, target.HealthCount);
         }
 
         [Fact]
