@@ -66,9 +66,9 @@ public class InventoryItem : MonoBehaviour
     }
 
     public void UpdateCost(int availablePoints) {
-        // The comparison is strict, so 500 points against a cost of 500 shows the card as
-        // unavailable.
-        if (availablePoints > cachedCost) {
+        // Points equal to the cost are enough, so 500 points against a cost of 500 shows the
+        // card as available.
+        if (availablePoints >= cachedCost) {
             costAvailableParent.SetActive(true);
             costUnavailableParent.SetActive(false);
         }

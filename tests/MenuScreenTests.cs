@@ -777,6 +777,10 @@ namespace Game.Tests
             Assert.Equal("0050", cost.text);
             Assert.True(unavailable.activeSelf);
             Assert.False(available.activeSelf);
+
+            item.UpdateCost(50);
+            Assert.True(available.activeSelf);
+            Assert.False(unavailable.activeSelf);
         }
 
         // ---- combo colours and the level timer
