@@ -105,6 +105,7 @@ public class LevelObjecLeaverRechargable : LevelObjecLeaver, ISaveLoadObject, IO
                                 fromSave = true;
                                 isChallengeEventTriggered = true;
                                 Interact();
+                                fromSave = false;
                                 WasInteracted = saveDataRechargable.wasInteracted;
                                 onFoundInSave?.Invoke();
                             }                           

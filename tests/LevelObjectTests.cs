@@ -180,7 +180,7 @@ namespace Game.Tests
         public void RechargeableLever_RefusesUntilCharged()
         {
             var levels = Enumerable.Range(0, 4).Select(_ => new GameObject()).ToArray();
-            var lever = Add<LevelObjecLeaverRechargable>(("enabledLevels", levels), ("rechargeSpeed", 2), ("_ItemCollection", Asset<IntCollection>()));
+            var lever = Kit.Id(Add<LevelObjecLeaverRechargable>(("enabledLevels", levels), ("rechargeSpeed", 2), ("_ItemCollection", Asset<IntCollection>())), 19);
             EngineLoop.Step();
             var pulled = Kit.Log(lever, "onLeaverTrigger");
             var done = Kit.Log(lever, "onRechargeDone");
@@ -199,6 +199,14 @@ namespace Game.Tests
             Assert.Single(done);
             Assert.Single(pulled);
             Assert.All(levels, l => Assert.True(l.activeSelf));
+
+            var fresh = Kit.Id(Add<LevelObjecLeaverRechargable>(("enabledLevels", levels), ("_ItemCollection", Asset<IntCollection>())), 19);
+            fresh.LoadFromString(Kit.Saved(lever));
+            fresh.ResetInteracted();
+            fresh.SetIsInRange(false);
+            var replayed = Kit.Log(fresh, "onLeaverTrigger");
+            fresh.Interact();
+            Assert.Empty(replayed);
         }
 
         // ---- loot chest
