@@ -229,7 +229,7 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
         {
             if (_hubDataVariable.Value != null)
             {
-                saveData.isSpawned = isSpawned = true;
+                saveData.isSpawned = isSpawned = false;
                 saveData.wasRandomized = true;
                 gameObject.SetActive(true);
                 // The integer Random.Range excludes its upper bound, so this is 0..99 and the
@@ -253,8 +253,8 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
                 }
                 else
                 {
-                    // When possibleEmpty is set, a failed roll leaves the chest empty even though
-                    // isSpawned is already true.
+                    // When possibleEmpty is set, a failed roll leaves the chest empty and isSpawned
+                    // false, so a reload spawns nothing either.
                     if (fallackCollectablesToSpawn != null && fallackCollectablesToSpawn.Length > 0 && !possibleEmpty)
                     {
                         var rndInd = Random.Range(0, fallackCollectablesToSpawn.Length);
@@ -345,7 +345,10 @@ public class LevelObjectLootChest : MonoBehaviour, ISaveLoadObject, IObjectInter
                                                 {
                                                     var collectable = fallackCollectablesToSpawn[fallbackRandomizedIndex];
                                                     spawnedCollectable = Instantiate(collectable, spawnPivot.gameObject.transform);
-                                                    spawnedCollectable.GetComponent<SphereCollider>().enabled = false;
+                                                    if(!WasInteracted)
+                                                    {
+                                                        spawnedCollectable.GetComponent<SphereCollider>().enabled = false;
+                                                    }
                                                     spawnedCollectable.GetComponent<Collectable>().OverrideOnCollectEvent(()=>SetCollectedState(true));
                                                     spawnedCollectable.transform.localPosition = Vector3.zero;
                                                 }

@@ -301,10 +301,18 @@ namespace Game.Tests
             empty.LoadFromString(new GameData());
             Assert.True(empty.gameObject.activeSelf);
             Assert.Equal(0, Kit.Get<Transform>(empty, "spawnPivot").childCount);
+            var reloaded = MakeChest(new GameData.HubSaveData(), ("_levelTierType", tier), ("fallackCollectablesToSpawn", new[] { Loot("f") }), ("possibleEmpty", true));
+            reloaded.LoadFromString(Kit.Saved(empty));
+            Assert.Equal(0, Kit.Get<Transform>(reloaded, "spawnPivot").childCount);
 
             var fallback = MakeChest(new GameData.HubSaveData(), ("fallackCollectablesToSpawn", new[] { Loot("f") }));
             fallback.LoadFromString(new GameData());
             Assert.Equal(0, ((LevelObjectLootChest.LootChestObjectSaveData)fallback.GetSaveData()).fallbackRandomizedIndex);
+            fallback.SetIsInRange(true);
+            fallback.Interact();
+            var opened = MakeChest(new GameData.HubSaveData(), ("fallackCollectablesToSpawn", new[] { Loot("f") }));
+            opened.LoadFromString(Kit.Saved(fallback));
+            Assert.True(Kit.Get<Transform>(opened, "spawnPivot").GetChild(0).GetComponent<SphereCollider>().enabled);
         }
 
         // ---- a restored lever or chest replays its opening on load only
