@@ -103,10 +103,11 @@ public class PowerSwitches : MonoBehaviour, IObjectInteractable, ISaveLoadObject
         if (isInRange && !WasInteracted)
         {
             onStart?.Invoke();
-            // The phase restarts at zero on the first interaction, whatever phase was held before.
-            CurrentPhase = 0;
             if (CurrentState == PowerSwitchesState.Menu)
             {
+                // Starting from the menu begins at phase zero; a panel loaded in progress keeps
+                // its saved phase.
+                CurrentPhase = 0;
                 onClick?.Invoke();
                 CurrentState = PowerSwitchesState.InProgress;
                 startPiv.SetActive(false);
