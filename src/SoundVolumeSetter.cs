@@ -37,7 +37,7 @@ public class SoundVolumeSetter : MonoBehaviour
         int ui = UIVolumeSettingLevel.Value - 10;
 
         if (ui > 0)
-            mixerUIGroup.audioMixer.SetFloat("soundUIVolume", ui * 1.4f);
+            mixerUIGroup.audioMixer.SetFloat("soundUIVolume", -4.56f + ui * 1.4f);
 
         else if (ui <= -10)
             mixerUIGroup.audioMixer.SetFloat("soundUIVolume", -100);

@@ -550,7 +550,7 @@ namespace Game.Tests
             Add<SoundVolumeSetter>(("MainVolumeSettingLevel", Int(0)), ("UIVolumeSettingLevel", Int(12)), ("VoiceVolumeSettingLevel", Int(10)),
                 ("mixerGameGroup", Group(mixer)), ("mixerUIGroup", Group(ui)), ("mixerVoiceGroup", Group(mixer))).Set();
             Assert.Equal(-100f, Db(mixer, "soundGameVolume"));
-            Assert.Equal(2.8f, Db(ui, "soundUIVolume"), 4);
+            Assert.Equal(-1.76f, Db(ui, "soundUIVolume"), 4);
             Assert.Equal(-20.7f, Db(mixer, "soundVoiceVolume"), 4);
         }
 
