@@ -21,6 +21,7 @@ public class NPC_AttackState : IState
 
     // Scent positions already confirmed reachable, so their paths are not recalculated.
     readonly HashSet<Vector3> validPos = new HashSet<Vector3>();
+    int nextScentIndex;
 
     // Position at the previous tick, used to estimate movement speed.
     Vector3 lastPosition = Vector3.zero;
@@ -229,13 +230,18 @@ public class NPC_AttackState : IState
         ScentCollection collection = parent.entity.playerScents;
 
         int calculationCount = 0;
+        int firstIndex = nextScentIndex;
+        nextScentIndex = 0;
         // The last scent in the collection is never considered.
-        for (int i = 0; i < collection.Count - 1; i++) // Skip last element
+        for (int i = firstIndex; i < collection.Count - 1; i++) // Skip last element
         {
             // At most two new path calculations per call keep the per-frame cost bounded; cached
-            // reachable points do not count.
+            // reachable points do not count. The next call goes on from where this one stopped.
             if (calculationCount >= 2)
+            {
+                nextScentIndex = i;
                 break;
+            }
 
             Transform scent = collection[i].transform;
             Vector3 pos = scent.transform.position;

@@ -20,6 +20,7 @@ public class NPC_WaitingForPlayerInRange : IState
     // Mirrors NPC_AttackState.validPos — once a scent is confirmed path-complete,
     // skip the CalculatePath call on repeat passes.
     readonly HashSet<Vector3> validPos = new HashSet<Vector3>();
+    private int _nextScentIndex;
 
     public NPC_WaitingForPlayerInRange(GameObject gObject, NPC_AI parent, bool isInit = false)
     {
@@ -111,11 +112,17 @@ public class NPC_WaitingForPlayerInRange : IState
 
         NavMeshPath navPath = new NavMeshPath();
         int calculationCount = 0;
+        int firstIndex = _nextScentIndex;
+        _nextScentIndex = 0;
         // Unlike the attack state, this loop includes the last scent and skips destroyed entries.
-        for (int i = 0; i < collection.Count; i++)
+        // At most two new paths are calculated per check; the next check goes on from here.
+        for (int i = firstIndex; i < collection.Count; i++)
         {
             if (calculationCount >= 2)
+            {
+                _nextScentIndex = i;
                 break;
+            }
 
             ScentObject scent = collection[i];
             if (scent == null) continue;

@@ -37,6 +37,7 @@ public class NPC_WanderingState : IState
     private float currentCheckPathTime;
     private Vector3 lastPos;
     private float _nextScentPathCheckTime;
+    private int _nextScentIndex;
 
     private Vector3 lastPosition = Vector3.zero;
 
@@ -205,6 +206,7 @@ public class NPC_WanderingState : IState
         TrySetDestination(cachedDestination);
 
         // OPTIMIZED: Cache scent detection result and reduce calls
+        bool isScentChecked = currentTime >= _nextScentPathCheckTime;
         Vector3 scentPlayerPos = GetScentPlayerPos(out bool canCalcPath);
 
         // OPTIMIZED: Reduced path checking frequency
@@ -228,10 +230,10 @@ public class NPC_WanderingState : IState
         if (!canCalcPath)
         {
             // OPTIMIZED: Faster cleanup
-            if (cachedOverridedPosition != Vector3.zero)
+            if (cachedOverridedPosition != Vector3.zero && isScentChecked)
             {
-                // An externally set destination is dropped once no reachable scent remains, so a
-                // new wander point is picked next frame.
+                // An externally set destination is dropped once a check finds no reachable scent
+                // (a throttled frame checks nothing), so a new wander point is picked next frame.
                 cachedOverridedPosition = Vector3.zero;
                 cachedDestination = Vector3.zero;
             }
@@ -325,10 +327,16 @@ public class NPC_WanderingState : IState
 
         // Process scents
         int checkedCount = 0;
-        for (int i = 0; i < scentCollection.Count; i++)
+        int firstIndex = _nextScentIndex;
+        _nextScentIndex = 0;
+        for (int i = firstIndex; i < scentCollection.Count; i++)
         {
-            // OPTIMIZED: Limit path calculations per check
-            if (checkedCount >= 2) break;
+            // OPTIMIZED: Limit path calculations per check; the next check goes on from here.
+            if (checkedCount >= 2)
+            {
+                _nextScentIndex = i;
+                break;
+            }
 
             // Scents are checked in collection order, so earlier entries win when several are
             // reachable.
