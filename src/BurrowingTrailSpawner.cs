@@ -45,6 +45,9 @@ public class BurrowingTrailSpawner : MonoBehaviour
 
     void Start()
     {
+        // Registered again here: every Awake has run by now, so a manager woken after this
+        // spawner's OnEnable is set as the instance.
+        BurrowingTrailManager.Instance?.RegisterSpawner(this);
         // poolSize must be at least 2, because SpawnTrail takes the index modulo poolSize and
         // UpdateTrailScales divides by poolSize - 1.
         pool = new List<GameObject>(poolSize);

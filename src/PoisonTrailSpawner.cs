@@ -50,6 +50,9 @@ public class PoisonTrailSpawner : MonoBehaviour
 
     void Start()
     {
+        // Registered again here: every Awake has run by now, so a manager woken after this
+        // spawner's OnEnable is set as the instance.
+        PoisonTrailManager.Instance?.RegisterSpawner(this);
         pool = new List<GameObject>(poolSize);
 
         for (int i = 0; i < poolSize; i++)

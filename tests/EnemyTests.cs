@@ -241,6 +241,14 @@ namespace Game.Tests
             EngineLoop.Step();
             enemy.Notify((int)NPC_AI.StateNotifications.SET_DEST, new Vector3(5, 0, 5));
             Assert.Equal(new Vector3(5, 0, 5), enemy.NavMeshAgentProperty.destination);
+
+            Scent(new Vector3(0, 0, 15));
+            var ranged = Enemy(AIState.WanderingAttackRange, ("_WanderingAttackRange", 10f));
+            EngineLoop.Step();
+            ranged.Notify((int)NPC_AI.StateNotifications.SET_DEST, new Vector3(5, 0, 5));
+            EngineLoop.Step();
+            EngineLoop.Step();
+            Assert.Equal(new Vector3(5, 0, 5), ranged.NavMeshAgentProperty.destination);
         }
 
         [Fact]
@@ -903,11 +911,11 @@ namespace Game.Tests
         [Fact]
         public void Trails_SpawnOncePerSpawnInterval_BetweenTheirManagersTicks()
         {
-            var poison = Add<PoisonTrailManager>();
-            var burrowing = Add<BurrowingTrailManager>();
             var dino = new GameObject("Dino").transform;
             Add<PoisonTrailSpawner>(("dino", dino), ("poisonPrefab", new GameObject("Puddle")));
             Add<BurrowingTrailSpawner>(("dino", dino), ("trailPrefab", new GameObject("Piece")), ("_DigSound", Add<SoundyProxy>()));
+            var poison = Add<PoisonTrailManager>();
+            var burrowing = Add<BurrowingTrailManager>();
             EngineLoop.Run(1.3f);
             int Laid(Component manager) => manager.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
             Assert.Equal((2, 2), (Laid(poison), Laid(burrowing)));
